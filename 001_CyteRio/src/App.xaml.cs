@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace CyteRio
+{
+    public partial class App : Application
+    {
+    }
+}
