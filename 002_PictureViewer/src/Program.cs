@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using MS.WindowsAPICodePack.Internal;
 using Torlavex.AppBase;
-using Torlavex.AppBase.DataManager;
-using Torlavex.AppBase.EvritraPay;
 using Torlavex.Common;
 using TorlaVex.Config;
 using Torlavex.Models;

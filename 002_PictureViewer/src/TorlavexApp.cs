@@ -216,11 +216,11 @@ namespace PictureViewer
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.ImageCompression)}")))
                 {
-                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Compressed);//图片压缩
+                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Compress);//图片压缩
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.ImageToPDF)}")))
                 {
-                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Pdf);//图片转PDF
+                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.ToPdf);//图片转PDF
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(EditPictureType.RemovingWatermarks)}")))
                 {
@@ -228,11 +228,11 @@ namespace PictureViewer
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.ConvertImageFormats)}")))
                 {
-                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Convert);//格式转换
+                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.FormatConversion);//格式转换
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.ModifyTheSize)}")))
                 {
-                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Size);//调整大小
+                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Resize);//调整大小
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.BatchRotation)}")))
                 {
@@ -240,7 +240,7 @@ namespace PictureViewer
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.BatchModification)}")))
                 {
-                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Size);//批量修改
+                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Resize);//批量修改
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.BatchRenaming)}")))
                 {
@@ -248,11 +248,11 @@ namespace PictureViewer
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.BatchAddWatermarks)}")))
                 {
-                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.AddWatermarks);//批量添加水印
+                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Watermark);//批量添加水印
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.BatchCompression)}")))
                 {
-                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Compressed);//批量压缩
+                    mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.Compress);//批量压缩
                 }
             });
         }

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media.Imaging;
-using NetPower.Config;
-using static Netpower.Models.App;
+using TorlaVex.Config;
+using Torlavex.Models.App;
 
 namespace Uninstall
 {

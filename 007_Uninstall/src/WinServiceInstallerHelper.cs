@@ -1,10 +1,10 @@
-using Netpower.Models;
+using Torlavex.Models;
 using Newtonsoft.Json;
 using NPService;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using static Netpower.Models.App;
+using Torlavex.Models.App;
 
 namespace Uninstall
 {
@@ -31,8 +31,8 @@ namespace Uninstall
                 var installConfig = new NPServiceInstallerArgs
                 {
                     SourceName = "看图王",
-                    SourcePackage = NetPower.Config.AccountConfig.PackageName,
-                    SourcePlatform = NetPower.Config.AccountConfig.PackageChannel.ToString()
+                    SourcePackage = TorlaVex.Config.AccountConfig.PackageName,
+                    SourcePlatform = TorlaVex.Config.AccountConfig.PackageChannel.ToString()
                 };
 
                 // This overwrites the SourceName set in the initializer above.
@@ -43,12 +43,12 @@ namespace Uninstall
                 // missing keys stay "0".
                 SetSemValue(ref installConfig);
 
-                if (NetPower.Config.AccountConfig.PackageChannel == PublishPlatform.BDSEM || NetPower.Config.AccountConfig.PackageChannel == PublishPlatform.QH360SEM)
+                if (TorlaVex.Config.AccountConfig.PackageChannel == PublishPlatform.BDSEM || TorlaVex.Config.AccountConfig.PackageChannel == PublishPlatform.QH360SEM)
                 {
                     // The path is AppData\<PackageName>\Configs\source.vid. If the file is
                     // missing, all five fields keep their defaults.
                     string vidPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                   NetPower.Config.AccountConfig.PackageName, "Configs", "source.vid");
+                   TorlaVex.Config.AccountConfig.PackageName, "Configs", "source.vid");
                     if (File.Exists(vidPath))
                     {
                         string jsonContent = File.ReadAllText(vidPath);
@@ -96,7 +96,7 @@ namespace Uninstall
         /// </summary>
         private void SetSemValue(ref NPServiceInstallerArgs installConfig)
         {
-            switch (NetPower.Config.AccountConfig.PackageChannel)
+            switch (TorlaVex.Config.AccountConfig.PackageChannel)
             {
                 case PublishPlatform.Onlinedown:
                     installConfig.Sem_PlanId = "3"; installConfig.Sem_CreativeId = "3"; installConfig.Sem_Kid = "3"; installConfig.Sem_GroupId = "3"; installConfig.Sem_ClickId = "3";
@@ -142,7 +142,7 @@ namespace Uninstall
         /// </summary>
         public string GetAppName()
         {
-            switch (NetPower.Config.AccountConfig.PackageChannel)
+            switch (TorlaVex.Config.AccountConfig.PackageChannel)
             {
                 case PublishPlatform.QihuIntermodal:
                 case PublishPlatform.QihuAlliances:

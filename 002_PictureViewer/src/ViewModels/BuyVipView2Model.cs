@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Windows.Media;
 using Torlavex.AppBase;
-using Torlavex.AppBase.LenovoPay;
 using Torlavex.Models;
 using Torlavex.Models.App;
 using static PictureViewer.Tool.Help.LanguageHelper;
@@ -97,10 +96,10 @@ namespace PictureViewer.ViewModels
 
         protected override Task OnLoadingAsync()
         {
-            IsLogin = App.Current.Account.IsLogin;
-            if (App.Current.Account.IsLogin)
+            IsLogin = AppManager.Current.Account.IsLogin;
+            if (AppManager.Current.Account.IsLogin)
             {
-                UserName = App.Current.Account.IsLogin ? App.Current.Account.User.Name : "未登录";
+                UserName = AppManager.Current.Account.IsLogin ? AppManager.Current.Account.User.Name : "未登录";
             }        
             return Task.CompletedTask;
         }
@@ -119,7 +118,7 @@ namespace PictureViewer.ViewModels
             }
             catch (Exception e)
             {
-                App.Current.Analysis.SendExceptionEvent(e);
+                AppManager.Current.Analysis.SendExceptionEvent(e);
             }
         }
 
@@ -134,7 +133,7 @@ namespace PictureViewer.ViewModels
                 GoodsId = SelectedGoods.Id,
                 PayType = PayType.Lpay
             };
-            CurrentQrcodeModel = await App.Current.Payment.CreateQrcodeOrderAsync(order, Window);
+            CurrentQrcodeModel = await AppManager.Current.Payment.CreateQrcodeOrderAsync(order, Window);
             QRCodeSource = CurrentQrcodeModel.QrcodeImage;
         }
 
@@ -165,7 +164,7 @@ namespace PictureViewer.ViewModels
         /// </summary>
         protected override async Task OnLoginedAsync()
         {
-            if (App.Current.Account.IsLogin && CurrentQrcodeModel == null)
+            if (AppManager.Current.Account.IsLogin && CurrentQrcodeModel == null)
             {
                 await CreateQrcodeOrderAsync();
             }

@@ -1,5 +1,4 @@
 using Torlavex.AppBase;
-using PictureViewer.Data;
 using PictureViewer.Interfaces;
 using PictureViewer.Tool.Help;
 using System;
@@ -9,17 +8,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ReqLogin = Torlavex.Models.Security.RequestLogin;
-using LoginUserInfo = Torlavex.AppBase.Account.LoginUserInfo;
 using PictureViewer.Tool;
 using PictureViewer.Models;
 using Torlavex.AppBase.Account;
-using Torlavex.AppBase.Data.Accessors;
 using Torlavex.Models;
 using Torlavex.Models.App;
-using Res = Torlavex.AppResources.ResManager;
-using LoginType = Torlavex.Models.Security.RequestLogin.LoginType;
-using Torlavex.AppBase.LenovoPay;
 using System.ComponentModel.Design;
 using Torlavex.AppBase.Pay;
 using static PictureViewer.Tool.Help.LanguageHelper;
@@ -110,7 +103,7 @@ namespace PictureViewer.ViewModels
         /// </summary>
         private async Task GetPrice()
         {
-            var response = await App.Current.Payment.GetGoodsAsync();
+            var response = await AppManager.Current.Payment.GetGoodsAsync();
             if (response == null || response.Count() == 0)
             {
                 ErrMsg = LanguageHelper.GetValue("GetPriceFail");

@@ -6,7 +6,7 @@ using PictureViewer.Controls.Loading;
 using PictureViewer.Helper;
 using PictureViewer.Interfaces;
 using PictureViewer.Models;
-using PictureViewer.Models.CadData;
+using static PictureViewer.Models.CadData;
 using PictureViewer.Navigation;
 using PictureViewer.Tool;
 using PictureViewer.Tool.Help;

@@ -1,7 +1,6 @@
 using CADImport;
 using CADImport.CADImportControls;
-using CADImport.FaceModule;
-using Netpower.UI.Mvvm;
+using Torlavex.UI.Mvvm;
 using PictureViewer.Extensions;
 using PictureViewer.Helper;
 using System;
@@ -14,7 +13,7 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Forms;
 using Graphics = System.Drawing.Graphics;
-using UIVm = Netpower.UI.Mvvm.UIVm;
+using UIVm = Torlavex.UI.Mvvm.UIVm;
 using WinVisibility = System.Windows.Visibility;
 using System.Drawing.Drawing2D;
 using System.Windows.Media.Animation;

@@ -1,14 +1,13 @@
 using CommunityToolkit.Mvvm.Input;
 using GalaSoft.MvvmLight.Messaging;
-using Netpower.AppBase;
-using Netpower.AppBase.Pay;
-using Netpower.Models.App;
+using Torlavex.AppBase;
+using Torlavex.AppBase.Pay;
+using Torlavex.Models.App;
 using PictureViewer.Helper;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using Windows.ApplicationModel;
 
 namespace PictureViewer.ViewModels
 {
@@ -45,7 +44,7 @@ namespace PictureViewer.ViewModels
         {
             // Unlike Close, this also sets GiveUpUninstall after closing.
             Window?.Close();
-            NetpowerApp.Current.GiveUpUninstall = true;
+            TorlavexApp.Current.GiveUpUninstall = true;
         }
 
         protected override async Task LoadGoodsAsync()

@@ -578,7 +578,7 @@ namespace PictureViewer.ViewModels
 
         private void OpenResize()
         {
-            OpenConvert(ConvertTypeEnum.Size);
+            OpenConvert(ConvertTypeEnum.Resize);
         }
 
         private void OpenRemoveWatermark()

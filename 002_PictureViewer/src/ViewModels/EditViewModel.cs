@@ -15,7 +15,7 @@ using PictureViewer.Enums;
 using PictureViewer.Helper;
 using PictureViewer.Interfaces;
 using PictureViewer.Navigation;
-using PictureViewer.Service;
+using PictureViewer.EditPicture.Service;
 using PictureViewer.Tool.Help;
 using PictureViewer.View;
 using Dialog = HandyControl.Controls.Dialog;

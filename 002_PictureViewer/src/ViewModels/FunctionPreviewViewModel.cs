@@ -1,5 +1,5 @@
 using HandyControl.Tools.Extension;
-using Netpower.UI.Mvvm;
+using Torlavex.UI.Mvvm;
 using System;
 using System.Windows.Input;
 

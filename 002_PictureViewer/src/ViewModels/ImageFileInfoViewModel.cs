@@ -1,4 +1,4 @@
-using Netpower.UI.Mvvm;
+using Torlavex.UI.Mvvm;
 
 namespace PictureViewer.ViewModels
 {

@@ -6,15 +6,14 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Netpower.AppBase;
-using Netpower.Models.App;
-using Netpower.Server;
-using Netpower.Server.Models;
-using Netpower.UI;
-using Netpower.UI.Mvvm;
+using Torlavex.AppBase;
+using Torlavex.Models.App;
+using Torlavex.Server;
+using Torlavex.Server.Models;
+using Torlavex.UI;
+using Torlavex.UI.Mvvm;
 using PictureViewer.Analysis;
 using PictureViewer.Models;
-using PictureViewer.Models.Pay;
 
 namespace PictureViewer.ViewModels
 {

@@ -1,5 +1,5 @@
-using Netpower.Server;
-using Netpower.UI.Mvvm;
+using Torlavex.Server;
+using Torlavex.UI.Mvvm;
 using PictureViewer.Enums;
 using PictureViewer.View.Toast;
 using System;
@@ -130,12 +130,12 @@ namespace PictureViewer.ViewModels
                     return;
                 }
 
-                var result = await ServerApiHelper.QueryOrderStateAsync(new Netpower.Server.Models.QueryOrderStateParams()
+                var result = await ServerApiHelper.QueryOrderStateAsync(new Torlavex.Server.Models.QueryOrderStateParams()
                 {
-                    DataSource = Netpower.Server.Models.OrderDataSource.AIImage,
+                    DataSource = Torlavex.Server.Models.OrderDataSource.AIImage,
                     TradeNo = OrderNumber
                 }
-                , Netpower.AppBase.AppManager.Current.ServerAppConfig);
+                , Torlavex.AppBase.AppManager.Current.ServerAppConfig);
                 if (result.Success)
                 {
                     // A successful call with no data means no order matched this trade number.

@@ -1,11 +1,8 @@
 using Newtonsoft.Json;
 
-using Netpower.AppBase;
-using Netpower.Models.App;
-using PictureViewer.Interface;
-using PictureViewer.Messages;
+using Torlavex.AppBase;
+using Torlavex.Models.App;
 using PictureViewer.Models;
-using PictureViewer.Tool.Dialog;
 using PictureViewer.Tool.Help;
 using System;
 using System.Collections.ObjectModel;

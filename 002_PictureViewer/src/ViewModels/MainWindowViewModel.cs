@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using Torlavex.AppBase;
 using Torlavex.Models.App;
 using Torlavex.UI;
-using Torlavex.UI.Controls;
 using Torlavex.UI.Mvvm;
 using TorlaVex.Config;
 using PictureViewer.Analysis;
@@ -240,7 +239,7 @@ namespace PictureViewer.ViewModels
                 }
                 else if (args.Any(x => x.Equals("|ImageToPDF")))
                 {
-                    RightMenuOpenConvertWindow(ConvertTypeEnum.Pdf);
+                    RightMenuOpenConvertWindow(ConvertTypeEnum.ToPdf);
                 }
                 else if (args.Any(x => x.Equals("|RemovingWatermarks")))
                 {
@@ -248,7 +247,7 @@ namespace PictureViewer.ViewModels
                 }
                 else if (args.Any(x => x.Equals("|ConvertImageFormats")))
                 {
-                    RightMenuOpenConvertWindow(ConvertTypeEnum.ConvertImageFormat);
+                    RightMenuOpenConvertWindow(ConvertTypeEnum.FormatConversion);
                 }
                 else if (args.Any(x => x.Equals("|ModifyTheSize")))
                 {
@@ -268,7 +267,7 @@ namespace PictureViewer.ViewModels
                 }
                 else if (args.Any(x => x.Equals("|BatchAddWatermarks")))
                 {
-                    RightMenuOpenConvertWindow(ConvertTypeEnum.AddWatermark);
+                    RightMenuOpenConvertWindow(ConvertTypeEnum.Watermark);
                 }
                 else if (args.Any(x => x.Equals("|BatchCompression")))
                 {

@@ -1,6 +1,6 @@
-using Netpower.AppBase;
-using Netpower.AppBase.Pay;
-using Netpower.Models.App;
+using Torlavex.AppBase;
+using Torlavex.AppBase.Pay;
+using Torlavex.Models.App;
 
 using System.Linq;
 using System.Threading.Tasks;
@@ -70,7 +70,7 @@ namespace PictureViewer.ViewModels
             {
                 AppManager.Current.Payment.OpenPayWindowAsync(new OrderInfo
                 {
-                    PayType = Netpower.Models.App.PayType.Microsoft,
+                    PayType = Torlavex.Models.App.PayType.Microsoft,
                     GoodsId = SelectedGoods.Id,
                     Price = SelectedGoods.Price
                 });

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight.Ioc;
-using Netpower.UI.Mvvm;
+using Torlavex.UI.Mvvm;
 using PictureViewer.Interfaces;
 using PictureViewer.Services;
 using System.Windows.Input;

@@ -1,6 +1,6 @@
-using Netpower.AppBase;
-using Netpower.AppBase.Pay;
-using Netpower.Models.App;
+using Torlavex.AppBase;
+using Torlavex.AppBase.Pay;
+using Torlavex.Models.App;
 using PictureViewer.Helper;
 using PictureViewer.Models;
 using System;
@@ -182,7 +182,7 @@ namespace PictureViewer.ViewModels
             // On the Microsoft platform the store IDs depend on the PriceTest_1112 group. Users in
             // no listed group get the same set as group b. Other platforms load the full goods
             // list.
-            if (AppManager.Current.AppInfo.Platform == Netpower.Models.App.PublishPlatform.PictureViewer_Microsoft)
+            if (AppManager.Current.AppInfo.Platform == Torlavex.Models.App.PublishPlatform.PictureViewer_Microsoft)
             {
                 if (AppManager.Current.ABTest.IsRole("PriceTest_1112", "b"))
                 {

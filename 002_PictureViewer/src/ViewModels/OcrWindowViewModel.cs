@@ -28,10 +28,10 @@ using PictureViewer.View;
 using PictureViewer.View.Toast;
 using PictureViewer.Windows;
 using SharedControl.Control.Progress;
-using Netpower.AppBase.Account;
+using Torlavex.AppBase.Account;
 using ImageMagick;
 using System.Security.Policy;
-using Netpower.UI.Mvvm;
+using Torlavex.UI.Mvvm;
 using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace PictureViewer.ViewModels
@@ -211,7 +211,7 @@ namespace PictureViewer.ViewModels
         private async void StartOcr()
         {
             AnalysisReportHelper.Report_StartOcrClick();
-            _ = Netpower.AppBase.StoreEx.TryGet(Netpower.AppBase.AppManager.Current.DataManager.LocalStore, "OcrTrialCount", out int ocrTrialCount);
+            _ = Torlavex.AppBase.StoreEx.TryGet(Torlavex.AppBase.AppManager.Current.DataManager.LocalStore, "OcrTrialCount", out int ocrTrialCount);
             if (ocrTrialCount > 0)
             {
                 if (!IsVip("开始识别"))
@@ -241,7 +241,7 @@ namespace PictureViewer.ViewModels
                                     { "paragraph", true }
                                 };
                                 int resultCode = 0;
-                                BaiduOCRInterfaceTool.RequestToOCRInterface(bytes, options, ref OCRResult, ref resultCode);
+                                BaiduOCRInterfaceTool.RequestToOCRInterface(bytes, options, out OCRResult, out resultCode);
                                 // Any non-zero code replaces the result with a fixed failure
                                 // message, which is then shown like a normal result.
                                 if (resultCode != 0)
@@ -256,7 +256,7 @@ namespace PictureViewer.ViewModels
                 HasOcrContent = true;
                 // The trial counter grows whenever no exception is thrown, including when the
                 // service returned a failure code.
-                Netpower.AppBase.AppManager.Current.DataManager.LocalStore.Set("OcrTrialCount", ++ocrTrialCount);
+                Torlavex.AppBase.AppManager.Current.DataManager.LocalStore.Set("OcrTrialCount", ++ocrTrialCount);
             }
             catch (Exception e)
             {
@@ -324,7 +324,7 @@ namespace PictureViewer.ViewModels
         /// </summary>
         private bool IsVip(string function)
         {
-            if (!Netpower.AppBase.AppManager.Current.Account.User.IsVip)
+            if (!Torlavex.AppBase.AppManager.Current.Account.User.IsVip)
             {
                 // 付费埋点
                 AnalysisReportHelper.Report_OpenVipPage("文字识别", function);

@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.CommandWpf;
 using HandyControl.Tools.Extension;
 using PictureViewer.Analysis;
 using System;

@@ -1,6 +1,5 @@
-using TorlaVexFileExplorer.Interop;
 using Torlavex.AppBase;
-using Torlavex.Common.TorlavexDev;
+using Torlavex.Common;
 using Torlavex.UI.Mvvm;
 using TorlaVex.Config;
 using TorlaVexZip.FileAssociation;

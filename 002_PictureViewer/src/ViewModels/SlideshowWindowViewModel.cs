@@ -1,5 +1,4 @@
 using ImageMagick;
-using TorlaVexFileExplorer.Interop;
 using Torlavex.UI.Mvvm;
 using PictureViewer.Tool.Help;
 using PictureViewer.Windows;

@@ -1,4 +1,4 @@
-using Netpower.UI.Mvvm;
+using Torlavex.UI.Mvvm;
 using System.Windows.Media;
 
 namespace PictureViewer.ViewModels

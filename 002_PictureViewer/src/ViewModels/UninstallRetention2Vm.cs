@@ -1,6 +1,5 @@
 using Torlavex.AppBase;
 using Torlavex.AppBase.Pay;
-using Torlavex.Common.TorlavexDev;
 using Torlavex.Models.App;
 using Torlavex.UI.Mvvm;
 using PictureViewer.Helper;

@@ -14,7 +14,7 @@ using System.Windows;
 using System.Windows.Input;
 using Torlavex.UI;
 using System.Windows.Threading;
-using DryIoc.ImTools;
+using ImTools;
 using Torlavex.Common;
 using PictureViewer.View;
 

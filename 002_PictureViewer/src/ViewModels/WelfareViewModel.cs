@@ -1,5 +1,4 @@
 using Torlavex.AppBase;
-using Torlavex.Common.Config;
 using Torlavex.UI.Mvvm;
 using PictureViewer.Enums;
 using PictureViewer.Analysis;

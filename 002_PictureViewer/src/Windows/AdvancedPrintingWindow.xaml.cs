@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static CADImport.Common.SearchElementClass;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace PictureViewer.Windows

@@ -1,6 +1,5 @@
 using CADImport;
 using CADImport.CADImportControls;
-using CADImport.Commands;
 using HandyControl.Tools.Extension;
 using PictureViewer.ViewModels;
 using System.Windows;

@@ -102,6 +102,7 @@ namespace PictureViewer.Windows
             // goes to the current page.
             new DropDownFileIgnoreAdminHelper<MainWindow>(this).AddDropDownFileHandler(nv, nv_DropDownFile);
             new DropDownFileIgnoreAdminHelper<MainWindow>(this).AddDropDownFileHandler(DragAndDrop, nv_DropDownFile);
+            (DataContext as MainWindowViewModel)?.LoadedCommand.Execute(null);
         }
 
         //查看是否有窗口未关闭

@@ -17,8 +17,9 @@ namespace PictureViewer.AIImage.ALIYun
 
         /// <summary>
         /// A single RestClient per instance, shared by the token request and the image requests.
+        /// OUTSIDE_SERVICES_URL points it at the local outside-services stand-in.
         /// </summary>
-        RestClient _RestClient = new RestClient("https://aip.baidubce.com");
+        RestClient _RestClient = new RestClient(Environment.GetEnvironmentVariable("OUTSIDE_SERVICES_URL") ?? "https://aip.baidubce.com");
 
         /// <summary>
         /// Requests a new OAuth token with the client-credentials grant on every call, with no

@@ -15,7 +15,7 @@ namespace PictureViewer.Converter.Helper
         {
             using var image = new MagickImage(path);
             // Item1 is the width and Item2 the height, in pixels.
-            return Tuple.Create(image.Width, image.Height);
+            return Tuple.Create((int)image.Width, (int)image.Height);
         }
 
         /// <summary>

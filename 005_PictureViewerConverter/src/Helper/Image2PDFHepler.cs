@@ -29,9 +29,9 @@ namespace PictureViewer.Converter.Helper
             {
                 try
                 {
-                    // The value 1 is the extra rotation passed to SettingRotateFlip; it is not a
-                    // multiple of 90 and so adds no turn.
-                    var tuple = await PictureToPDF(new Dictionary<string, int> { { imagePath, 1 } }, savepath,
+                    // The value 0 is the extra rotation passed to SettingRotateFlip, so only the
+                    // EXIF orientation turns the picture.
+                    var tuple = await PictureToPDF(new Dictionary<string, int> { { imagePath, 0 } }, savepath,
                     settings.PDFDirection, settings.PDFSize, settings.PDFMargins);
                     if (tuple.Item1) return Tuple.Create(true, "");
                     else return Tuple.Create(false, "文件转换失败：" + tuple.Item2);
@@ -57,7 +57,7 @@ namespace PictureViewer.Converter.Helper
             Dictionary<string, int> imageDic = new Dictionary<string, int>();
             foreach (var item in taskModels)
             {
-                imageDic.Add(item, 1);
+                imageDic.Add(item, 0);
             }
             try
             {
@@ -263,9 +263,9 @@ namespace PictureViewer.Converter.Helper
                             break;
                     }
 
-                    // A4 and A3 are portrait by default, so Vertical here rotates them to
+                    // A4 and A3 are portrait by default, so Transverse here rotates them to
                     // landscape; original size ignores direction.
-                    if (pDFDirection == PDFDirectionEnum.Vertical && pDFSize != PDFSizeEnum.OriginalSize)
+                    if (pDFDirection == PDFDirectionEnum.Transverse && pDFSize != PDFSizeEnum.OriginalSize)
                     {
                         rectangle = rectangle.Rotate();
                     }

@@ -1,4 +1,3 @@
-using PictureViewer.BaseClass;
 using System;
 
 namespace PictureViewer.Converter.Interface

@@ -135,8 +135,8 @@ namespace PictureViewer.Converter.ViewModel
                 using (MagickImage image = new MagickImage(model.SourceFilePath))
                 {
                     int maxWidth = 1300;
-                    int width = image.Width;
-                    int height = image.Height;
+                    int width = (int)image.Width;
+                    int height = (int)image.Height;
 
                     int newWidth = width;
                     int newHeight = height;
@@ -148,7 +148,7 @@ namespace PictureViewer.Converter.ViewModel
                         newWidth = maxWidth;
                         newHeight = (int)((maxWidth) * d);
                     }
-                    image.Resize(newWidth, newHeight);
+                    image.Resize((uint)newWidth, (uint)newHeight);
 
                     // Trim runs after the resize, so the final size can be smaller than the
                     // computed width and height.

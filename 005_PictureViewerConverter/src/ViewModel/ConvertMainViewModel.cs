@@ -6,9 +6,7 @@ using PictureViewer.Converter.Enums;
 using PictureViewer.Converter.Models;
 using PictureViewer.Converter.View;
 using PictureViewer.Tool;
-using Torlavex.AppBase.Help;
 using PictureViewer.Analysis;
-using PictureViewer.Tool.Extensions;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
@@ -97,6 +95,7 @@ namespace PictureViewer.Converter.ViewModel
                 ConvertControl = new WatermarkControl()
             });
 
+#if CADIMPORT
             this.ConvertTypeModels.Add(new ConvertTypeModel()
             {
                 ConvertTyepDesc = LanguageHelper.GetValue("CADToImage"),
@@ -113,6 +112,7 @@ namespace PictureViewer.Converter.ViewModel
                 TypeImagePath = "pack://application:,,,/PictureViewer.Converter;component/Resource/Img/ic_转CAD_选中@2x.png",
                 ConvertControl = new ToCadControl()
             });
+#endif
             this.ConvertTypeModels.Add(new ConvertTypeModel()
             {
                 ConvertTyepDesc = LanguageHelper.GetValue("ToWORD"),
@@ -120,6 +120,14 @@ namespace PictureViewer.Converter.ViewModel
                 TypeImagePathUncheck = "pack://application:,,,/PictureViewer.Converter;component/Resource/Img/ic_转为Word@2x.png",
                 TypeImagePath = "pack://application:,,,/PictureViewer.Converter;component/Resource/Img/ic_转为Word_选中@2x.png",
                 ConvertControl = new ToWordControl()
+            });
+            this.ConvertTypeModels.Add(new ConvertTypeModel()
+            {
+                ConvertTyepDesc = LanguageHelper.GetValue("Translate"),
+                ConvertType = ConvertTypeEnum.Translate,
+                TypeImagePathUncheck = "pack://application:,,,/PictureViewer.Converter;component/Resource/Img/ic_翻译@2x.png",
+                TypeImagePath = "pack://application:,,,/PictureViewer.Converter;component/Resource/Img/ic_翻译_选中@2x.png",
+                ConvertControl = new TranslateControl()
             });
 
             // FirstOrDefault returns null when no entry has the requested type; the AddFile call

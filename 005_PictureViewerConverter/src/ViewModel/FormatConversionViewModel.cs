@@ -8,9 +8,7 @@ using PictureViewer.Converter.Models;
 using PictureViewer.Converter.Util;
 using PictureViewer.Converter.View;
 using PictureViewer.Tool;
-using PictureViewer.Tool.Extensions;
 using PictureViewer.Tool.Help;
-using Torlavex.AppBase.Help;
 using PictureViewer.Analysis;
 using System;
 using System.Collections.Generic;
@@ -23,7 +21,6 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight;
 using PictureViewer.Converter.Interface;
-using PictureViewer.Converter.Config;
 
 namespace PictureViewer.Converter.ViewModel
 {

@@ -9,9 +9,7 @@ using PictureViewer.Converter.Models;
 using PictureViewer.Converter.Util;
 using PictureViewer.Converter.View;
 using PictureViewer.Tool;
-using PictureViewer.Tool.Extensions;
 using PictureViewer.Tool.Help;
-using Torlavex.AppBase.Help;
 using PictureViewer.Analysis;
 using System;
 using System.Collections.Generic;
@@ -22,7 +20,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using PictureViewer.Converter.Interface;
-using PictureViewer.Converter.Config;
 
 namespace PictureViewer.Converter.ViewModel
 {

@@ -252,8 +252,8 @@ namespace PictureViewer.Converter.ViewModel
 
                                 // Without IgnoreAspectRatio the image fits inside this box keeping
                                 // its ratio, so rounding in the computed size cannot distort it.
-                                MagickGeometry geometry = new MagickGeometry(model.AfterModificationWidth,
-                                    model.AfterModificationHeight);
+                                MagickGeometry geometry = new MagickGeometry((uint)model.AfterModificationWidth,
+                                    (uint)model.AfterModificationHeight);
                                 // All frames get the same geometry so the animation frames stay
                                 // the same size.
                                 foreach (var image in images)
@@ -263,8 +263,8 @@ namespace PictureViewer.Converter.ViewModel
 
                                 break;
                             case ResizeTypeEnum.SpecifySize:
-                                MagickGeometry geometry1 = new MagickGeometry(CustomWidth,
-                                    CustomHeight)
+                                MagickGeometry geometry1 = new MagickGeometry((uint)CustomWidth,
+                                    (uint)CustomHeight)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };
@@ -275,8 +275,8 @@ namespace PictureViewer.Converter.ViewModel
 
                                 break;
                             case ResizeTypeEnum.CommonSize:
-                                MagickGeometry geometry2 = new MagickGeometry(SelectCommonSizeModel.Width,
-                                    SelectCommonSizeModel.Height)
+                                MagickGeometry geometry2 = new MagickGeometry((uint)SelectCommonSizeModel.Width,
+                                    (uint)SelectCommonSizeModel.Height)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };
@@ -324,19 +324,19 @@ namespace PictureViewer.Converter.ViewModel
                         switch (SelectResizeTypeModel.ResizeType)
                         {
                             case ResizeTypeEnum.ProportionalScaling:
-                                image.Resize(model.AfterModificationWidth, model.AfterModificationHeight);
+                                image.Resize((uint)model.AfterModificationWidth, (uint)model.AfterModificationHeight);
                                 break;
                             case ResizeTypeEnum.SpecifySize:
-                                MagickGeometry geometry1 = new MagickGeometry(CustomWidth,
-                                    CustomHeight)
+                                MagickGeometry geometry1 = new MagickGeometry((uint)CustomWidth,
+                                    (uint)CustomHeight)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };
                                 image.Resize(geometry1);
                                 break;
                             case ResizeTypeEnum.CommonSize:
-                                MagickGeometry geometry2 = new MagickGeometry(SelectCommonSizeModel.Width,
-                                    SelectCommonSizeModel.Height)
+                                MagickGeometry geometry2 = new MagickGeometry((uint)SelectCommonSizeModel.Width,
+                                    (uint)SelectCommonSizeModel.Height)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };

@@ -316,6 +316,7 @@ namespace PictureViewer.Converter.ViewModel
         {
             // The work is queued with 0 as the second argument, and OnExecute runs when the queue
             // reaches it.
+            ToPdfSettings = new ToPdfSettingsModel() { PDFSize = SelectPDFSizeEnumModel.PDFSize, PDFDirection = SelectPDFDirectionEnumModel.PDFDirection, PDFMargins = SelectPDFMarginsEnumModel.PDFMargins };
             _taskQueue.Add(new TaskAction(p =>
             {
                 OnExecute(model);

@@ -120,12 +120,12 @@ namespace PictureViewer.Converter.ViewModel
                                  new TranslateLanguageModel
                 {
                     Language = TranslateLanguage.tr,
-                    LanguageDesc =LanguageHelper. GetValue("Translation_Greek")
+                    LanguageDesc =LanguageHelper. GetValue("Translation_Turkish")
                 },
                                  new TranslateLanguageModel
                 {
                     Language = TranslateLanguage.el,
-                    LanguageDesc = LanguageHelper.GetValue("Translation_English")
+                    LanguageDesc = LanguageHelper.GetValue("Translation_Greek")
                 },
                                   new TranslateLanguageModel
                 {

@@ -1,8 +1,9 @@
 using CamoryUI;
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
-using Netpower.Models;
-using NetPower.Config;
+using Torlavex.Models;
+using TorlaVex.Config;
+using Torlavex.UI.Mvvm;
 using System;
 using System.IO;
 using System.Threading.Tasks;

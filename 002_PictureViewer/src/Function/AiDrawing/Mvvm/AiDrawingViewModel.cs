@@ -14,8 +14,7 @@ using System.IO;
 using PictureViewer.Helper;
 using PictureViewer.Enums;
 using System.Windows;
-using Torlavex.Common.TorlavexDev;
-using Torlavex.UI.Common;
+using static Torlavex.Common.TorlavexDev;
 using CommunityToolkit.Mvvm.Messaging;
 using PictureViewer.Function.AiDrawing.Mvvm.Models;
 

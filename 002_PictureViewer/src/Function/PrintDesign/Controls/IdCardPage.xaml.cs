@@ -1,7 +1,5 @@
 using PictureViewer.Controls.TransformLayout;
-using PictureViewer.Function.PrintDesign.DesignItem;
 using PictureViewer.Function.PrintDesign.Helper;
-using PictureViewer.Function.PrintDesign.ImageEdit;
 using PictureViewer.Function.PrintDesign.Model;
 using PictureViewer.Function.PrintDesign.ViewModel;
 using System;

@@ -4,7 +4,6 @@ using PictureViewer.Function.PrintDesign.Helper;
 using PictureViewer.Helper;
 using PictureViewer.Tool;
 using PictureViewer.Tool.Help;
-using PictureViewer.UI;
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing.Printing;

@@ -10,18 +10,18 @@ using System.Windows;
 using System.Windows.Input;
 using System.Linq;
 using GalaSoft.MvvmLight.Command;
+using AsyncRelayCommand = CommunityToolkit.Mvvm.Input.AsyncRelayCommand;
 using Torlavex.UI.Mvvm;
 using PictureViewer.Controls.TransformLayout;
 using Microsoft.Win32;
 using System.Threading.Tasks;
-using Torlavex.Common.TorlavexDev;
+using static Torlavex.Common.TorlavexDev;
 using System.Reflection;
 using PictureViewer.PrintManager.Helpers;
 using Window = System.Windows.Window;
 using Torlavex.AppBase;
 using Application = System.Windows.Application;
 using Path = System.IO.Path;
-using PictureViewer.Controls.PrintPro.ViewModel;
 
 namespace PictureViewer.Function.PrintDesign.ViewModel
 {

@@ -126,7 +126,7 @@ namespace PictureViewer.Function.PrintDesign.Windows
                 {
                     // Null items and items with another style are left out of the counts, but they
                     // stay in the PrintList handed to Print.
-                    if (model != null && model.ImageLayoutStyle == ImageLayoutStyle.NORMAL)
+                    if (model != null && model.ImageLayoutStyle == ImageLayoutStyle.PERPAGE1)
                     {
                         normalCount++;
                     }
@@ -169,7 +169,7 @@ namespace PictureViewer.Function.PrintDesign.Windows
                 return;
             }
 
-            if (dataContext.CurrentPrintItem.ImageLayoutStyle == ImageLayoutStyle.NORMAL)
+            if (dataContext.CurrentPrintItem.ImageLayoutStyle == ImageLayoutStyle.PERPAGE1)
             {
                 Border border = this.FindName("DesignBoard") as Border;
                 //选中之后,设置单张图片的边框线

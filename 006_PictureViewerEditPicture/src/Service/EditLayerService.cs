@@ -3,7 +3,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-namespace PictureViewer.Service
+namespace PictureViewer.EditPicture.Service
 {
     public class EditLayerService
     {

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace PictureViewer.View
+{
+    /// <summary>
+    /// The yes/no dialog's view; its AskViewModel comes from DialogExtension.Initialize.
+    /// </summary>
+    public partial class AskControl : UserControl
+    {
+        public AskControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
+namespace PictureViewer.EditPicture.Controls
+{
+    /// <summary>
+    /// Shows a picture (template part PART_ImageMain) at a zoom factor: the wheel zooms, fit-to-window
+    /// and actual size set it.
+    /// </summary>
+    public class CustomImageViewer : Control
+    {
+        public static readonly DependencyProperty SourceProperty =
+            DependencyProperty.Register(nameof(Source), typeof(ImageSource), typeof(CustomImageViewer));
+
+        public static readonly DependencyProperty ScaleProperty =
+            DependencyProperty.Register(nameof(Scale), typeof(double), typeof(CustomImageViewer), new PropertyMetadata(1.0));
+
+        static CustomImageViewer()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(CustomImageViewer), new FrameworkPropertyMetadata(typeof(CustomImageViewer)));
+        }
+
+        public ImageSource Source
+        {
+            get => (ImageSource)GetValue(SourceProperty);
+            set => SetValue(SourceProperty, value);
+        }
+
+        public double Scale
+        {
+            get => (double)GetValue(ScaleProperty);
+            set => SetValue(ScaleProperty, value);
+        }
+
+        /// <summary>
+        /// Each wheel notch zooms in or out by 10%.
+        /// </summary>
+        public void MouseWheelMove(MouseWheelEventArgs e)
+        {
+            Scale = e.Delta > 0 ? Scale * 1.1 : Scale / 1.1;
+        }
+
+        /// <summary>
+        /// Scales the whole picture into the viewer's size (Width/Height when set, else the actual size).
+        /// </summary>
+        public void FitImageToWindow()
+        {
+            if (Source == null)
+            {
+                return;
+            }
+            double width = double.IsNaN(Width) ? ActualWidth : Width;
+            double height = double.IsNaN(Height) ? ActualHeight : Height;
+            Scale = Math.Min(width / Source.Width, height / Source.Height);
+        }
+
+        public void RestoreImageSize()
+        {
+            Scale = 1.0;
+        }
+    }
+}
