@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using MS.WindowsAPICodePack.Internal;
 using Torlavex.AppBase;
 using Torlavex.Common;
 using TorlaVex.Config;

@@ -1,5 +1,4 @@
 using CADImport;
-using DryIoc;
 using Torlavex.AppBase;
 using Torlavex.AppBase.Account;
 using Torlavex.AppBase.Data;

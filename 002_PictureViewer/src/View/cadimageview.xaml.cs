@@ -1,4 +1,3 @@
-using PictureViewer.SharedControl.UIHelper;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,3 @@
-using PictureViewer.ViewModel;
-using PictureViewer.SharedControl.UIHelper;
 using System.Windows.Controls;
 
 namespace PictureViewer.View

@@ -387,7 +387,7 @@ namespace PictureViewer.ViewModels
 
             // Magick.NET keeps the aspect ratio and fits the image inside the requested box.
             // Example: 800x600 resized to 400x400 becomes 400x300.
-            originalImageData.Resize(ImageWidth, ImageHeight);
+            originalImageData.Resize((uint)ImageWidth, (uint)ImageHeight);
             ApplyColorModify();
         }
 
@@ -717,11 +717,11 @@ namespace PictureViewer.ViewModels
             if (CropSizeWidth != ImageWidth || CropSizeHeight != ImageHeight)
             {
                 originalImageData.Crop(
-                    new MagickGeometry((int)CropPoint.X, (int)CropPoint.Y, (int)CropSizeWidth, (int)CropSizeHeight),
+                    new MagickGeometry((int)CropPoint.X, (int)CropPoint.Y, (uint)CropSizeWidth, (uint)CropSizeHeight),
                     Gravity.Undefined);
                 // Crop leaves the old page offset on the image. RePage resets it, so later
                 // composites and writes treat the cropped area as starting at 0,0.
-                originalImageData.RePage();
+                originalImageData.ResetPage();
 
                 ApplyColorModify();
             }
@@ -831,8 +831,8 @@ namespace PictureViewer.ViewModels
                     modifyImgData = (MagickImage)originalImageData.Clone();
                     ShowImageSource = originalImageData.ToBitmapSource();
 
-                    ImageWidth = originalImageData.Width;
-                    ImageHeight = originalImageData.Height;
+                    ImageWidth = (int)originalImageData.Width;
+                    ImageHeight = (int)originalImageData.Height;
                 }
             }
         }

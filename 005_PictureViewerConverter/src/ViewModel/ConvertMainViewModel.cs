@@ -95,7 +95,6 @@ namespace PictureViewer.Converter.ViewModel
                 ConvertControl = new WatermarkControl()
             });
 
-#if CADIMPORT
             this.ConvertTypeModels.Add(new ConvertTypeModel()
             {
                 ConvertTyepDesc = LanguageHelper.GetValue("CADToImage"),
@@ -112,7 +111,6 @@ namespace PictureViewer.Converter.ViewModel
                 TypeImagePath = "pack://application:,,,/PictureViewer.Converter;component/Resource/Img/ic_转CAD_选中@2x.png",
                 ConvertControl = new ToCadControl()
             });
-#endif
             this.ConvertTypeModels.Add(new ConvertTypeModel()
             {
                 ConvertTyepDesc = LanguageHelper.GetValue("ToWORD"),
