@@ -11,14 +11,17 @@ namespace PictureViewer.View
     {
         public BuyVipView()
         {
-            // Loads this window's markup; it has no content until this runs.
+            // Loads this view's markup; it has no content until this runs.
             InitializeComponent();
         }
 
         private async void BuyVipView_Loaded(object sender, RoutedEventArgs e)
         {
-            // Shown as dialog content, not as a goods window, so the offers are loaded here.
-            await ((BuyVipViewModel)DataContext).LoadedAsync();
+            // Shown as dialog content, not as a goods window: the hosting window and the offers are
+            // handed over here, so CloseCommand closes the dialog.
+            var vm = (BuyVipViewModel)DataContext;
+            vm.LoadedCommand.Execute(Window.GetWindow(this));
+            await vm.LoadedAsync();
         }
     }
 }

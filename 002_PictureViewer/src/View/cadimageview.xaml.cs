@@ -1,3 +1,4 @@
+using PictureViewer.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -12,6 +13,18 @@ namespace PictureViewer.View
         {
             // Builds the XAML tree; the wfh field stays null until this returns.
             InitializeComponent();
+            // 视图模型每次加载图纸都会新建编辑控件，放入 WindowsFormsHost
+            if (DataContext is CADImageViewModel vm)
+            {
+                wfh.Child = vm.CADEditor;
+                vm.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == nameof(CADImageViewModel.CADEditor))
+                    {
+                        wfh.Child = vm.CADEditor;
+                    }
+                };
+            }
         }
     }
 }

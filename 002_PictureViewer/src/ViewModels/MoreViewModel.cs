@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Ioc;
 using Torlavex.UI.Mvvm;
 using PictureViewer.Interfaces;
-using PictureViewer.Services;
 using System.Windows.Input;
 
 namespace PictureViewer.ViewModels

@@ -20,8 +20,6 @@ using PictureViewer.Converter.TogetherDraw;
 using PictureViewer.Enums;
 using PictureViewer.Helper;
 using PictureViewer.Models;
-using PictureViewer.Other;
-using PictureViewer.Settings;
 using PictureViewer.Tool;
 using PictureViewer.Tool.Help;
 using PictureViewer.View;

@@ -4,7 +4,6 @@ using HandyControl.Tools.Extension;
 using PictureViewer.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
-using WinrtPrinting;
 using static HandyControl.Controls.Dialog;
 
 namespace PictureViewer.Windows
