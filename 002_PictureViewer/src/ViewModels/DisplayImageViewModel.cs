@@ -228,7 +228,7 @@ namespace PictureViewer.ViewModels
         #endregion
 
         #region 开放平台快捷功能
-        public ICommand CopyCommand { private get; set; }
+        public ICommand CopyCommand { get; set; }
         public ICommand ConvertCommand { get; set; }
         public ICommand SaveAsCommand { get; set; }
         public ICommand OpenEditPageCommand { get; set; }
