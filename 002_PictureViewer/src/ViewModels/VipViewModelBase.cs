@@ -14,7 +14,6 @@ using System.Windows;
 using System.Windows.Input;
 using Torlavex.UI;
 using System.Windows.Threading;
-using ImTools;
 using Torlavex.Common;
 using PictureViewer.View;
 

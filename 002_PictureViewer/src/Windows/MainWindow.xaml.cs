@@ -3,7 +3,6 @@ using Torlavex.AppBase;
 using Torlavex.Models.App;
 using PictureViewer.Analysis;
 using PictureViewer.Converter.View;
-using PictureViewer.Converter.ViewModels;
 using PictureViewer.Enums;
 using PictureViewer.Helper;
 using PictureViewer.Interfaces;
