@@ -221,9 +221,9 @@ namespace PictureViewer
                 {
                     mainWindowviewMoedl.RightMenuOpenConvertWindow(ConvertTypeEnum.ToPdf);//图片转PDF
                 }
-                else if (e.Args.Any(x => x.Equals($"|{nameof(EditPictureType.RemovingWatermarks)}")))
+                else if (e.Args.Any(x => x.Equals("|RemovingWatermarks")))
                 {
-                    mainWindowviewMoedl.RightMenuEditPictureHandler(EditPictureType.RemovingWatermarks);//移除水印
+                    mainWindowviewMoedl.RightMenuEditPictureHandler(EditPictureType.RemoveWatermark);//移除水印
                 }
                 else if (e.Args.Any(x => x.Equals($"|{nameof(OperationType.ConvertImageFormats)}")))
                 {

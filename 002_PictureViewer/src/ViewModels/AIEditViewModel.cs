@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -20,6 +21,7 @@ using Torlavex.UI.Mvvm;
 using PictureViewer.AIImage.ALIYun;
 using PictureViewer.AIImage.Model;
 using PictureViewer.Analysis;
+using PictureViewer.EditPicture.ViewModels;
 using PictureViewer.Enums;
 using PictureViewer.Extensions;
 using PictureViewer.Helper;
@@ -36,7 +38,7 @@ using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace PictureViewer.ViewModels;
 
-public class AIEditViewModel : UIVm, INavigatableModel
+public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewModel
 {
     private ObservableCollection<AIImageItem> _AIImageItems = new ObservableCollection<AIImageItem>();
 
@@ -104,6 +106,8 @@ public class AIEditViewModel : UIVm, INavigatableModel
         get => _AIImageItems;
         set => SetValue(ref _AIImageItems, value);
     }
+
+    ICollection EditPictureWindowViewModel.AIImageItems => AIImageItems;
 
     public AIImageItem SelectImageItem
     {
@@ -395,8 +399,8 @@ public class AIEditViewModel : UIVm, INavigatableModel
                 ShowImageSource = originalImage.ToBitmapSource();
                 OriginalImageSource = originalImage.ToBitmapSource();
 
-                ImageWidth = originalImage.Width;
-                ImageHeight = originalImage.Height;
+                ImageWidth = (int)originalImage.Width;
+                ImageHeight = (int)originalImage.Height;
 
                 // The original item's Base64 is read from the file itself, not re-encoded from the
                 // decoded image.
@@ -882,7 +886,7 @@ public class AIEditViewModel : UIVm, INavigatableModel
                         {
                             // AnimationDelay is in hundredths of a second, so multiplying by 10
                             // gives milliseconds; for example, 8 becomes 80 ms.
-                            image.Add((image1.ToBitmapSource(), image1.AnimationDelay * 10));
+                            image.Add((image1.ToBitmapSource(), (int)image1.AnimationDelay * 10));
                         }
                     }
 

@@ -588,7 +588,7 @@ namespace PictureViewer.ViewModels
 
         private void OpenImageCropping()
         {
-            OpenEditPicture(EditPictureType.Cutting);
+            OpenEditPicture(EditPictureType.Cropping);
         }
         private void OpenConvert(ConvertTypeEnum convertTypeEnum)
         {

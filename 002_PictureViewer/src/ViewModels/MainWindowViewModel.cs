@@ -243,7 +243,7 @@ namespace PictureViewer.ViewModels
                 }
                 else if (args.Any(x => x.Equals("|RemovingWatermarks")))
                 {
-                    RightMenuEditPictureHandler(EditPictureType.DeleteWatermark);
+                    RightMenuEditPictureHandler(EditPictureType.RemoveWatermark);
                 }
                 else if (args.Any(x => x.Equals("|ConvertImageFormats")))
                 {
