@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace PictureViewer.View
+namespace PictureViewer.Controls
 {
     /// <summary>
     /// The yes/no dialog's view; its AskViewModel comes from DialogExtension.Initialize.

@@ -304,10 +304,10 @@ namespace PictureViewer.ViewModels
             this.OpenAIDrawCommand = new UICommand(this.OpenAIDrawCommandHandler);
             this.OpenMassiveMaterialCommand = new UICommand(this.OpenMassiveMaterialCommandHandler);
             // Removing before adding keeps each handler attached at most once for this instance.
-            Help.Main.OpenIntegralAction -= OpenIntegralAction_Event;
-            Help.Main.OpenIntegralAction += OpenIntegralAction_Event;
-            Help.Main.OpenToastAction -= OpenToastAction_Evnet;
-            Help.Main.OpenToastAction += OpenToastAction_Evnet;
+            Tool.Help.Main.OpenIntegralAction -= OpenIntegralAction_Event;
+            Tool.Help.Main.OpenIntegralAction += OpenIntegralAction_Event;
+            Tool.Help.Main.OpenToastAction -= OpenToastAction_Evnet;
+            Tool.Help.Main.OpenToastAction += OpenToastAction_Evnet;
             //初始化时，关联传过来的图片路径
             Messenger.Default.Register<string>(this, "ImagePath", ImagePathChanged);
             //侧边栏记忆的展开 or 折叠

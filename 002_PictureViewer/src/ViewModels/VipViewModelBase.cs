@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using Torlavex.AppBase;
 using Torlavex.Models.App;
 using Torlavex.Server;
+using ImTools;
 using Torlavex.UI.Mvvm;
 using PictureViewer.Controls;
 using QRCoder;

@@ -28,7 +28,7 @@ namespace PictureViewer.Converter.Models
                 Height = size.Item2;
                 using var image = new MagickImage(path);
                 // The file is decoded twice, once for the size and once for the bytes.
-                BinaryData = GetImageInfoHelper.ImageSourceToByteArray(image.ToBitmapSource());
+                BinaryData = image.ToByteArray(MagickFormat.Png);
             }
             catch (Exception ex)
             {

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using ImageMagick;
-using Microsoft.Win32;
 using PictureViewer.Converter.Enums;
 using PictureViewer.Converter.Interface;
 using PictureViewer.Converter.Util;
@@ -18,10 +17,6 @@ namespace PictureViewer.Converter.ViewModel
     {
         protected TaskQueueHelper _taskQueue = new TaskQueueHelper();
 
-        /// <summary>
-        /// The OpenFileDialog, kept as object so that the class loads without WPF.
-        /// </summary>
-        private object _openFileOfd;
         private int _imageTaskCount;
         private SaveFolderEnum _currentSaveFolderType = SaveFolderEnum.SourceFile;
         private string _saveCustomPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
@@ -45,11 +40,7 @@ namespace PictureViewer.Converter.ViewModel
         public RelayCommand StartAllTaskCommand { get; }
         public RelayCommand SelectSaveFolderCommand { get; }
 
-        public OpenFileDialog OpenFileOfd => (OpenFileDialog)(_openFileOfd ??= new OpenFileDialog
-        {
-            Multiselect = true,
-            Filter = "图片文件|*.jpg;*.jpeg;*.png;*.bmp;*.gif;*.tif;*.tiff;*.webp;*.ico;*.heic;*.psd;*.svg|所有文件|*.*"
-        });
+        public ImageFileDialog OpenFileOfd { get; } = new ImageFileDialog();
 
         public int ImageTaskCount
         {

@@ -9,8 +9,9 @@ using System.Windows.Media;
 namespace PictureViewer.EditPicture.Controls
 {
     /// <summary>
-    /// Shows a picture (template part PART_ImageMain) at a zoom factor: the wheel zooms, fit-to-window
-    /// and actual size set it.
+    /// Shows a picture (template part PART_ImageMain, fitted to the viewer) at a zoom factor: the
+    /// wheel zooms, fit-to-window and actual size set it. The template's Removewatermark button is
+    /// for the image view to show.
     /// </summary>
     public class CustomImageViewer : Control
     {
@@ -38,11 +39,11 @@ namespace PictureViewer.EditPicture.Controls
         }
 
         /// <summary>
-        /// Each wheel notch zooms in or out by 10%.
+        /// Each wheel notch zooms in or out by 10%, between 0.1 and 10 times.
         /// </summary>
         public void MouseWheelMove(MouseWheelEventArgs e)
         {
-            Scale = e.Delta > 0 ? Scale * 1.1 : Scale / 1.1;
+            Scale = Math.Max(0.1, Math.Min(10, e.Delta > 0 ? Scale * 1.1 : Scale / 1.1));
         }
 
         /// <summary>

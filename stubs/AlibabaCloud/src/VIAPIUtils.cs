@@ -8,7 +8,7 @@ namespace AlibabaCloud.SDK.VIAPI.Utils
 {
     public class FileUtils
     {
-        private const string BucketHost = "viapi-customer-temp.oss-cn-shanghai.aliyuncs.com";
+        private const string BucketHost = "oss-cn-shanghai.aliyuncs.com";
 
         private readonly string _accessKeyId;
 
@@ -31,11 +31,12 @@ namespace AlibabaCloud.SDK.VIAPI.Utils
         }
 
         /// <summary>
-        /// PUTs the bytes under the key's folder; a refused upload throws.
+        /// PUTs the bytes as the object "accessKeyId/fileName"; the URL that PUT went to reads the
+        /// object back. A refused upload throws.
         /// </summary>
         public string Upload(string fileName, Stream stream)
         {
-            var url = ServiceAddress.BaseUrl(BucketHost) + "/" + _accessKeyId + "/" + System.Uri.EscapeDataString(fileName);
+            var url = ServiceAddress.BaseUrl(BucketHost) + "/viapi-customer-temp?key=" + System.Uri.EscapeDataString(_accessKeyId + "/" + fileName);
             using (var client = new HttpClient())
             using (var response = client.PutAsync(url, new StreamContent(stream)).Result)
             {

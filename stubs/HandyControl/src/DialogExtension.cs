@@ -14,6 +14,11 @@ namespace HandyControl.Tools.Extension
         Action CloseAction { get; set; }
     }
 
+    public static class UIElementExtension
+    {
+        public static void Hide(this UIElement element) => element.Visibility = Visibility.Collapsed;
+    }
+
     public static class DialogExtension
     {
         /// <summary>

@@ -48,7 +48,6 @@ namespace Torlavex.AppBase.Account
     {
         private static readonly User NobodyUser = new User();
         private User _user;
-        private Type _userWindowType;
 
         /// <summary>The signed-in user; a plain non-VIP user when nobody is signed in.</summary>
         public User User => _user ?? NobodyUser;
@@ -62,7 +61,7 @@ namespace Torlavex.AppBase.Account
         public event EventHandler UserChanged;
 
         /// <summary>No sign-in service is reachable: nobody gets signed in.</summary>
-        public Task<bool> LoginAsync(Window owner = null)
+        public Task<bool> LoginAsync(object owner = null)
         {
             return Task.FromResult(IsLogin);
         }
@@ -89,23 +88,10 @@ namespace Torlavex.AppBase.Account
 
         public void RegisterUserWindow(Type windowType)
         {
-            _userWindowType = windowType;
+            UserWindowType = windowType;
         }
 
-        /// <summary>Shows the registered user window for the signed-in user.</summary>
-        public void ShowUserWindow(Window owner = null)
-        {
-            if (_userWindowType == null || !IsLogin)
-            {
-                return;
-            }
-            var window = (Window)Activator.CreateInstance(_userWindowType);
-            if (owner != null && owner.IsLoaded)
-            {
-                window.Owner = owner;
-            }
-            window.Show();
-        }
+        internal Type UserWindowType { get; private set; }
     }
 
     public class LenovoConfig
@@ -131,6 +117,33 @@ namespace Torlavex.AppBase.Account
 
         public static void UseLenovoAccount(AccountManager account)
         {
+        }
+    }
+}
+
+namespace Torlavex.AppBase
+{
+    using Torlavex.AppBase.Account;
+
+    /// <summary>
+    /// The AccountManager members that take WPF types, kept apart so AccountManager itself loads
+    /// where WPF is missing (tests under Mono).
+    /// </summary>
+    public static class AccountManagerWindowEx
+    {
+        /// <summary>Shows the registered user window for the signed-in user.</summary>
+        public static void ShowUserWindow(this AccountManager account, Window owner = null)
+        {
+            if (account.UserWindowType == null || !account.IsLogin)
+            {
+                return;
+            }
+            var window = (Window)Activator.CreateInstance(account.UserWindowType);
+            if (owner != null && owner.IsLoaded)
+            {
+                window.Owner = owner;
+            }
+            window.Show();
         }
     }
 }

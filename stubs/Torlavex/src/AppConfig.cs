@@ -1,5 +1,5 @@
 // Stand-in for the maker's app configuration and A/B test services (Torlavex.AppBase.AppInfo,
-// AppConfig, ABTestConfig, ABTestManager). A/B roles are read from abtest_roles.json in the app's
+// AppConfig, ABTestConfig, ABTest). A/B roles are read from abtest_roles.json in the app's
 // data folder ({"TestName": "role"}); with no file every test has no role. No URL is downloaded.
 using System;
 using System.Collections.Generic;
@@ -32,16 +32,25 @@ namespace Torlavex.AppBase
         public string SemApiConfigUrl { get; set; }
     }
 
-    public class ABTestManager
+    public class ABTest
     {
         private Dictionary<string, string> _roles;
 
-        public ABTestManager(string dataDir)
+        public static ABTest Instance { get; } = new ABTest(AppManager.Current.DataDir);
+
+        public ABTest(string dataDir)
         {
             RolesFile = Path.Combine(dataDir, "abtest_roles.json");
         }
 
         public string RolesFile { get; }
+
+        /// <summary>The configured download URL is not called: the roles come from the local file.</summary>
+        public System.Threading.Tasks.Task LoadRolesAsync(ABTestConfig config)
+        {
+            Load();
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
 
         /// <summary>(Re)reads the local roles file.</summary>
         public void Load()

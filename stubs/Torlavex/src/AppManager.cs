@@ -20,10 +20,10 @@ namespace Torlavex.AppBase
         public static AppManager Current { get; } = new AppManager();
 
         private AppConfig _appConfig;
+        private readonly AppInfo _defaultAppInfo = new AppInfo();
         private DataManager _dataManager;
         private AccountManager _account;
         private PaymentManager _payment;
-        private ABTestManager _abTest;
 
         private AppManager()
         {
@@ -38,9 +38,9 @@ namespace Torlavex.AppBase
 
         public AppIoc Ioc { get; }
 
-        public ABTestManager ABTest => _abTest ?? (_abTest = new ABTestManager(DataDir));
+        public ABTest ABTest => ABTest.Instance;
 
-        public AppInfo AppInfo => _appConfig?.AppInfo ?? (_appConfig = new AppConfig { AppInfo = new AppInfo() }).AppInfo;
+        public AppInfo AppInfo => _appConfig?.AppInfo ?? _defaultAppInfo;
 
         public ServerAppConfig ServerAppConfig { get; } = new ServerAppConfig();
 
@@ -66,7 +66,7 @@ namespace Torlavex.AppBase
 
         /// <summary>
         /// The A/B configuration URL the app names is not downloaded: roles come from the local
-        /// file (see ABTestManager).
+        /// file (see ABTest).
         /// </summary>
         public Task InitAnalysisAsync()
         {

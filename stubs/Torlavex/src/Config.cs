@@ -15,4 +15,11 @@ namespace TorlaVex.Config
         public static long LenovoMchId { get; set; }
         public static string LenovoPrivateKey { get; set; } = "";
     }
+
+    /// <summary>Named package channels.</summary>
+    public static class PackageChannelEnum
+    {
+        /// <summary>The Microsoft Store version.</summary>
+        public const PublishPlatform AppStoreVersion = PublishPlatform.MsStore;
+    }
 }

@@ -127,22 +127,29 @@ namespace Torlavex.AppBase
             return store.TryGet<T>(key, out value);
         }
 
-        public static bool TrySet<T>(this IStore store, string key, T value)
+        /// <summary>Sets the value; false (and onError called) when it could not be saved.</summary>
+        public static bool TrySet<T>(this IStore store, string key, T value, Action<Exception> onError = null)
         {
             try
             {
                 store.Set(key, value);
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                onError?.Invoke(ex);
                 return false;
             }
         }
 
-        public static T GetOrDefault<T>(this IStore store, string key, T defaultValue = default)
+        /// <summary>The stored value, or getDefault() (default(T) without it) when there is none.</summary>
+        public static T GetOrDefault<T>(this IStore store, string key, Func<T> getDefault = null)
         {
-            return store.TryGet(key, out T value) ? value : defaultValue;
+            if (store.TryGet(key, out T value))
+            {
+                return value;
+            }
+            return getDefault == null ? default : getDefault();
         }
     }
 }

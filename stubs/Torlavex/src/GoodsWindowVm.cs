@@ -95,13 +95,12 @@ namespace Torlavex.AppBase
             SelectedGoods = goods;
         }
 
-        /// <summary>Loads the goods, then the QR order of the selected goods; login changes reload the QR order.</summary>
+        /// <summary>Loads the goods (selecting one loads its QR order); login changes reload the QR order.</summary>
         public override async Task LoadedAsync()
         {
             AppManager.Current.Account.LoginStateChanged -= Account_LoginStateChanged;
             AppManager.Current.Account.LoginStateChanged += Account_LoginStateChanged;
             await LoadGoodsAsync();
-            await LoadQrcodeAsync();
         }
 
         public override void Unloaded()

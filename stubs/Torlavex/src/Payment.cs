@@ -116,7 +116,6 @@ namespace Torlavex.AppBase.Pay
         private readonly object _lock = new object();
         private GoodsConfigItem[] _goodsConfig = new GoodsConfigItem[0];
         private readonly Dictionary<string, QrcodeModel> _orders = new Dictionary<string, QrcodeModel>();
-        private readonly List<Type> _goodsWindowTypes = new List<Type>();
         private bool _autoQuery;
 
         public TimeSpan AutoQueryQrcodePayStateExpiredTime { get; set; } = TimeSpan.FromMinutes(30);
@@ -162,7 +161,7 @@ namespace Torlavex.AppBase.Pay
         }
 
         /// <summary>Creates an unpaid order with its own number and a QR image of it.</summary>
-        public Task<QrcodeModel> CreateQrcodeOrderAsync(OrderInfo order, Window owner = null)
+        public Task<QrcodeModel> CreateQrcodeOrderAsync(OrderInfo order, object owner = null)
         {
             var outTradeNo = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N").Substring(0, 8);
             var content = $"order:{outTradeNo};goods:{order?.GoodsId};pay:{order?.PayType}";
@@ -190,7 +189,7 @@ namespace Torlavex.AppBase.Pay
         }
 
         /// <summary>No pay window is reachable: nothing is paid.</summary>
-        public Task<bool> OpenPayWindowAsync(OrderInfo order, Window owner = null)
+        public Task<bool> OpenPayWindowAsync(OrderInfo order, object owner = null)
         {
             return Task.FromResult(false);
         }
@@ -253,48 +252,17 @@ namespace Torlavex.AppBase.Pay
             PayEvent?.Invoke(this, new PayArgs { PayState = PayState.Payed, OrderInfo = model?.OrderInfo, GoodsInfo = goods });
         }
 
-        public void RegisterGoodsWindow<TWindow, TViewModel>() where TWindow : Window
-        {
-            _goodsWindowTypes.Add(typeof(TWindow));
-        }
+        /// <summary>The goods windows registered by RegisterGoodsWindow.</summary>
+        internal List<Type> GoodsWindowTypes { get; } = new List<Type>();
 
         public bool IsDefaultGoodsWindow(Type windowType)
         {
-            return _goodsWindowTypes.Contains(windowType);
+            return GoodsWindowTypes.Contains(windowType);
         }
 
-        /// <summary>
-        /// Opens the program's own goods window: the window is created, its DataContext is the view
-        /// model (from the IoC container), and it is shown. Returns false when the view model says it
-        /// cannot open.
-        /// </summary>
-        public bool OpenCustomGoodsWindow(Type windowType, Type vmType, Window owner, object param)
+        internal void OnGoodsWindowClosed(GoodsWindowClosedEventArgs e)
         {
-            var vm = AppManager.Current.Ioc.Resolve(vmType);
-            var goodsVm = vm as GoodsWindowVmBase;
-            if (goodsVm != null && !goodsVm.CanOpen)
-            {
-                return false;
-            }
-            var window = (Window)Activator.CreateInstance(windowType);
-            window.DataContext = vm;
-            if (goodsVm != null)
-            {
-                goodsVm.Window = window;
-                goodsVm.Parameter = param;
-                window.Loaded += async (s, e) => await goodsVm.LoadedAsync();
-            }
-            window.Closed += (s, e) =>
-            {
-                goodsVm?.Unloaded();
-                GoodsWindowClosed?.Invoke(this, new GoodsWindowClosedEventArgs(window, false));
-            };
-            if (owner != null && owner.IsLoaded && owner.IsVisible)
-            {
-                window.Owner = owner;
-            }
-            window.Show();
-            return true;
+            GoodsWindowClosed?.Invoke(this, e);
         }
     }
 
@@ -317,6 +285,57 @@ namespace Torlavex.AppBase.Pay
     {
         public static void RegisterLenovoQrcodePayV1(PaymentManager payment, LenovoPayConfig config)
         {
+        }
+    }
+}
+
+namespace Torlavex.AppBase
+{
+    using Torlavex.AppBase.Pay;
+
+    /// <summary>
+    /// The PaymentManager members that take WPF types, kept apart so PaymentManager itself loads
+    /// where WPF is missing (tests under Mono).
+    /// </summary>
+    public static class PaymentManagerEx
+    {
+        public static void RegisterGoodsWindow<TWindow, TViewModel>(this PaymentManager payment) where TWindow : Window
+        {
+            payment.GoodsWindowTypes.Add(typeof(TWindow));
+        }
+
+        /// <summary>
+        /// Opens the program's own goods window: the window is created, its DataContext is the view
+        /// model (from the IoC container), and it is shown. Returns false when the view model says it
+        /// cannot open.
+        /// </summary>
+        public static bool OpenCustomGoodsWindow(this PaymentManager payment, Type windowType, Type vmType, Window owner, object param)
+        {
+            var vm = AppManager.Current.Ioc.Resolve(vmType);
+            var goodsVm = vm as GoodsWindowVmBase;
+            if (goodsVm != null && !goodsVm.CanOpen)
+            {
+                return false;
+            }
+            var window = (Window)Activator.CreateInstance(windowType);
+            window.DataContext = vm;
+            if (goodsVm != null)
+            {
+                goodsVm.Window = window;
+                goodsVm.Parameter = param;
+                window.Loaded += async (s, e) => await goodsVm.LoadedAsync();
+            }
+            window.Closed += (s, e) =>
+            {
+                goodsVm?.Unloaded();
+                payment.OnGoodsWindowClosed(new GoodsWindowClosedEventArgs(window, false));
+            };
+            if (owner != null && owner.IsLoaded && owner.IsVisible)
+            {
+                window.Owner = owner;
+            }
+            window.Show();
+            return true;
         }
     }
 }

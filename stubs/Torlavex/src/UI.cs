@@ -185,10 +185,10 @@ namespace Torlavex.UI
             return dispatcher.Invoke(action);
         }
 
-        /// <summary>The string resource of the app with this key, or the key when there is none.</summary>
-        public static string GetAppString(string key)
+        /// <summary>The app's string resource with this key, else defaultValue, else the key.</summary>
+        public static string GetAppString(string key, string defaultValue = null)
         {
-            return System.Windows.Application.Current?.TryFindResource(key) as string ?? key;
+            return System.Windows.Application.Current?.TryFindResource(key) as string ?? defaultValue ?? key;
         }
     }
 

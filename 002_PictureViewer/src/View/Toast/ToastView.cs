@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -7,11 +8,6 @@ using PictureViewer.Enums;
 
 namespace PictureViewer.View.Toast
 {
-    public enum ToastLocation
-    {
-        OwnerCenter,
-    }
-
     public class ToastOptions
     {
         public ToastIcons Icon { get; set; }
@@ -37,8 +33,29 @@ namespace PictureViewer.View.Toast
     {
         private static readonly string[] IconGlyphs = { "", "ⓘ", "⚠", "✖" };
 
-        public static void Show(Window owner, string content, ToastOptions options)
+        /// <summary>
+        /// 在当前活动窗口（没有则主窗口）中央显示两秒。
+        /// </summary>
+        public static void Show(string content)
         {
+            var owner = Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? Application.Current.MainWindow;
+            Show(owner, content, new ToastOptions
+            {
+                Icon = ToastIcons.Information,
+                Background = Brushes.Black,
+                Foreground = Brushes.White,
+                Time = 2000,
+                IconSize = 30,
+                FontSize = 14,
+            });
+        }
+
+        /// <summary>
+        /// owner 为窗口或窗口中的元素；提示显示在其所在窗口的中央。
+        /// </summary>
+        public static void Show(FrameworkElement element, string content, ToastOptions options)
+        {
+            var owner = element as Window ?? (element != null ? Window.GetWindow(element) : null);
             var panel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(16, 10, 16, 10) };
             if (options.Icon != ToastIcons.None)
             {

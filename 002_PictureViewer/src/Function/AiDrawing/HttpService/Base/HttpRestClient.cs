@@ -25,13 +25,15 @@ namespace PictureViewer.Function.AiDrawing.HttpService.Base
         }
 
         /// <summary>
-        /// POST请求，body以JSON发送；失败时不抛出，结果见响应的状态
+        /// POST请求，body以JSON发送；失败时不抛出，结果见响应的状态；取消时抛出OperationCanceledException
         /// </summary>
         public async Task<RestResponse<T>> PostAsync<T>(string url, object body, CancellationToken cancellationToken = default)
         {
             using var client = new RestClient(new RestClientOptions(BaseAddress));
             var request = new RestRequest(url, Method.Post).AddJsonBody(body);
-            return await client.ExecuteAsync<T>(request, cancellationToken);
+            var response = await client.ExecuteAsync<T>(request, cancellationToken);
+            cancellationToken.ThrowIfCancellationRequested();
+            return response;
         }
 
         /// <summary>

@@ -1,0 +1,10 @@
+namespace PictureViewer.Enums
+{
+    /// <summary>
+    /// 提示框的位置
+    /// </summary>
+    public enum ToastLocation
+    {
+        OwnerCenter,
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using ImageMagick;
+using OutsideServices;
+using PictureViewer.Function.AiDrawing.Common.Caches;
+using PictureViewer.Function.AiDrawing.Common.Helpers;
+using PictureViewer.Function.AiDrawing.HttpService.Services;
+using PictureViewer.Function.AiDrawing.Mvvm;
+using Torlavex.Common;
+using Xunit;
+
+namespace PictureViewer.Tests
+{
+    /// <summary>
+    /// The server's address is process-wide (OUTSIDE_SERVICES_URL), so these tests run on their own.
+    /// </summary>
+    [CollectionDefinition("AiDrawing", DisableParallelization = true)]
+    public class AiDrawingCollection
+    {
+    }
+
+    [Collection("AiDrawing")]
+    public class AiDrawingTests
+    {
+        [Fact]
+        public async Task GeneratedImagesAreDownloadedIntoTheCache()
+        {
+            using var server = OutsideServicesServer.StartForProgram();
+            var vm = new AiDrawingViewModel();
+            var style = vm.DrawingStyles.First(s => s.Title == "水彩画");
+            var scale = vm.DrawingScales.First(s => s.Title == "3:4");
+            var body = RequestHelper.GenarateQwenTextToImageBody("一只猫", style, scale, 3, false);
+
+            var output = await TextToImageService.GenerateImageAsync(body);
+
+            var urls = output.Output.Choices.Select(c => c.Message.Content.First().ImageUrl).ToList();
+            Assert.Equal(3, urls.Count);
+            foreach (var url in urls)
+            {
+                var result = await ImageCacheService.ProcessImageAsync(url, Guid.NewGuid().ToString());
+
+                Assert.Equal(ImageCacheService.OriPath, Path.GetDirectoryName(result.OriginalPath));
+                using var image = new MagickImage(result.OriginalPath);
+                Assert.Equal(1104u, image.Width);
+                Assert.Equal(1472u, image.Height);
+                Assert.Equal("一只猫，绘图风格为水彩画", image.Comment);
+            }
+        }
+
+        [Fact]
+        public async Task NoAnswerGivesNullAndLogsTheError()
+        {
+            // The program is pointed at a server that has stopped.
+            OutsideServicesServer.StartForProgram().Dispose();
+            var body = RequestHelper.GenarateQwenTextToImageBody("一只猫", null, null, 1, true);
+
+            var output = await TextToImageService.GenerateImageAsync(body);
+
+            Assert.Null(output);
+            Assert.Contains(File.ReadAllLines(TorlavexDev.Logger.LogFile), l => l.Contains("HandleError"));
+        }
+
+        [Fact]
+        public async Task StoppedRequestThrowsCancellation()
+        {
+            using var server = OutsideServicesServer.StartForProgram();
+            var body = RequestHelper.GenarateQwenTextToImageBody("一只猫", null, null, 1, true);
+            using var cts = new CancellationTokenSource();
+            cts.Cancel();
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => TextToImageService.GenerateImageAsync(body, cts.Token));
+        }
+    }
+}
