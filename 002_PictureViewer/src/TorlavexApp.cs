@@ -168,7 +168,7 @@ namespace PictureViewer
             }
             try
             {
-                if (e.Args.Any(x => x.Equals("UninstallVIP")))
+                if (e.Args.Any(x => x.Equals("UninstallVIP") || x.Equals("--uninstall-act")))
                 {
                     // The main window is hidden first. Outside group "b" of the uninstall
                     // retention test, or for a VIP user, the uninstaller starts and the app shuts
@@ -345,6 +345,10 @@ namespace PictureViewer
             AppManager.Current.Ioc.RegisterViewModel<AdvancedPrintingWindowViewModel>();
             AppManager.Current.Ioc.RegisterViewModel<LatestBuyVipWindowViewModel>();
             AppManager.Current.Ioc.RegisterViewModel<PrintDesignViewModel>();
+            AppManager.Current.Ioc.RegisterViewModel<UninstallRetention2Vm>();
+            AppManager.Current.Ioc.RegisterViewModel<CloseAppRetentionViewModel>();
+            AppManager.Current.Ioc.RegisterViewModel<MicrosoftVipViewModel>();
+            AppManager.Current.Ioc.RegisterViewModel<MSCloseSubscriptionViewModel>();
         }
 
         /// <summary>
@@ -493,7 +497,7 @@ namespace PictureViewer
                     // This is the same uninstall decision as in OnStartupNextApp, for when the
                     // "UninstallVIP" argument starts a fresh instance instead of reaching the
                     // running one.
-                    if (Args.Any(x => x.Equals("UninstallVIP")))
+                    if (Args.Any(x => x.Equals("UninstallVIP") || x.Equals("--uninstall-act")))
                     {
                         if (!AppManager.Current.ABTest.IsRole("UninstallRetentionTest_0625", "b") || AppManager.Current.Account.User.IsVip)
                         {

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -18,6 +20,26 @@ namespace PictureViewer.View
         private void DisplayImageView_Loaded(object sender, RoutedEventArgs e)
         {
             (DataContext as DisplayImageViewModel)?.LoadedCommand.Execute(this);
+        }
+
+        /// <summary>
+        /// 缩略图条按项滚动：偏移与可视宽度即可见项的序号范围，交给视图模型加载缩略图。
+        /// </summary>
+        private void thumbList_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            var first = (int)e.HorizontalOffset;
+            var count = (int)Math.Ceiling(e.ViewportWidth) + 1;
+            (DataContext as DisplayImageViewModel)?.OnVisibleItemsChanged(Enumerable.Range(first, count).ToList());
+        }
+
+        private void FitImage_Click(object sender, RoutedEventArgs e)
+        {
+            cimViewer.FitImageToWindow();
+        }
+
+        private void ActualSize_Click(object sender, RoutedEventArgs e)
+        {
+            cimViewer.RestoreImageSize();
         }
 
         private void cimViewer_PreviewMouseWheel(object sender, MouseWheelEventArgs e)

@@ -467,10 +467,12 @@ namespace PictureViewer.ViewModels
         }
         private void Narrow(DisplayImageView view)
         {
+            view.cimViewer.Scale = Math.Max(0.1, view.cimViewer.Scale / 1.1);
         }
 
         private void Enlarged(DisplayImageView view)
         {
+            view.cimViewer.Scale = Math.Min(10, view.cimViewer.Scale * 1.1);
         }
         private void OpenEditPage(EditPictureType type)
         {
@@ -992,6 +994,7 @@ namespace PictureViewer.ViewModels
                 {
                     return;
                 }
+                showImagePath = ImageInfo.ImageFile;
                 // The watermark button is hidden for GIF, HEIF, HEIC and JXL. The test uses the
                 // path after CDR preprocessing, so a CDR shown through its PNG thumbnail keeps the
                 // button. The template must contain a Button named Removewatermark, or the lookup

@@ -214,7 +214,7 @@ namespace PictureViewer.ViewModels
             // 推迟至队列末尾执行, 保证加载速度
             Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
             {
-                if (Environment.GetCommandLineArgs().Any(x => x.Equals("UninstallVIP")))
+                if (Environment.GetCommandLineArgs().Any(x => x.Equals("UninstallVIP") || x.Equals("--uninstall-act")))
                 {
                     Application.Current.MainWindow.ShowInTaskbar = false;
                     Application.Current.MainWindow.Hide();
