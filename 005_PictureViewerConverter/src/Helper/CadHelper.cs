@@ -14,12 +14,6 @@ namespace PictureViewer.Converter.Helper
     public static class CadHelper
     {
         /// <summary>
-        /// Shared editor used by SaveAsImage; image formats render from this instance, not from the
-        /// editor passed to SaveToFile.
-        /// </summary>
-        public static CADEditorControl CADEditor { set; get; } = new CADEditorControl();
-
-        /// <summary>
         /// Returns false when any exception is thrown; extensions that match no case write nothing
         /// but still return true.
         /// </summary>
@@ -53,33 +47,33 @@ namespace PictureViewer.Converter.Helper
                         break;
 
                     case CADImport.FileFormat.BMP:
-                        SaveAsImage(fileName, System.Drawing.Imaging.ImageFormat.Bmp);
+                        SaveAsImage(cADEditor, fileName, System.Drawing.Imaging.ImageFormat.Bmp);
                         break;
 
                     case CADImport.FileFormat.JPG:
                     case CADImport.FileFormat.JPEG:
-                        SaveAsImage(fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        SaveAsImage(cADEditor, fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
                         break;
 
                     case CADImport.FileFormat.TIF:
                     case CADImport.FileFormat.TIFF:
-                        SaveAsImage(fileName, System.Drawing.Imaging.ImageFormat.Tiff);
+                        SaveAsImage(cADEditor, fileName, System.Drawing.Imaging.ImageFormat.Tiff);
                         break;
 
                     case CADImport.FileFormat.GIF:
-                        SaveAsImage(fileName, System.Drawing.Imaging.ImageFormat.Gif);
+                        SaveAsImage(cADEditor, fileName, System.Drawing.Imaging.ImageFormat.Gif);
                         break;
 
                     case CADImport.FileFormat.PNG:
-                        SaveAsImage(fileName, System.Drawing.Imaging.ImageFormat.Png);
+                        SaveAsImage(cADEditor, fileName, System.Drawing.Imaging.ImageFormat.Png);
                         break;
 
                     case CADImport.FileFormat.EMF:
-                        SaveAsImage(fileName, System.Drawing.Imaging.ImageFormat.Emf);
+                        SaveAsImage(cADEditor, fileName, System.Drawing.Imaging.ImageFormat.Emf);
                         break;
 
                     case CADImport.FileFormat.WMF:
-                        SaveAsImage(fileName, System.Drawing.Imaging.ImageFormat.Wmf);
+                        SaveAsImage(cADEditor, fileName, System.Drawing.Imaging.ImageFormat.Wmf);
                         break;
                     // Disposed in finally so the exporter is released even when the save throws.
                     case CADImport.FileFormat.PDF:
@@ -118,10 +112,10 @@ namespace PictureViewer.Converter.Helper
         }
 
         /// <summary>
-        /// P_0 is the target path and P_1 the image format; nothing is written when the shared
-        /// editor is null or the size dialog is cancelled.
+        /// Renders the editor that loaded the drawing: P_0 is the target path and P_1 the image
+        /// format; nothing is written when the editor is null or the size dialog is cancelled.
         /// </summary>
-        private static void SaveAsImage(string P_0, System.Drawing.Imaging.ImageFormat P_1)
+        private static void SaveAsImage(CADEditorControl CADEditor, string P_0, System.Drawing.Imaging.ImageFormat P_1)
         {
             if (CADEditor == null)
             {
