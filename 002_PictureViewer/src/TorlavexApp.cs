@@ -173,7 +173,7 @@ namespace PictureViewer
                     // The main window is hidden first. Outside group "b" of the uninstall
                     // retention test, or for a VIP user, the uninstaller starts and the app shuts
                     // down straight away. Otherwise the retention offer is tried, and the window
-                    // comes back if the offer opened or GiveUpUninstall is set.
+                    // comes back if the offer was paid or GiveUpUninstall is set.
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
                         main.Hide();

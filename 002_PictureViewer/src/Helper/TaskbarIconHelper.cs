@@ -8,7 +8,7 @@ using Application = System.Windows.Application;
 namespace PictureViewer.Helper
 {
     /// <summary>
-    /// 托盘图标：显示程序图标，单击后重新显示隐藏的主窗口。
+    /// 托盘图标：显示程序图标，单击后重新显示隐藏的主窗口；右键菜单由主窗口加入。
     /// </summary>
     public class TaskbarIconHelper
     {
@@ -36,6 +36,15 @@ namespace PictureViewer.Helper
                 main.Activate();
             };
             Application.Current.Exit += (s, e) => notifyIcon.Dispose();
+        }
+
+        /// <summary>
+        /// 在托盘图标的右键菜单中加一项。
+        /// </summary>
+        public void AddMenuItem(string text, EventHandler onClick)
+        {
+            notifyIcon.ContextMenuStrip ??= new ContextMenuStrip();
+            notifyIcon.ContextMenuStrip.Items.Add(text, null, onClick);
         }
     }
 }

@@ -774,7 +774,9 @@ namespace PictureViewer.ViewModels
                         ns.NavigateTo(typeof(DefaultView).FullName);
                         return;
                     }
-                    ImageInfoModel imageInfo = GetNextItem(fileImagePath);
+                    // The next picture now stands at the removed index, and one left is shown too.
+                    FileIndex = fileIndex - 1;
+                    ImageInfoModel imageInfo = GetNextItem(fileImagePath) ?? fileImagePath[0];
 
                     SwitchImageIndex(imageInfo);
                 }
@@ -995,6 +997,7 @@ namespace PictureViewer.ViewModels
                     return;
                 }
                 showImagePath = ImageInfo.ImageFile;
+                FileIndex = fileImagePath.FindIndex(image => image.ImageFile == showImagePath);
                 // The watermark button is hidden for GIF, HEIF, HEIC and JXL. The test uses the
                 // path after CDR preprocessing, so a CDR shown through its PNG thumbnail keeps the
                 // button. The template must contain a Button named Removewatermark, or the lookup

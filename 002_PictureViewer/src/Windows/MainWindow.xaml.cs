@@ -42,7 +42,9 @@ namespace PictureViewer.Windows
             Loaded += MainWindow_Loaded;
             AppManager.Current.Account.UserChanged += Account_UserChanged;
             ContentRendered += MainWindow_ContentRendered;
-
+            // 托盘菜单：显示主窗口、退出
+            TaskbarIconHelper.Instance.AddMenuItem(LanguageHelper.GetValue("OpenMainWindow"), OpenMainWindow_Click);
+            TaskbarIconHelper.Instance.AddMenuItem(LanguageHelper.GetValue("ExitApp"), CloseApp_Click);
         }
 
         private void MainWindow_ContentRendered(object? sender, EventArgs e)

@@ -16,7 +16,20 @@ namespace PictureViewer.EditPicture.Controls
     public class CustomImageViewer : Control
     {
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register(nameof(Source), typeof(ImageSource), typeof(CustomImageViewer));
+            DependencyProperty.Register(nameof(Source), typeof(ImageSource), typeof(CustomImageViewer),
+                new PropertyMetadata(null, OnSourceChanged));
+
+        /// <summary>
+        /// The image view also sets PART_ImageMain's Source itself, which replaces the template
+        /// binding; a new Source is therefore handed to the part here too.
+        /// </summary>
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (((CustomImageViewer)d).GetTemplateChild("PART_ImageMain") is Image image)
+            {
+                image.Source = (ImageSource)e.NewValue;
+            }
+        }
 
         public static readonly DependencyProperty ScaleProperty =
             DependencyProperty.Register(nameof(Scale), typeof(double), typeof(CustomImageViewer), new PropertyMetadata(1.0));
@@ -47,9 +60,18 @@ namespace PictureViewer.EditPicture.Controls
         }
 
         /// <summary>
-        /// Scales the whole picture into the viewer's size (Width/Height when set, else the actual size).
+        /// PART_ImageMain stretches the picture uniformly into the viewer, so scale 1 fits it.
         /// </summary>
         public void FitImageToWindow()
+        {
+            Scale = 1.0;
+        }
+
+        /// <summary>
+        /// Undoes the uniform stretch into the viewer's size (Width/Height when set, else the actual
+        /// size), so one picture unit is one screen unit.
+        /// </summary>
+        public void RestoreImageSize()
         {
             if (Source == null)
             {
@@ -57,12 +79,7 @@ namespace PictureViewer.EditPicture.Controls
             }
             double width = double.IsNaN(Width) ? ActualWidth : Width;
             double height = double.IsNaN(Height) ? ActualHeight : Height;
-            Scale = Math.Min(width / Source.Width, height / Source.Height);
-        }
-
-        public void RestoreImageSize()
-        {
-            Scale = 1.0;
+            Scale = Math.Max(Source.Width / width, Source.Height / height);
         }
     }
 }

@@ -89,6 +89,13 @@ namespace HandyControl.Controls
 
         private static void Show(GrowlInfo info)
         {
+            // Like HandyControl, callers on any thread are served on the UI thread.
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+            {
+                dispatcher.Invoke(() => Show(info));
+                return;
+            }
             var text = info.ShowDateTime ? $"{DateTime.Now:T}  {info.Message}" : info.Message;
             var owner = Dialog.ActiveWindow();
             var window = new Window

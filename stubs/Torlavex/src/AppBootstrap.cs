@@ -157,12 +157,13 @@ namespace Torlavex.AppBase
         {
         }
 
-        /// <summary>A second launch passed its arguments to this running instance.</summary>
+        /// <summary>A second launch passed its arguments to this running instance, which comes to the front.</summary>
         protected virtual void OnStartupNextApp(StartupNextAppInstanceEventArgs e)
         {
             var main = App?.MainWindow;
-            if (main != null && main.IsVisible)
+            if (main != null)
             {
+                main.Show();
                 if (main.WindowState == WindowState.Minimized)
                 {
                     main.WindowState = WindowState.Normal;

@@ -306,8 +306,8 @@ namespace Torlavex.AppBase
 
         /// <summary>
         /// Opens the program's own goods window: the window is created, its DataContext is the view
-        /// model (from the IoC container), and it is shown. Returns false when the view model says it
-        /// cannot open.
+        /// model (from the IoC container), and it is shown modally. Returns whether an order was paid
+        /// while it was open (false when the view model says it cannot open).
         /// </summary>
         public static bool OpenCustomGoodsWindow(this PaymentManager payment, Type windowType, Type vmType, Window owner, object param)
         {
@@ -325,17 +325,21 @@ namespace Torlavex.AppBase
                 goodsVm.Parameter = param;
                 window.Loaded += async (s, e) => await goodsVm.LoadedAsync();
             }
+            var paid = false;
+            EventHandler<PayArgs> onPay = (s, e) => paid = true;
+            payment.PayEvent += onPay;
             window.Closed += (s, e) =>
             {
+                payment.PayEvent -= onPay;
                 goodsVm?.Unloaded();
-                payment.OnGoodsWindowClosed(new GoodsWindowClosedEventArgs(window, false));
+                payment.OnGoodsWindowClosed(new GoodsWindowClosedEventArgs(window, paid));
             };
             if (owner != null && owner.IsLoaded && owner.IsVisible)
             {
                 window.Owner = owner;
             }
-            window.Show();
-            return true;
+            window.ShowDialog();
+            return paid;
         }
     }
 }
