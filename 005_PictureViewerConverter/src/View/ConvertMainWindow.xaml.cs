@@ -9,6 +9,14 @@ namespace PictureViewer.Converter.View
         {
             InitializeComponent();
             Loaded += (sender, e) => (DataContext as ConvertMainViewModel)?.LoadedCommand.Execute(this);
+            // 002 reuses an open window with a new view model: drops must reach that one too.
+            DataContextChanged += (sender, e) =>
+            {
+                if (IsLoaded)
+                {
+                    (DataContext as ConvertMainViewModel)?.LoadedCommand.Execute(this);
+                }
+            };
         }
     }
 }
