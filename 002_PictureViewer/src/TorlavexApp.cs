@@ -425,6 +425,8 @@ namespace PictureViewer
             if (Args.Length != 0)
             {
                 await ViewModelLocator.Instance.DefaultView.LoadedFile(Args);
+                // 右键菜单的操作在图片打开之后执行
+                main.Dispatcher.BeginInvoke(((MainWindowViewModel)main.DataContext).RightMenuStartupAction, System.Windows.Threading.DispatcherPriority.ContextIdle);
                 await AppManager.Current.InitAnalysisAsync();
                 var lastStr = Args.LastOrDefault();
                 // A last argument of "Start" or "install" returns here. That skips the open

@@ -20,6 +20,8 @@ namespace PictureViewer.View
         private void DisplayImageView_Loaded(object sender, RoutedEventArgs e)
         {
             (DataContext as DisplayImageViewModel)?.LoadedCommand.Execute(this);
+            // 快捷键绑定在本视图上，加载后取得键盘焦点
+            Focus();
         }
 
         /// <summary>
@@ -44,7 +46,14 @@ namespace PictureViewer.View
 
         private void cimViewer_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            cimViewer.MouseWheelMove(e);
+            if (DataContext is DisplayImageViewModel vm && vm.ScrollWheelMode)
+            {
+                (e.Delta > 0 ? vm.PreviewPreviousCommand : vm.PreviewNextCommand).Execute(null);
+            }
+            else
+            {
+                cimViewer.MouseWheelMove(e);
+            }
             e.Handled = true;
         }
     }

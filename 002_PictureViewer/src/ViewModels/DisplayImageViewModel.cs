@@ -211,6 +211,8 @@ namespace PictureViewer.ViewModels
         public ICommand SetWallpaperCommand { get; private set; }
         public ICommand PreviewNextCommand { get; set; }
         public ICommand PreviewPreviousCommand { get; set; }
+        /// <summary>设置“滚轮切换图片”：开启时滚轮切换上一张/下一张，否则缩放</summary>
+        public bool ScrollWheelMode { get; private set; }
         public ICommand PrintCommand { get; set; }
         public ICommand EditCommand { get; set; }
         public ICommand ConversionCommand { get; set; }
@@ -309,7 +311,7 @@ namespace PictureViewer.ViewModels
         /// The explicit length must equal the number of patterns or the initializer does not
         /// compile, so adding a format means raising 51 as well.
         /// </summary>
-        readonly string[] suffix = new string[51] { "*.APNG", "*.ART", "*.BPG", "*.BRF", "*.CMYK", "*.CMYKA", "*.CUBE", "*.CUR", "*.CUT", "*.DCM", "*.DDS", "*.EXR", "*.GIF", "*.GRAY", "*.HDR", "*.ICO", "*.JNG", "*.JP2", "*.JFIF", "*.JPT", "*.J2C", "*.J2K", "*.JPEG", "*.JPG", "*.ORF", "*.ORA", "*.PAM", "*.WEBP", "*.BMP", "*.PCX", "*.TIF", "*.TGA", "*.EXIF", "*.FPX",  "*.SVG", "*.PSD", "*.PNG", "*.CDR", "*.PCD", "*.DXF", "*.UFO", "*.EPS", "*.AI", "*.HDRI", "*.WMF", "*.FLIC", "*.EMF", "*.AVIF","*.HEIC","*.HEIF","*.JXL"};
+        readonly string[] suffix = new string[52] { "*.APNG", "*.ART", "*.BPG", "*.BRF", "*.CMYK", "*.CMYKA", "*.CUBE", "*.CUR", "*.CUT", "*.DCM", "*.DDS", "*.EXR", "*.GIF", "*.GRAY", "*.HDR", "*.ICO", "*.JNG", "*.JP2", "*.JFIF", "*.JPT", "*.J2C", "*.J2K", "*.JPEG", "*.JPE", "*.JPG", "*.ORF", "*.ORA", "*.PAM", "*.WEBP", "*.BMP", "*.PCX", "*.TIF", "*.TGA", "*.EXIF", "*.FPX",  "*.SVG", "*.PSD", "*.PNG", "*.CDR", "*.PCD", "*.DXF", "*.UFO", "*.EPS", "*.AI", "*.HDRI", "*.WMF", "*.FLIC", "*.EMF", "*.AVIF","*.HEIC","*.HEIF","*.JXL"};
 
         private INavigateService ns;
         #region Constructor
@@ -353,6 +355,8 @@ namespace PictureViewer.ViewModels
             ShowThunbImage = AppManager.Current.DataManager.LocalStore.TryGet("ShowThunbImage", out bool flag) ? flag : false;
             LockingRatio = AppManager.Current.DataManager.LocalStore.TryGet("LockingRatio", out bool flag2) ? flag2 : false;
             ShowAerialView = AppManager.Current.DataManager.LocalStore.Has("ShowImgMap") ? AppManager.Current.DataManager.LocalStore.Get<bool>("ShowImgMap") : true; //判断是否有 ShowImgMap key，如果没有则设置默认值为true，如果有则获取该值
+            ScrollWheelMode = AppManager.Current.DataManager.LocalStore.TryGet("ScrollWheelMode", out bool flag4) && flag4;
+            Messenger.Default.Register<bool>(this, "ScrollWheelMode", mode => ScrollWheelMode = mode);
             // The score-view threshold is loaded only when ViewPictrueCount is stored and
             // NoMoreShowScoreView is absent; otherwise the field stays 0. Both navigation handlers
             // check the same two keys before comparing against it.
@@ -766,6 +770,7 @@ namespace PictureViewer.ViewModels
                     int fileIndex = fileImagePath.FindIndex(image => image.ImageFile == showImagePath);
                     MoveToTrashHelper.MoveToTrash(showImagePath);//执行删除操作
                     fileImagePath.RemoveAt(fileIndex);
+                    ThumbImageCollection.Remove(ThumbImageCollection.FirstOrDefault(thumb => thumb.ImageFile == showImagePath));
                     // Removing the folder's last picture clears the broadcast path and returns to
                     // the default view.
                     if (fileImagePath.Count <= 0)
@@ -959,6 +964,11 @@ namespace PictureViewer.ViewModels
         /// </summary>
         public void OnNavigated(object param)
         {
+            // 路径先行记下，右键菜单等操作在加载完成前即可读到
+            if (param is string navigatedPath)
+            {
+                showImagePath = navigatedPath;
+            }
             Task.Run(async () =>
             {
                 if (param is string path)
@@ -1107,11 +1117,12 @@ namespace PictureViewer.ViewModels
                     // There is one directory scan per pattern, so the list is grouped in the order
                     // of suffix rather than sorted by name: every APNG comes before every ART, and
                     // so on. Matching ignores case, and a three-letter pattern such as *.TIF also
-                    // returns extensions that only begin with it, such as .tiff.
+                    // returns extensions that only begin with it, such as .tiff (*.JPE finds .jpeg too: a file
+                    // already listed is not added again).
                     foreach (var Format in suffix)
                     {
                         var extenfimagesPath = Directory.GetFiles(DirectoryFilePath, Format, SearchOption.TopDirectoryOnly);
-                        newFileImagePath.AddRange(extenfimagesPath.Select(file => new ImageInfoModel { ImageFile = file ,Rotation = 0}));
+                        newFileImagePath.AddRange(extenfimagesPath.Where(file => newFileImagePath.All(p => p.ImageFile != file)).Select(file => new ImageInfoModel { ImageFile = file ,Rotation = 0}));
                     }
                     // This reset runs while fileImagePath still holds the previous list, so the
                     // setter writes the zero into those old entries. The new list already starts

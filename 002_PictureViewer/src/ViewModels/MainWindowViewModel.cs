@@ -205,6 +205,7 @@ namespace PictureViewer.ViewModels
         public ICommand InvoicingCommand { get; private set; }
         public ICommand SettingPageCommand { get; private set; }
         public ICommand OpenPrintDesignCommand { get; private set; }
+        public Action RightMenuStartupAction { get; }
 
         private readonly INavigateService _navigateService;
         private EditPictureWindow editPictureWindow;
@@ -221,12 +222,13 @@ namespace PictureViewer.ViewModels
                 }
             }), DispatcherPriority.Render);
 
-            // Runs at ContextIdle, after the window has loaded, so the editing and batch windows
-            // it opens get the main window as owner. Only the first matching argument is acted on,
+            // Posted at ContextIdle by TorlavexApp once the first launch's file is loaded, so the
+            // editing and batch windows it opens get the main window as owner and the picture.
+            // Only the first matching argument is acted on,
             // in the order of this chain. Matches are exact and case-sensitive.
             // "|ImageCompression" and "|BatchCompression" both open Compress, and "|ModifyTheSize"
             // and "|BatchModification" both open Resize.
-            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+            RightMenuStartupAction = new Action(() =>
             {
                 string[] args = Environment.GetCommandLineArgs();
                 if (args.Any(x => x.Equals("|Print")))
@@ -274,7 +276,7 @@ namespace PictureViewer.ViewModels
                     RightMenuOpenConvertWindow(ConvertTypeEnum.Compress);
                 }
 
-            }), DispatcherPriority.ContextIdle);
+            });
 
             this.LoadedCommand = new UICommand(this.Loaded);
             this.EditCommand = new UICommand(this.EditCommandHandler);
