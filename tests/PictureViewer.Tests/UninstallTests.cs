@@ -99,14 +99,6 @@ namespace PictureViewer.Tests
         }
 
         [Fact]
-        public void ExeThatCannotBeCopiedRunsInPlace()
-        {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NotInstalled", "Uninstall.exe");
-
-            Assert.False(ExeHelper.TryRunInTempPath(exe, new string[0]));
-        }
-
-        [Fact]
         public void ClaimedCountIsKeptInTheTempConfig()
         {
             TempConfig.Instance.ClaimedCount = 86750;

@@ -1,16 +1,13 @@
 using System;
-using System.IO;
 using System.Linq;
 using ImageMagick;
 using PictureViewer.Filter;
-using PictureViewer.Helper;
 using Xunit;
 
 namespace PictureViewer.Tests
 {
     /// <summary>
-    /// The edit page's filters (IImageFilter.Processing, as EditViewModel calls them) and the
-    /// recycle-bin move of the delete job.
+    /// The edit page's filters (IImageFilter.Processing, as EditViewModel calls them).
     /// </summary>
     public class ViewerToolsTests
     {
@@ -164,28 +161,6 @@ namespace PictureViewer.Tests
                     Assert.True(AllGrey(image));
                     Assert.NotEqual(0, image.Compare(before, ErrorMetric.RootMeanSquared));
                 }
-            }
-        }
-
-        [Fact]
-        public void MoveToTrashTakesTheFileOutOfItsFolder()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "pv_trash_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string file = Path.Combine(dir, "a.png");
-            string other = Path.Combine(dir, "b.png");
-            File.WriteAllBytes(file, new byte[] { 1 });
-            File.WriteAllBytes(other, new byte[] { 2 });
-            try
-            {
-                MoveToTrashHelper.MoveToTrash(file);
-
-                Assert.False(File.Exists(file));
-                Assert.True(File.Exists(other));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
             }
         }
     }

@@ -12,7 +12,7 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Documents;
+using System.Windows.Media;
 using Torlavex.UI.Mvvm;
 
 namespace PictureViewer.ViewModels
@@ -204,30 +204,23 @@ namespace PictureViewer.ViewModels
             {
                 return;
             }
-            // Paper in 1/96 inch: A4 is 793.92 x 1122.24.
-            Size paper = new Size(SelectPaperSize.Width * 96 / 100.0, SelectPaperSize.Height * 96 / 100.0);
+            Size paper = PrintJob.ToPageSize(SelectPaperSize);
             double scale = paper.Width / PageWidth;
-
-            FixedDocument document = new FixedDocument();
-            document.DocumentPaginator.PageSize = paper;
-            foreach (var item in PrintList)
+            var pages = PrintList.Select(item => (ImageSource)new DrawingImage(new DrawingGroup
             {
-                FixedPage page = new FixedPage { Width = paper.Width, Height = paper.Height };
-                Image image = new Image { Source = item.ImageSource, Stretch = System.Windows.Media.Stretch.Fill, Width = item.PictureWidth * scale, Height = item.PictureHeight * scale };
-                FixedPage.SetLeft(image, item.PictureCanvasLeft * scale);
-                FixedPage.SetTop(image, item.PictureCanvasTop * scale);
-                page.Children.Add(image);
-                PageContent content = new PageContent();
-                ((System.Windows.Markup.IAddChild)content).AddChild(page);
-                document.Pages.Add(content);
-            }
+                Children =
+                {
+                    new GeometryDrawing(Brushes.White, null, new RectangleGeometry(new Rect(paper))),
+                    new ImageDrawing(item.ImageSource, new Rect(item.PictureCanvasLeft * scale, item.PictureCanvasTop * scale, item.PictureWidth * scale, item.PictureHeight * scale)),
+                },
+            }));
 
             PrintQueue queue = PrinterHelper.GetPrintQueue(SelectPrinter);
             PrintTicket ticket = queue.DefaultPrintTicket.Clone();
             ticket.CopyCount = Math.Max(1, PrintCount);
             ticket.PageMediaSize = new PageMediaSize(paper.Width, paper.Height);
             ticket = queue.MergeAndValidatePrintTicket(queue.DefaultPrintTicket, ticket).ValidatedPrintTicket;
-            PrintJob.Print(queue, ticket, document);
+            PrintJob.Print(queue, ticket, PrintJob.CreateDocument(pages, paper));
         }
     }
 }

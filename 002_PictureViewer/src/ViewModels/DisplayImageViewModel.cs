@@ -467,12 +467,12 @@ namespace PictureViewer.ViewModels
         }
         private void Narrow(DisplayImageView view)
         {
-            view.cimViewer.Scale = Math.Max(0.1, view.cimViewer.Scale / 1.1);
+            view.cimViewer.Zoom(false);
         }
 
         private void Enlarged(DisplayImageView view)
         {
-            view.cimViewer.Scale = Math.Min(10, view.cimViewer.Scale * 1.1);
+            view.cimViewer.Zoom(true);
         }
         private void OpenEditPage(EditPictureType type)
         {

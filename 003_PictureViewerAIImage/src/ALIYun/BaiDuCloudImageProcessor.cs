@@ -26,7 +26,7 @@ namespace PictureViewer.AIImage.ALIYun
         /// caching. A missing access_token or empty body throws here, and the caller's catch then
         /// returns null.
         /// </summary>
-        private async Task<string> GetAccessToken()
+        public async Task<string> GetAccessToken()
         {
             var request = new RestRequest($"/oauth/2.0/token", Method.Post);
             request.AddParameter("grant_type", "client_credentials");

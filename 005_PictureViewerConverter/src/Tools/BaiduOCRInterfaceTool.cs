@@ -5,6 +5,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading.Tasks;
+using PictureViewer.AIImage.ALIYun;
 
 namespace PictureViewer.Converter.Tools
 {
@@ -14,9 +16,6 @@ namespace PictureViewer.Converter.Tools
     /// </summary>
     public static class BaiduOCRInterfaceTool
     {
-        private const string ApiKey = "YOUR_API_KEY";
-        private const string SecretKey = "YOUR_SECRET_KEY";
-
         private static string BaseUrl => Environment.GetEnvironmentVariable("OUTSIDE_SERVICES_URL") ?? "https://aip.baidubce.com";
 
         /// <summary>
@@ -30,13 +29,14 @@ namespace PictureViewer.Converter.Tools
             try
             {
                 using var client = new WebClient { Encoding = Encoding.UTF8 };
-                var token = JObject.Parse(client.UploadString($"{BaseUrl}/oauth/2.0/token?grant_type=client_credentials&client_id={ApiKey}&client_secret={SecretKey}", ""));
+                // The token as the AI image processors take it, off the caller's thread.
+                var token = Task.Run(() => new BaiDuCloudImageProcessor().GetAccessToken()).Result;
                 var form = new NameValueCollection { { "image", Convert.ToBase64String(image) } };
                 foreach (var option in options)
                 {
                     form.Add(option.Key, option.Value.ToString().ToLower());
                 }
-                var answer = JObject.Parse(Encoding.UTF8.GetString(client.UploadValues($"{BaseUrl}/rest/2.0/ocr/v1/general_basic?access_token={token["access_token"]}", form)));
+                var answer = JObject.Parse(Encoding.UTF8.GetString(client.UploadValues($"{BaseUrl}/rest/2.0/ocr/v1/general_basic?access_token={token}", form)));
                 if (answer["error_code"] != null)
                 {
                     resultCode = (int)answer["error_code"];

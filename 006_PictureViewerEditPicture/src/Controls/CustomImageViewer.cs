@@ -56,7 +56,13 @@ namespace PictureViewer.EditPicture.Controls
         /// </summary>
         public void MouseWheelMove(MouseWheelEventArgs e)
         {
-            Scale = Math.Max(0.1, Math.Min(10, e.Delta > 0 ? Scale * 1.1 : Scale / 1.1));
+            Zoom(e.Delta > 0);
+        }
+
+        /// <summary>One zoom step (wheel notch, zoom buttons and keys).</summary>
+        public void Zoom(bool enlarge)
+        {
+            Scale = Math.Max(0.1, Math.Min(10, enlarge ? Scale * 1.1 : Scale / 1.1));
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
-// Missing from the first commit: the discount offer that GetDiscountsPageVm drives, shown in the
-// confirmation page's pickerBtn (it takes that page's GetDiscountsPageVm as DataContext).
+// The discount offer that GetDiscountsPageVm drives, shown in the confirmation page's pickerBtn
+// (it takes that page's GetDiscountsPageVm as DataContext).
 using System.Windows.Controls;
 
 namespace Uninstall.Pages

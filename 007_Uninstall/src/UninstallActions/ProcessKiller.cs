@@ -1,4 +1,3 @@
-// Missing from the first commit: written from its caller (App.OnStartup registers it first).
 using System.Diagnostics;
 using Uninstall.Configs;
 using Uninstall.ViewModels;

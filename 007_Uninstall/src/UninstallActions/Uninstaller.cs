@@ -1,5 +1,3 @@
-// Missing from the first commit: written from its caller (App.OnStartup registers it after the
-// process killer).
 using System.IO;
 using TorlaVex.Config;
 using TorlaVexZip.FileAssociation;

@@ -1,5 +1,5 @@
-// Missing from the first commit: written from its callers (Program, App). The uninstaller runs from
-// a copy in the temporary folder, so that the install folder it removes holds no running file.
+// The uninstaller runs from a copy in the temporary folder, so that the install folder it removes
+// holds no running file.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

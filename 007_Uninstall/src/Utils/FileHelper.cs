@@ -1,4 +1,3 @@
-// Missing from the first commit: written from its callers (ShortcutHelper, UninstallConfirmationPage).
 using System;
 using System.IO;
 using Microsoft.Win32;

@@ -1,4 +1,3 @@
-// Missing from the first commit: written from its caller (GetDiscountsPageVm).
 using System.Diagnostics;
 
 namespace Uninstall.Utils

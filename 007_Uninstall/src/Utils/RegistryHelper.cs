@@ -1,5 +1,4 @@
-// Missing from the first commit: written from its callers (App, AppInfo, GetDiscountsPageVm, the
-// uninstall actions). The product's entry is SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\<key>.
+// The product's entry is SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\<key>.
 using System.Collections.Generic;
 using Microsoft.Win32;
 using Uninstall.Configs;

@@ -1,4 +1,3 @@
-// Missing from the first commit: written from its callers (AppInfo, TempConfig, UninstallProgressVm).
 using System;
 
 namespace Uninstall.Utils

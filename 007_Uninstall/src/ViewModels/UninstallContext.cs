@@ -1,4 +1,3 @@
-// Missing from the first commit: written from its callers (UninstallAction, the uninstall actions).
 using Uninstall.Configs;
 using Uninstall.Models;
 using Uninstall.Utils;

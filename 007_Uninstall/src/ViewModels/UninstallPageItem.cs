@@ -1,4 +1,3 @@
-// Missing from the first commit: written from its caller (App.OnStartup).
 using System;
 
 namespace Uninstall.ViewModels

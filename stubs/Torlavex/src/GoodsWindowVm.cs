@@ -15,9 +15,6 @@ namespace Torlavex.AppBase
         /// <summary>Set by PaymentManager.OpenCustomGoodsWindow (or by the view's Loaded command).</summary>
         public Window Window { get; set; }
 
-        /// <summary>The param given to OpenCustomGoodsWindow.</summary>
-        public object Parameter { get; set; }
-
         public virtual string WindowName => GetType().Name;
 
         public virtual string Version => AppManager.Current.AppInfo.Version;

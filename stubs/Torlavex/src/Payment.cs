@@ -1,7 +1,6 @@
 // Stand-in for the maker's billing service (Torlavex.AppBase.Pay.PaymentManager, its models and the
 // Lenovo pay registration): plain. Goods come from the goods config the program sets; a QR order
-// gets its own number and a QR image of it, and stays unpaid. Only a test's own call to
-// CompleteOrder reports a payment.
+// gets its own number and a QR image of it, and stays unpaid.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -239,19 +238,6 @@ namespace Torlavex.AppBase.Pay
             });
         }
 
-        /// <summary>For tests: reports the order as paid (raises PayEvent).</summary>
-        public void CompleteOrder(string outTradeNo)
-        {
-            QrcodeModel model;
-            lock (_lock)
-            {
-                _orders.TryGetValue(outTradeNo, out model);
-                _orders.Remove(outTradeNo);
-            }
-            var goods = model?.OrderInfo == null ? null : GetGoodsByIdsAsync(model.OrderInfo.GoodsId).Result.FirstOrDefault();
-            PayEvent?.Invoke(this, new PayArgs { PayState = PayState.Payed, OrderInfo = model?.OrderInfo, GoodsInfo = goods });
-        }
-
         /// <summary>The goods windows registered by RegisterGoodsWindow.</summary>
         internal List<Type> GoodsWindowTypes { get; } = new List<Type>();
 
@@ -322,7 +308,6 @@ namespace Torlavex.AppBase
             if (goodsVm != null)
             {
                 goodsVm.Window = window;
-                goodsVm.Parameter = param;
                 window.Loaded += async (s, e) => await goodsVm.LoadedAsync();
             }
             var paid = false;

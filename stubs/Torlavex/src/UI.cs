@@ -25,8 +25,6 @@ namespace Torlavex.UI.Mvvm
         public bool CanExecute(object parameter) => _canExecute == null || _canExecute();
 
         public void Execute(object parameter) => _execute?.Invoke();
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public class UICommand<T> : ICommand
@@ -45,8 +43,6 @@ namespace Torlavex.UI.Mvvm
         public bool CanExecute(object parameter) => _canExecute == null || _canExecute(Cast(parameter));
 
         public void Execute(object parameter) => _execute?.Invoke(Cast(parameter));
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         private static T Cast(object parameter)
         {

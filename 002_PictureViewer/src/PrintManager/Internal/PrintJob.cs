@@ -55,6 +55,14 @@ namespace PictureViewer.PrintManager.Internal
             return document;
         }
 
+        /// <summary>
+        /// Paper in 1/96 inch (PaperSize is in 1/100 inch): A4 is 793.92 x 1122.24.
+        /// </summary>
+        public static Size ToPageSize(System.Drawing.Printing.PaperSize paper)
+        {
+            return new Size(paper.Width * 96 / 100.0, paper.Height * 96 / 100.0);
+        }
+
         public static void Print(PrintQueue queue, PrintTicket ticket, FixedDocument document)
         {
             XpsDocumentWriter writer = PrintQueue.CreateXpsDocumentWriter(queue);

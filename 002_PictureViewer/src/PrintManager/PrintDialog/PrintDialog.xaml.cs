@@ -79,8 +79,9 @@ namespace PictureViewer.PrintManager.PrintDialog
             }
 
             // Paper in 1/96 inch, turned to the chosen orientation: A4 is 793.92 x 1122.24 upright.
-            double w = SelectedPaperSize.Width * 96 / 100.0;
-            double h = SelectedPaperSize.Height * 96 / 100.0;
+            Size paper = PrintJob.ToPageSize(SelectedPaperSize);
+            double w = paper.Width;
+            double h = paper.Height;
             bool landscape = DefaultSettings.Layout == PrintSettings.PageOrientation.LANDSCAPE;
             Size pageSize = landscape ? new Size(Math.Max(w, h), Math.Min(w, h)) : new Size(Math.Min(w, h), Math.Max(w, h));
 
