@@ -17,5 +17,9 @@ namespace PictureViewer.Enums
         ImageRetouching,
         /// <summary>生成动图</summary>
         MinorImageAnimation,
+        /// <summary>裁剪：编辑窗口的工具，不是AI处理，生成不运行它</summary>
+        Cropping,
+        /// <summary>添加文字：同上</summary>
+        Text,
     }
 }

@@ -21,6 +21,8 @@ using Torlavex.UI.Mvvm;
 using PictureViewer.AIImage.ALIYun;
 using PictureViewer.AIImage.Model;
 using PictureViewer.Analysis;
+using PictureViewer.EditPicture.Helper;
+using PictureViewer.EditPicture.Service;
 using PictureViewer.EditPicture.ViewModels;
 using PictureViewer.Enums;
 using PictureViewer.Extensions;
@@ -217,6 +219,16 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
     /// </summary>
     public ICommand BuyCreditCommand { get; set; }
 
+    /// <summary>
+    ///     裁剪
+    /// </summary>
+    public ICommand CropImageCommand { get; set; }
+
+    /// <summary>
+    ///     添加文字
+    /// </summary>
+    public ICommand ApplyTextCommand { get; set; }
+
     public AIEditViewModel(INavigateService navigationService)
     {
         service = navigationService;
@@ -233,6 +245,8 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
         ReturnCommand = new UICommand(Return);
         BuyCreditCommand = new UICommand(BuyCredit);
         SwitchImageCommand = new UICommand(SwitchImage);
+        CropImageCommand = new UICommand(CropImage);
+        ApplyTextCommand = new UICommand(ApplyText);
     }
 
     private void Loaded(FrameworkElement frameworkElement)
@@ -1115,7 +1129,7 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
     private void GenerateImage()
     {
         // Each branch is async void and returns at its first await, so this method does not wait
-        // for the run to finish.
+        // for the run to finish. Cropping and Text have no branch: their own buttons apply them.
         switch (SelectAIImageProcessing)
         {
             case AIImageProcessing.ImageClarityEnhancement:
@@ -1136,6 +1150,37 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
             case AIImageProcessing.MinorImageAnimation:
                 GenerateDynamicImage();
                 break;
+        }
+    }
+
+    /// <summary>
+    ///     裁剪：选中的图片裁剪到裁剪层上拖出的矩形。裁剪层以图片的像素为单位；不需要登录和点数。
+    /// </summary>
+    private void CropImage()
+    {
+        var rect = EditLayerService.Instance.CropLayerSelection();
+        if (SelectImageItem != null && rect.Width >= 1 && rect.Height >= 1)
+        {
+            AddItem(CropImageHelper.Crop(SelectImageItem.Base64, (int)rect.X, (int)rect.Y, (int)rect.Width,
+                (int)rect.Height), GenerateFileName(OriginalFilePath));
+        }
+    }
+
+    /// <summary>
+    ///     添加文字：文字层按图片的像素渲染，叠加到选中的图片上，文字框随后清除；不需要登录和点数。
+    /// </summary>
+    private void ApplyText()
+    {
+        if (SelectImageItem != null)
+        {
+            using (var image = new MagickImage(Convert.FromBase64String(SelectImageItem.Base64)))
+            using (var text = LoadFromImageSourceHelper.LoadFromImageSource(EditLayerService.Instance.TextLayerImageSource()))
+            {
+                image.Composite(text, CompositeOperator.Over);
+                AddItem(image.ToBase64(), GenerateFileName(OriginalFilePath));
+            }
+
+            EditLayerService.Instance.ClearTextLayer();
         }
     }
 

@@ -1,4 +1,6 @@
+using PictureViewer.EditPicture.Controls;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -28,6 +30,22 @@ namespace PictureViewer.EditPicture.Service
             // focus when it is captured.
             System.Windows.Input.Keyboard.ClearFocus();
             return ControlToImage(TextLayer);
+        }
+
+        /// <summary>
+        /// Drops the text boxes once they are burned into the picture.
+        /// </summary>
+        public void ClearTextLayer()
+        {
+            ((Panel)TextLayer).Children.Clear();
+        }
+
+        /// <summary>
+        /// The rectangle dragged on the crop layer, in the layer's units.
+        /// </summary>
+        public Rect CropLayerSelection()
+        {
+            return ((ScreenshotControlPanel)CropLayer).Selection;
         }
 
      
