@@ -9,6 +9,7 @@ namespace PictureViewer.Tests
     /// Start with Windows (the settings' Apply and the start-up check call SelfStartingHelper): the
     /// current user's Run value, which Mono emulates.
     /// </summary>
+    [Collection("RunValue")]
     public class SettingsTests
     {
         private const string RunKey = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";

@@ -13,8 +13,9 @@ namespace PictureViewer.Tests
 {
     /// <summary>
     /// The uninstaller (007) on a product the test installs: its Uninstall registry entry (under the
-    /// current user, which Mono emulates), its folder and its desktop shortcut.
+    /// current user, which Mono emulates), its folder, its desktop shortcut and the viewer's Run value.
     /// </summary>
+    [Collection("RunValue")]
     public class UninstallTests : IDisposable
     {
         private const string ProductCode = "{7E1C0A52-PV-UNINSTALL-TEST}";
@@ -125,6 +126,7 @@ namespace PictureViewer.Tests
             Directory.CreateDirectory(desktop);
             string shortcut = Path.Combine(desktop, "PictureViewerUninstallTest.lnk");
             File.WriteAllText(shortcut, "lnk");
+            Assert.True(PictureViewer.Helper.SelfStartingHelper.SelfRunning(true));
             CommandArgs.TryParseFrom(new string[0]);
 
             var vm = UninstallProgressVm.Instance;
@@ -139,6 +141,10 @@ namespace PictureViewer.Tests
             Assert.False(File.Exists(shortcut));
             Assert.Null(RegistryHelper.GetProductInfo(ProductCode, RegistryHive.CurrentUser, RegistryView.Default));
             Assert.Null(RegistryHelper.GetProductInfo("PictureViewerUninstallTest 9.9.9", RegistryHive.CurrentUser, RegistryView.Default));
+            using (var runKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+            {
+                Assert.Null(runKey?.GetValue("CyteRio"));
+            }
         }
     }
 }

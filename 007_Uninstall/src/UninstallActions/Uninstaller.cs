@@ -1,6 +1,7 @@
 // Missing from the first commit: written from its caller (App.OnStartup registers it after the
 // process killer).
 using System.IO;
+using Microsoft.Win32;
 using TorlaVex.Config;
 using TorlaVexZip.FileAssociation;
 using Uninstall.Configs;
@@ -10,7 +11,7 @@ using Uninstall.ViewModels;
 namespace Uninstall.UninstallActions
 {
     /// <summary>
-    /// 删除安装目录、快捷方式、文件关联和产品的卸载注册表项。
+    /// 删除安装目录、快捷方式、文件关联、开机自启动项和产品的卸载注册表项。
     /// </summary>
     public static class Uninstaller
     {
@@ -31,6 +32,16 @@ namespace Uninstall.UninstallActions
             try
             {
                 FileExtensionsHelper.CancelDefaultApp(AccountConfig.ProgIdPrefix, FileExtensionsHelper.ExtDefaultApp_All);
+            }
+            catch { }
+
+            // 开机自启动：查看器 SelfStartingHelper 写入的 Run 值 "CyteRio"；没有该值不算错误。
+            try
+            {
+                using (var runKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+                {
+                    runKey?.DeleteValue("CyteRio", false);
+                }
             }
             catch { }
 
