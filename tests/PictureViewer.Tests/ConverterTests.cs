@@ -89,6 +89,10 @@ namespace PictureViewer.Tests
             vm.SliderValue = 50;
             vm.OnExecute(model);
             using (var half = new MagickImage(model.SaveFilePath)) Assert.Equal((100u, 50u), (half.Width, half.Height));
+            vm.AddFile(Picture("late.png", 200, 100));
+            var late = vm.ResizeModels.Last();
+            vm.OnExecute(late);
+            using (var lateHalf = new MagickImage(late.SaveFilePath)) Assert.Equal((100u, 50u), (lateHalf.Width, lateHalf.Height));
 
             vm.SelectResizeTypeModel = vm.ResizeTypeModels.Single(m => m.ResizeType == ResizeTypeEnum.SpecifySize);
             vm.CustomWidth = 30;

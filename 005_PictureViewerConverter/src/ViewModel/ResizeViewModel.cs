@@ -101,8 +101,6 @@ namespace PictureViewer.Converter.ViewModel
             {
                 _sliderValue = value;
                 RaisePropertyChanged(nameof(SliderValue));
-                // Only tasks already in the list are updated; a task added later keeps whatever
-                // target size its model gives it until the slider moves again.
                 ChangeImageSize();
             }
         }
@@ -142,11 +140,13 @@ namespace PictureViewer.Converter.ViewModel
 
 
         /// <summary>
-        /// Keeps the task counter in step with the list for every add, remove and clear.
+        /// Keeps the task counter in step with the list for every add, remove and clear; an added
+        /// task takes the current percentage.
         /// </summary>
         public override void CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             ImageTaskCount = ResizeModels.Count();
+            ChangeImageSize();
         }
 
         /// <summary>
