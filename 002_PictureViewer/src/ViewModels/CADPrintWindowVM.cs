@@ -23,9 +23,8 @@ using Point = System.Drawing.Point;
 namespace PictureViewer.ViewModels
 {
     /// <summary>
-    /// Print-preview view model; the setters for IsPureBlackPrint and Landscape and the mouse
-    /// handlers use cADEditor and cADPictureBox, so cADEditor must be assigned and OnLoad must have
-    /// run first.
+    /// Print-preview view model; the setter for IsPureBlackPrint and the mouse handlers use
+    /// cADEditor and cADPictureBox, so cADEditor must be assigned and OnLoad must have run first.
     /// </summary>
     public class CADPrintWindowVM : UIVm
     {
@@ -509,7 +508,9 @@ namespace PictureViewer.ViewModels
         private void CalculatePictureBoxSize(bool Landscape)
         {
             // 计算画布比例
-            if (cADPictureBox.Height > 0)
+            // The first SizeChanged comes before Loaded, while there is no picture box yet; OnLoad
+            // computes the size then.
+            if (cADPictureBox?.Height > 0)
             {
                 var radio = Landscape ? 
                     (double)SelectPaperSize.Height / (double)SelectPaperSize.Width : 

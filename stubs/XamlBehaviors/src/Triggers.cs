@@ -121,7 +121,8 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     /// <summary>
-    /// Runs Command with CommandParameter, or with the event's arguments when no parameter is set.
+    /// Runs Command with CommandParameter; when none is set, with the event's arguments if
+    /// PassEventArgsToCommand is set, else with null.
     /// </summary>
     public class InvokeCommandAction : TriggerAction
     {
@@ -143,9 +144,11 @@ namespace Microsoft.Xaml.Behaviors
             set => SetValue(CommandParameterProperty, value);
         }
 
+        public bool PassEventArgsToCommand { get; set; }
+
         protected override void Invoke(object parameter)
         {
-            object commandParameter = ReadLocalValue(CommandParameterProperty) == DependencyProperty.UnsetValue ? parameter : CommandParameter;
+            object commandParameter = CommandParameter ?? (PassEventArgsToCommand ? parameter : null);
             if (Command != null && Command.CanExecute(commandParameter))
             {
                 Command.Execute(commandParameter);
