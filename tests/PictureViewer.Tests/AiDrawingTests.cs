@@ -7,8 +7,11 @@ using ImageMagick;
 using OutsideServices;
 using PictureViewer.Function.AiDrawing.Common.Caches;
 using PictureViewer.Function.AiDrawing.Common.Helpers;
+using PictureViewer.Function.AiDrawing.Controls;
 using PictureViewer.Function.AiDrawing.HttpService.Services;
 using PictureViewer.Function.AiDrawing.Mvvm;
+using PictureViewer.Tool.Help;
+using Torlavex.AppBase;
 using Torlavex.Common;
 using Xunit;
 
@@ -61,6 +64,20 @@ namespace PictureViewer.Tests
 
             Assert.Null(output);
             Assert.Contains(File.ReadAllLines(TorlavexDev.Logger.LogFile), l => l.Contains("HandleError"));
+        }
+
+        [Fact]
+        public async Task AFailedAnswerSpendsNoPoints()
+        {
+            // No answer: the program is pointed at a server that has stopped.
+            OutsideServicesServer.StartForProgram().Dispose();
+            var item = new DrawingResultItemVM(RequestHelper.GenarateQwenTextToImageBody("一只猫", null, null, 1, true), "一只猫");
+            int points = UserFunctionItemHelp.GetRemainingTimes(AppManager.Current.Account.User.Functions);
+
+            await item.GenareteImage();
+
+            Assert.Empty(item.ImageCacheResults);
+            Assert.Equal(points, UserFunctionItemHelp.GetRemainingTimes(AppManager.Current.Account.User.Functions));
         }
 
         [Fact]

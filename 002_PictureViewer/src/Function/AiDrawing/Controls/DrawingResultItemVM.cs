@@ -127,13 +127,6 @@ namespace PictureViewer.Function.AiDrawing.Controls
                 // 调用文生图服务
                 QwenTextToImageOutput = await TextToImageService.GenerateImageAsync(QwenTextToImageBody, cts.Token);
 
-                // 使用Mock数据跳过服务调用，直接测试图像处理功能
-                if (QwenTextToImageOutput == null || QwenTextToImageOutput.Output?.Choices?.FirstOrDefault()?.Message?.Content == null)
-                {
-                    // 跳过服务调用，直接使用Mock数据
-                    QwenTextToImageOutput = CreateMockOutput(QwenTextToImageBody.Parameters.N);
-                }
-
                 // An empty response returns before points are charged. The finally block still
                 // resets state.
                 if (QwenTextToImageOutput?.Output?.Choices == null || !QwenTextToImageOutput.Output.Choices.Any())
@@ -194,31 +187,6 @@ namespace PictureViewer.Function.AiDrawing.Controls
         }
 
         #endregion 重新生图
-
-        #region 创建Mock数据
-        private QwenTextToImageOutput CreateMockOutput(int N)
-        {
-            var output = new QwenTextToImageOutput();
-            for (int i = 0; i < N; i++)
-            {
-                output.Output.Choices.Add(new QwenChoice()
-                {
-                    Message = new QwenResponseMessage()
-                    {
-                        Content = new System.Collections.Generic.List<QwenResponseContent>()
-                        {
-                            new QwenResponseContent()
-                            {
-                                ImageUrl = "https://dashscope-result-bj.oss-cn-beijing.aliyuncs.com/1d/ec/20260112/14d4dbfc/43838101-047f61b7-ec44-427e-ba51-ffff50a2885c.png?Expires=1768280808&OSSAccessKeyId=YOUR_ACCESS_KEY_ID&Signature=YOUR_SIGNATURE",
-                                Type = "image"
-                            }
-                        }
-                    }
-                });
-            }
-            return output;
-        }
-        #endregion
 
         #region 停止绘图
 
