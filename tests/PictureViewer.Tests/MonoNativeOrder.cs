@@ -18,6 +18,8 @@ namespace PictureViewer.Tests
     /// Under Mono, Magick.NET's native library carries its own GLib, cairo and fontconfig and exports them
     /// to the whole process, where they break libgdiplus and WinForms (the CAD editor). Before any test runs,
     /// libgdiplus is loaded first and Magick.NET's library then bound to its own copies (RTLD_DEEPBIND).
+    /// Mono lets a second thread past a module initializer that is still running, so the tests run one
+    /// collection at a time (xunit.runner.json): the first test finishes this before any test loads Magick.NET.
     /// </summary>
     internal static class MonoNativeOrder
     {
