@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using ImageMagick;
-using OutsideServices;
 using PictureViewer.AIImage.ALIYun;
 using PictureViewer.AIImage.Model;
 using Xunit;
@@ -21,7 +20,7 @@ namespace PictureViewer.Tests
     [Collection("AIImage")]
     public class AIImageTests : IDisposable
     {
-        private readonly OutsideServicesServer _server = OutsideServicesServer.StartForProgram();
+        private readonly OutsideServicesProgram _server = new OutsideServicesProgram();
         private readonly MagickImage _picture;
 
         public AIImageTests()

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ImageMagick;
-using OutsideServices;
 using PictureViewer.Function.AiDrawing.Common.Caches;
 using PictureViewer.Function.AiDrawing.Common.Helpers;
 using PictureViewer.Function.AiDrawing.HttpService.Services;
@@ -28,7 +27,7 @@ namespace PictureViewer.Tests
         [Fact]
         public async Task GeneratedImagesAreDownloadedIntoTheCache()
         {
-            using var server = OutsideServicesServer.StartForProgram();
+            using var server = new OutsideServicesProgram();
             var vm = new AiDrawingViewModel();
             var style = vm.DrawingStyles.First(s => s.Title == "水彩画");
             var scale = vm.DrawingScales.First(s => s.Title == "3:4");
@@ -54,7 +53,7 @@ namespace PictureViewer.Tests
         public async Task NoAnswerGivesNullAndLogsTheError()
         {
             // The program is pointed at a server that has stopped.
-            OutsideServicesServer.StartForProgram().Dispose();
+            new OutsideServicesProgram().Dispose();
             var body = RequestHelper.GenarateQwenTextToImageBody("一只猫", null, null, 1, true);
 
             var output = await TextToImageService.GenerateImageAsync(body);
@@ -66,7 +65,7 @@ namespace PictureViewer.Tests
         [Fact]
         public async Task StoppedRequestThrowsCancellation()
         {
-            using var server = OutsideServicesServer.StartForProgram();
+            using var server = new OutsideServicesProgram();
             var body = RequestHelper.GenarateQwenTextToImageBody("一只猫", null, null, 1, true);
             using var cts = new CancellationTokenSource();
             cts.Cancel();

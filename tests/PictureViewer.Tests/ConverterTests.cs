@@ -1,12 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using ImageMagick;
+using ImageMagick.Drawing;
 using iTextSharp.text.pdf;
-using OutsideServices;
 using PictureViewer.Converter.Enums;
 using PictureViewer.Converter.Models;
+using PictureViewer.Converter.Tools;
 using PictureViewer.Converter.ViewModel;
 using PictureViewer.Tool.Help;
 using Torlavex.AppBase;
@@ -27,13 +29,22 @@ namespace PictureViewer.Tests
 
         public void Dispose() => Directory.Delete(_dir, true);
 
-        private string Picture(string name, uint width = 120, uint height = 80, string comment = null)
+        private string Picture(string name, uint width = 120, uint height = 80, string text = null)
         {
             var path = Path.Combine(_dir, name);
-            using var image = new MagickImage(MagickColors.SteelBlue, width, height);
-            if (comment != null) image.Comment = comment;
+            using var image = text == null ? new MagickImage(MagickColors.SteelBlue, width, height) : TextPicture(text);
             image.Write(path);
             return path;
+        }
+
+        /// <summary>
+        /// Black text (lines split by \n) drawn on white, no text in the metadata.
+        /// </summary>
+        private static MagickImage TextPicture(string text)
+        {
+            var image = new MagickImage(MagickColors.White, 480, 160);
+            new Drawables().Font("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf").FontPointSize(32).FillColor(MagickColors.Black).Text(20, 50, text).Draw(image);
+            return image;
         }
 
         private static void WaitDone(BaseModel model)
@@ -174,10 +185,10 @@ namespace PictureViewer.Tests
         [Fact]
         public void ImageToWordAndTxtWriteTheRecognisedText()
         {
-            using var server = OutsideServicesServer.StartForProgram();
+            using var server = new OutsideServicesProgram();
             var vm = new ToWordViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
-            vm.AddFile(Picture("w1.png", comment: "Hello one"));
-            vm.AddFile(Picture("w2.png", comment: "Second picture"));
+            vm.AddFile(Picture("w1.png", text: "Hello one"));
+            vm.AddFile(Picture("w2.png", text: "Second picture"));
 
             vm.SelectToWordEnum = ToWordEnum.TXT;
             vm.OnExecute(vm.ToWordModels.First());
@@ -191,11 +202,24 @@ namespace PictureViewer.Tests
         }
 
         [Fact]
+        public void OcrWindowPictureComesBackAsItsTwoLines()
+        {
+            using var server = new OutsideServicesProgram();
+            using var image = TextPicture("Hello World\nPicture 2026");
+
+            // As OcrWindowViewModel.StartOcr sends the shown bitmap: its pixels only, as PNG.
+            image.Strip();
+            Assert.True(BaiduOCRInterfaceTool.RequestToOCRInterface(image.ToByteArray(MagickFormat.Png), new Dictionary<string, object> { { "paragraph", true } }, out var text, out var code));
+            Assert.Equal(0, code);
+            Assert.Equal("Hello World\r\nPicture 2026", text);
+        }
+
+        [Fact]
         public void TranslateWritesTheTranslatedText()
         {
-            using var server = OutsideServicesServer.StartForProgram();
+            using var server = new OutsideServicesProgram();
             var vm = new TranslateViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
-            vm.AddFile(Picture("t.png", comment: "Good morning"));
+            vm.AddFile(Picture("t.png", text: "Good morning"));
             vm.SelectToLanguageModel = vm.ToLanguage.Single(l => l.Language == TranslateLanguage.de);
 
             var model = vm.TranslateModels.Single();

@@ -1,7 +1,6 @@
 // Stand-in for Baidu Translate's picture translation (fanyi-api.baidu.com/api/trans/sdk/picture).
-// The source text is the picture's comment; the "translation" is that text tagged with the target
-// language, e.g. "[zh] Hello".
-using ImageMagick;
+// The source text is the picture's text, read as the OCR route reads it (its lines joined by a
+// line feed); the "translation" is that text tagged with the target language, e.g. "[zh] Hello".
 
 namespace OutsideServices
 {
@@ -14,8 +13,7 @@ namespace OutsideServices
             {
                 return ServiceResponse.Json(new { error_code = "54000", error_msg = "required parameter missing" });
             }
-            using var image = new MagickImage(bytes);
-            string source = image.Comment ?? "";
+            string source = string.Join("\n", ReadLines(bytes));
             string target = $"[{request.Query["to"]}] {source}";
             return ServiceResponse.Json(new
             {

@@ -1,6 +1,7 @@
 // Stand-in for the outside HTTP services the program calls: a small HttpListener server on
-// 127.0.0.1, started by tests and tries. The program's tools send to the URL in the
-// OUTSIDE_SERVICES_URL environment variable instead of the service's own address when it is set.
+// 127.0.0.1, a program (`dotnet OutsideServices.dll [port]`) that prints its URL as its first line
+// and serves until it is stopped; tests and tries start it. The program's tools send to the URL in
+// the OUTSIDE_SERVICES_URL environment variable instead of the service's own address when it is set.
 // Routes: a method of this partial class marked [Route("/path")] taking a ServiceRequest and
 // returning a ServiceResponse; each service adds its routes in a file of its own.
 using Newtonsoft.Json;
@@ -13,6 +14,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 
 namespace OutsideServices
 {
@@ -50,26 +52,24 @@ namespace OutsideServices
 
     public partial class OutsideServicesServer : IDisposable
     {
-        /// <summary>
-        /// The environment variable that points the program's tools at this server.
-        /// </summary>
-        public const string UrlSetting = "OUTSIDE_SERVICES_URL";
-
         private readonly HttpListener _listener = new HttpListener();
         private readonly Dictionary<string, MethodInfo> _routes;
 
         /// <summary>
-        /// Listens on a free port of 127.0.0.1; Url is its address.
+        /// Listens on the port of 127.0.0.1 (0: a free one); Url is its address.
         /// </summary>
-        public OutsideServicesServer()
+        public OutsideServicesServer(int port = 0)
         {
             _routes = GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .SelectMany(m => m.GetCustomAttributes<RouteAttribute>().Select(r => new { r.Path, Method = m }))
                 .ToDictionary(r => r.Path, r => r.Method);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             Url = $"http://127.0.0.1:{port}";
             _listener.Prefixes.Add(Url + "/");
             _listener.Start();
@@ -79,13 +79,14 @@ namespace OutsideServices
         public string Url { get; }
 
         /// <summary>
-        /// Starts a server and points the program's tools (this process) at it.
+        /// Serves on the port given (none: a free one) until stopped; the first line printed is the URL.
         /// </summary>
-        public static OutsideServicesServer StartForProgram()
+        public static void Main(string[] args)
         {
-            var server = new OutsideServicesServer();
-            Environment.SetEnvironmentVariable(UrlSetting, server.Url);
-            return server;
+            using var server = new OutsideServicesServer(args.Length > 0 ? int.Parse(args[0]) : 0);
+            Console.WriteLine(server.Url);
+            Console.Out.Flush();
+            Thread.Sleep(Timeout.Infinite);
         }
 
         private void OnContext(IAsyncResult result)
