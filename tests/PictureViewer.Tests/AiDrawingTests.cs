@@ -27,23 +27,24 @@ namespace PictureViewer.Tests
     [Collection("AiDrawing")]
     public class AiDrawingTests
     {
+        private static int Points => UserFunctionItemHelp.GetRemainingTimes(AppManager.Current.Account.User.Functions);
+
         [Fact]
-        public async Task GeneratedImagesAreDownloadedIntoTheCache()
+        public async Task LoadedCardDrawsItsImagesIntoTheCacheAndChargesForThem()
         {
             using var server = new OutsideServicesProgram();
             var vm = new AiDrawingViewModel();
             var style = vm.DrawingStyles.First(s => s.Title == "水彩画");
             var scale = vm.DrawingScales.First(s => s.Title == "3:4");
-            var body = RequestHelper.GenarateQwenTextToImageBody("一只猫", style, scale, 3, false);
+            var item = new DrawingResultItemVM(RequestHelper.GenarateQwenTextToImageBody("一只猫", style, scale, 3, false), "一只猫");
+            int points = Points;
 
-            var output = await TextToImageService.GenerateImageAsync(body);
+            await item.LoadedCommand.ExecuteAsync(null);
 
-            var urls = output.Output.Choices.Select(c => c.Message.Content.First().ImageUrl).ToList();
-            Assert.Equal(3, urls.Count);
-            foreach (var url in urls)
+            Assert.Equal(3, item.ImageCacheResults.Count);
+            Assert.Equal(points - 30, Points);
+            foreach (var result in item.ImageCacheResults)
             {
-                var result = await ImageCacheService.ProcessImageAsync(url, Guid.NewGuid().ToString());
-
                 Assert.Equal(ImageCacheService.OriPath, Path.GetDirectoryName(result.OriginalPath));
                 using var image = new MagickImage(result.OriginalPath);
                 Assert.Equal(1104u, image.Width);
@@ -53,30 +54,18 @@ namespace PictureViewer.Tests
         }
 
         [Fact]
-        public async Task NoAnswerGivesNullAndLogsTheError()
-        {
-            // The program is pointed at a server that has stopped.
-            new OutsideServicesProgram().Dispose();
-            var body = RequestHelper.GenarateQwenTextToImageBody("一只猫", null, null, 1, true);
-
-            var output = await TextToImageService.GenerateImageAsync(body);
-
-            Assert.Null(output);
-            Assert.Contains(File.ReadAllLines(TorlavexDev.Logger.LogFile), l => l.Contains("HandleError"));
-        }
-
-        [Fact]
-        public async Task AFailedAnswerSpendsNoPoints()
+        public async Task AFailedAnswerIsLoggedAndSpendsNoPoints()
         {
             // No answer: the program is pointed at a server that has stopped.
-            OutsideServicesServer.StartForProgram().Dispose();
+            new OutsideServicesProgram().Dispose();
             var item = new DrawingResultItemVM(RequestHelper.GenarateQwenTextToImageBody("一只猫", null, null, 1, true), "一只猫");
-            int points = UserFunctionItemHelp.GetRemainingTimes(AppManager.Current.Account.User.Functions);
+            int points = Points;
 
-            await item.GenareteImage();
+            await item.LoadedCommand.ExecuteAsync(null);
 
             Assert.Empty(item.ImageCacheResults);
-            Assert.Equal(points, UserFunctionItemHelp.GetRemainingTimes(AppManager.Current.Account.User.Functions));
+            Assert.Equal(points, Points);
+            Assert.Contains(File.ReadAllLines(TorlavexDev.Logger.LogFile), l => l.Contains("HandleError"));
         }
 
         [Fact]
