@@ -1119,10 +1119,11 @@ namespace PictureViewer.ViewModels
                     // so on. Matching ignores case, and a three-letter pattern such as *.TIF also
                     // returns extensions that only begin with it, such as .tiff (*.JPE finds .jpeg too: a file
                     // already listed is not added again).
+                    var listedFiles = new HashSet<string>();
                     foreach (var Format in suffix)
                     {
                         var extenfimagesPath = Directory.GetFiles(DirectoryFilePath, Format, SearchOption.TopDirectoryOnly);
-                        newFileImagePath.AddRange(extenfimagesPath.Where(file => newFileImagePath.All(p => p.ImageFile != file)).Select(file => new ImageInfoModel { ImageFile = file ,Rotation = 0}));
+                        newFileImagePath.AddRange(extenfimagesPath.Where(listedFiles.Add).Select(file => new ImageInfoModel { ImageFile = file ,Rotation = 0}));
                     }
                     // This reset runs while fileImagePath still holds the previous list, so the
                     // setter writes the zero into those old entries. The new list already starts
