@@ -828,8 +828,8 @@ namespace PictureViewer.ViewModels
         {
             ImageInfoModel[] childimagename = list.ToArray();
             // Stepping back from the first item wraps to the last, and a FileIndex of -1 also
-            // lands on the last. The list must not be empty: with zero items FileIndex becomes -1
-            // and the array read throws.
+            // lands on the last. An empty list (the opened file matched no pattern) is treated like
+            // a single item.
             if (FileIndex > 0)
             {
                 FileIndex--;
@@ -841,7 +841,7 @@ namespace PictureViewer.ViewModels
             // The index has already moved when the single-item case returns null, leaving it at 0.
             // The toasts mark where the step landed: tip 2 on the first item, tip 3 on the last.
             // With 5 items, going back from index 0 gives index 4 and tip 3.
-            if (list.Count == 1)
+            if (list.Count <= 1)
             {
                 ShowInformationToastView(LanguageHelper.GetValue("SwitchImageTip1"));
                 return null;
@@ -900,9 +900,8 @@ namespace PictureViewer.ViewModels
         {
             ImageInfoModel[] childimagename = list.ToArray();
 
-            // Stepping past the last item wraps to 0, and -1 also moves to 0. With an empty list
-            // FileIndex becomes 0 and the array read throws, so callers must pass at least one
-            // item.
+            // Stepping past the last item wraps to 0, and -1 also moves to 0. An empty list (the
+            // opened file matched no pattern) is treated like a single item.
             if (FileIndex < childimagename.Length - 1)
             {
                 FileIndex++;
@@ -911,7 +910,7 @@ namespace PictureViewer.ViewModels
             {
                 FileIndex = 0;
             }
-            if (list.Count == 1)
+            if (list.Count <= 1)
             {
                 ShowInformationToastView(LanguageHelper.GetValue("SwitchImageTip1"));
                 return null;
@@ -1298,6 +1297,8 @@ namespace PictureViewer.ViewModels
             backImage.BeginInit();
             backImage.UriSource = new Uri(imageSource);
             backImage.EndInit();
+            // 加载失败可能发生在后台线程，冻结后界面线程才能使用
+            backImage.Freeze();
             ShowImage = backImage;
             // With the path cleared, actions that read showImagePath afterwards have no current
             // file. The warning stays for 3 seconds.
