@@ -188,6 +188,8 @@ namespace PictureViewer.ViewModels
             // written to it before the command runs.
             if (IsPlaying)
             {
+                // A running Fade or Push must not restart the timer when it completes.
+                this.timer.Tag = null;
                 this.timer.Stop();
                 return;
             }
@@ -202,6 +204,11 @@ namespace PictureViewer.ViewModels
             {
                 var fileArray = Directory.GetFiles(path, item, SearchOption.TopDirectoryOnly);
                 list.AddRange(fileArray);
+            }
+            // A starting file of an unlisted type, alone in its folder, is played by itself.
+            if (list.Count == 0)
+            {
+                list.Add(currentImagePath);
             }
             fileImagePath = list;
             // This is the starting file's position in the combined list, and both GetNextItem and
@@ -284,8 +291,7 @@ namespace PictureViewer.ViewModels
         public string GetPreviousItem(List<string> list)
         {
             var array = list.ToArray();
-            // With three files, index 0 wraps to 2. The list must hold at least one path, or
-            // indexing throws.
+            // With three files, index 0 wraps to 2. Init leaves at least one path in the list.
             if (this.fileIdex > 0)
             {
                 this.fileIdex--;
@@ -303,7 +309,7 @@ namespace PictureViewer.ViewModels
         public string GetNextItem(List<string> list)
         {
             var array = list.ToArray();
-            // With three files, index 2 wraps to 0. An empty list throws here in the same way.
+            // With three files, index 2 wraps to 0.
             if (this.fileIdex < array.Length - 1)
             {
                 this.fileIdex++;
