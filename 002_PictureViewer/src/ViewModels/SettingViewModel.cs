@@ -187,6 +187,10 @@ namespace PictureViewer.ViewModels
                 {
                     AppManager.Current.DataManager.LocalStore.Set("IsBootAutoRunApplication", true);
                 }
+                if (Torlavex.AppBase.StoreEx.TryGet(AppManager.Current.DataManager.LocalStore, "IsPersonalizedRecommendationsOpen", out bool isPersonalizedRecommendationsOpen))
+                {
+                    IsPersonalizedRecommendationsOpen = isPersonalizedRecommendationsOpen;
+                }
                 foreach (var item in FileExtensionsHelper.ExtDefaultApp_All)
                 {
                     Extensions.Add(new Models.FormatAssociation
@@ -206,9 +210,10 @@ namespace PictureViewer.ViewModels
                 {
                     IsAssociations = bool.Parse(isAssociationOpen);
                 }
-                // When the value is missing, the default joins every known extension, so all boxes
-                // start checked.
-                var associationStr = Microsoft.Win32.Registry.GetValue($@"HKEY_CURRENT_USER\SOFTWARE\TorlaVex\{AccountConfig.ProgIdPrefix}", "association", string.Join(",", FileExtensionsHelper.ExtDefaultApp_All))?.ToString();
+                // When the value or its key is missing, the default joins every known extension, so
+                // all boxes start checked.
+                var allAssociations = string.Join(",", FileExtensionsHelper.ExtDefaultApp_All);
+                var associationStr = Microsoft.Win32.Registry.GetValue($@"HKEY_CURRENT_USER\SOFTWARE\TorlaVex\{AccountConfig.ProgIdPrefix}", "association", allAssociations)?.ToString() ?? allAssociations;
                 var associations = associationStr.Split(',');
                 // An empty stored string splits into one empty entry, and the length test keeps
                 // that case from matching anything.
@@ -268,6 +273,7 @@ namespace PictureViewer.ViewModels
             AppManager.Current.DataManager.LocalStore.Set("ScrollWheelMode", ScrollWheelMode);
             AppManager.Current.DataManager.LocalStore.Set("IsSaveMianWindowSizeLocation", IsSaveMianWindowSizeLocation);
             AppManager.Current.DataManager.LocalStore.Set("IsBootAutoRunApplication", IsBootAutoRunApplication);
+            AppManager.Current.DataManager.LocalStore.Set("IsPersonalizedRecommendationsOpen", IsPersonalizedRecommendationsOpen);
             
             // Removing the saved bounds and window state means the main window opens at its
             // default placement next time.
