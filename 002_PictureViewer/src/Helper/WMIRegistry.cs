@@ -134,7 +134,8 @@ namespace PictureViewer.Helper
                 inputArgs["hDefKey"] = (uint)hive;
                 inputArgs["sSubKeyName"] = subKey;
                 inputArgs["sValueName"] = valueName;
-                inputArgs[parameterName] = value;
+                // A negative int or long is stored by its bits, as the unsigned DWORD or QWORD.
+                inputArgs[parameterName] = value is int i ? unchecked((uint)i) : value is long l ? unchecked((ulong)l) : value;
 
                 using (var result = registry.InvokeMethod(methodName, inputArgs, null))
                 {

@@ -23,7 +23,7 @@ namespace PictureViewer.ViewModels
         public RelayCommand NoMoreCommand { get; set; }
         /// <summary>
         /// Static, so all popups share one timer. Every constructor adds another tick handler to
-        /// it.
+        /// it, and closing the popup removes that handler and stops the timer.
         /// </summary>
         private static readonly DispatcherTimer _dispatcherTimer = new DispatcherTimer(DispatcherPriority.Render)
         {
@@ -42,6 +42,8 @@ namespace PictureViewer.ViewModels
         private void Close()
         {
             UserSpriteWindow.Instance.CloseWindow();
+            _dispatcherTimer.Tick -= DispatcherTimer_Tick;
+            _dispatcherTimer.Stop();
         }
 
         private void OpenVip(string Parameter)
@@ -49,6 +51,8 @@ namespace PictureViewer.ViewModels
             // The popup is closed before the VIP page opens. Parameter goes both to the report and
             // to OpenVIP.
             UserSpriteWindow.Instance.CloseWindow();
+            _dispatcherTimer.Tick -= DispatcherTimer_Tick;
+            _dispatcherTimer.Stop();
             AnalysisReportHelper.Report_OpenVipPage("福利界面", Parameter);
             PayHelper.OpenVIP(PurchaseSetMenu.VIP, Parameter,Application.Current .MainWindow);
         }
@@ -58,6 +62,8 @@ namespace PictureViewer.ViewModels
         private void NoMore()
         {
             UserSpriteWindow.Instance.CloseWindow();
+            _dispatcherTimer.Tick -= DispatcherTimer_Tick;
+            _dispatcherTimer.Stop();
             // Persists the opt-out under this key. The key string must match wherever the flag is
             // read.
             AppManager.Current.DataManager.LocalStore.TrySet("WelfareNomorePopUp", true);

@@ -81,6 +81,8 @@ public partial class FileAssociationsTipCountDown : Window
     }
     private void CloseDialog()
     {
+        // Closing or confirming early stops the countdown, so it never confirms again.
+        _timer?.Stop();
         // The CheckBox is not three-state, so IsChecked is never null here.
         if (cbShowAgain.IsChecked.Value)
         {

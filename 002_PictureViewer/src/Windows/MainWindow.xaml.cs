@@ -279,7 +279,7 @@ namespace PictureViewer.Windows
         //关联文件提示框
         private void ShowFileAssociationsTipDialog()
         {
-            var isAssociationOpenStr = Microsoft.Win32.Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\TorlaVex\\" + TorlaVex.Config.AccountConfig.ProgIdPrefix, "isAssociationOpen", "False")?.ToString();
+            var isAssociationOpenStr = Microsoft.Win32.Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\TorlaVex\\" + TorlaVex.Config.AccountConfig.ProgIdPrefix, "isAssociationOpen", "False")?.ToString() ?? "False";
             var associationJsonStr = Microsoft.Win32.Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\TorlaVex\\" + TorlaVex.Config.AccountConfig.ProgIdPrefix, "association", string.Empty)?.ToString();
             // Remind when associations are off or no association data is stored.
             if (isAssociationOpenStr.Equals("False") || string.IsNullOrEmpty(associationJsonStr))
@@ -481,7 +481,8 @@ namespace PictureViewer.Windows
             else if (newWidth > screenWidthLimit)
             {
                 Width = screenWidthLimit;
-                Left = newLeft + (Width - screenWidthLimit);
+                // 拖动左边时右边缘保持不动
+                Left = newLeft == Left ? newLeft : newLeft + (newWidth - screenWidthLimit);
             }
             if (newHeight >= MinHeight && newHeight <= screenHeightLimit)
             {
@@ -491,7 +492,7 @@ namespace PictureViewer.Windows
             else if (newHeight > screenHeightLimit)
             {
                 Height = screenHeightLimit;
-                Top = newTop + (Height - screenHeightLimit);
+                Top = newTop == Top ? newTop : newTop + (newHeight - screenHeightLimit);
             }
         }
 
