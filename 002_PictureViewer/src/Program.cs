@@ -22,11 +22,10 @@ public class Program
     public static void RunApplication(string[] args)
     {
         // The "uninstall" argument runs cleanup only. The normal single-instance startup below is
-        // never reached unless a cleanup step throws.
+        // never reached.
         if (args is not null && args.Length > 0 && args[0] == "uninstall")
         {
-            // Any exception is swallowed, which skips Environment.Exit, so a failed cleanup falls
-            // through into normal startup.
+            // A failed cleanup step ends the run with exit code 1 instead of starting the app.
             try
             {
                 // 停止&删除服务
@@ -65,6 +64,7 @@ public class Program
             }
             catch (Exception)
             {
+                Environment.Exit(1);
             }
         }
 

@@ -518,6 +518,7 @@ namespace PictureViewer
                             {
                                 Uninstall();
                                 ExitApp();
+                                return;
                             }
                         }
                     }

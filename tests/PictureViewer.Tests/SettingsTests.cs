@@ -26,7 +26,7 @@ namespace PictureViewer.Tests
         public void StartWithWindowsOnWritesTheRunValueAndOffRemovesIt()
         {
             Assert.True(SelfStartingHelper.SelfRunning(true));
-            Assert.Equal(Assembly.GetEntryAssembly().Location + " BootAutoRun", RunValue());
+            Assert.Equal("\"" + Assembly.GetEntryAssembly().Location + "\" BootAutoRun", RunValue());
             Assert.True(SelfStartingHelper.IsExistByReg());
 
             Assert.True(SelfStartingHelper.SelfRunning(false));

@@ -51,7 +51,7 @@ namespace PictureViewer.Helper
                 }
                 if (IsEnable)
                 {
-                    runKey.SetValue(regName, exePath + " BootAutoRun", RegistryValueKind.String);
+                    runKey.SetValue(regName, "\"" + exePath + "\" BootAutoRun", RegistryValueKind.String);
                     runKey.Close();
                 }
                 else
@@ -85,7 +85,7 @@ namespace PictureViewer.Helper
                     object value = runKey.GetValue(regName, RegistryValueKind.String);
                     // Only an exact match on path and argument counts, so a value pointing at
                     // another install location reads as absent.
-                    if (value != null && value.ToString().Equals(exePath + " BootAutoRun"))
+                    if (value != null && value.ToString().Equals("\"" + exePath + "\" BootAutoRun"))
                     {
                         return true;
                     }

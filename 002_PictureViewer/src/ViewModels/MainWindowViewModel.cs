@@ -313,8 +313,10 @@ namespace PictureViewer.ViewModels
             //初始化时，关联传过来的图片路径
             Messenger.Default.Register<string>(this, "ImagePath", ImagePathChanged);
             //侧边栏记忆的展开 or 折叠
-            AppManager.Current.DataManager.LocalStore.TryGet("SidebarStatus", out bool result);
-            SidebarStatus = result;
+            if (AppManager.Current.DataManager.LocalStore.TryGet("SidebarStatus", out bool result))
+            {
+                SidebarStatus = result;
+            }
         }
         
         private void OpenPrintDesignWindow()

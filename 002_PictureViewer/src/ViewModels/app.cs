@@ -32,8 +32,8 @@ namespace PictureViewer.ViewModels
     {
         /// <summary>
         /// Static, so every instance of this view model subscribes its Tick handler to the same
-        /// timer. The 41 ms interval gives about 24 updates a second, fast enough for the
-        /// millisecond digits in FourthNum to change visibly.
+        /// timer, and removes it when its window closes. The 41 ms interval gives about 24 updates a
+        /// second, fast enough for the millisecond digits in FourthNum to change visibly.
         /// </summary>
         static readonly DispatcherTimer _dispatcherTimer = new DispatcherTimer(DispatcherPriority.Render)
         {
@@ -157,6 +157,12 @@ namespace PictureViewer.ViewModels
         {
             _dispatcherTimer.Tick += _dispatcherTimer_Tick;
             _dispatcherTimer.Start();
+        }
+
+        public override void Unloaded()
+        {
+            base.Unloaded();
+            _dispatcherTimer.Tick -= _dispatcherTimer_Tick;
         }
 
         public override string WindowName => "挽留窗口";
