@@ -631,8 +631,8 @@ namespace PictureViewer.ViewModels
         private void OutputModifyImg()
         {
             ShowImageSource = modifyImgData.ToBitmapSource();
-            ImageWidth = (int)ShowImageSource.Width;
-            ImageHeight = (int)ShowImageSource.Height;
+            ImageWidth = (int)modifyImgData.Width;
+            ImageHeight = (int)modifyImgData.Height;
         }
 
         /// <summary>
@@ -822,6 +822,7 @@ namespace PictureViewer.ViewModels
                 {
                     AnalysisReportHelper.Report_General("ReturnToImageEditing");
 
+                    originalImageData?.Dispose();
                     originalImageData = new MagickImage(originalFilePath);
 
                     OriginalFilePath = originalFilePath;
