@@ -217,8 +217,10 @@ namespace PictureViewer.ViewModels
                 string OCRResult = string.Empty;
                 await Task.Run(async () =>
                 {
-                    // The image is encoded and sent from inside the dispatcher call because the
-                    // BitmapSource belongs to the UI thread and can only be read there.
+                    byte[] bytes = null;
+                    // The image is encoded inside the dispatcher call because the BitmapSource
+                    // belongs to the UI thread and can only be read there; it is sent from this
+                    // worker thread, so the window stays responsive during the request.
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         var bitmapImage = showImage as BitmapSource;
@@ -229,22 +231,25 @@ namespace PictureViewer.ViewModels
                                 PngBitmapEncoder encoder = new PngBitmapEncoder();
                                 encoder.Frames.Add(BitmapFrame.Create(bitmapImage));
                                 encoder.Save(stream);
-                                var bytes = stream.ToArray();
-                                var options = new Dictionary<string, object>
-                                {
-                                    { "paragraph", true }
-                                };
-                                int resultCode = 0;
-                                BaiduOCRInterfaceTool.RequestToOCRInterface(bytes, options, out OCRResult, out resultCode);
-                                // Any non-zero code replaces the result with a fixed failure
-                                // message, which is then shown like a normal result.
-                                if (resultCode != 0)
-                                {
-                                    OCRResult = "识别失败，请重试或联系客服";
-                                }
+                                bytes = stream.ToArray();
                             }
                         }
                     }).Task;
+                    if (bytes != null)
+                    {
+                        var options = new Dictionary<string, object>
+                        {
+                            { "paragraph", true }
+                        };
+                        int resultCode = 0;
+                        BaiduOCRInterfaceTool.RequestToOCRInterface(bytes, options, out OCRResult, out resultCode);
+                        // Any non-zero code replaces the result with a fixed failure
+                        // message, which is then shown like a normal result.
+                        if (resultCode != 0)
+                        {
+                            OCRResult = "识别失败，请重试或联系客服";
+                        }
+                    }
                 });
                 tbOcrContent.Text = OCRResult;
                 HasOcrContent = true;
