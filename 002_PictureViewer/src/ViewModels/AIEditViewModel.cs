@@ -545,9 +545,12 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                     // The Ali call returns a URL rather than image data. It is fetched and
                     // re-encoded as Base64 so every item stores the same form.
                     var downloadBase64 = await DownloadImageFromUrl(imageBase64);
-                    AddItem(downloadBase64, newFileName);
+                    if (downloadBase64 != null)
+                    {
+                        AddItem(downloadBase64, newFileName);
 
-                    ConsumptionTimes();
+                        ConsumptionTimes();
+                    }
                 }
                 else
                 {
@@ -585,10 +588,12 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 if (!string.IsNullOrEmpty(imageBase64))
                 {
                     var downloadBase64 = await DownloadImageFromUrl(imageBase64);
+                    if (downloadBase64 != null)
+                    {
+                        AddItem(downloadBase64, newFileName);
 
-                    AddItem(downloadBase64, newFileName);
-
-                    ConsumptionTimes();
+                        ConsumptionTimes();
+                    }
                 }
                 else
                 {
@@ -697,9 +702,12 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 if (!string.IsNullOrEmpty(imageBase64))
                 {
                     var downloadBase64 = await DownloadImageFromUrl(imageBase64);
-                    AddItem(downloadBase64);
+                    if (downloadBase64 != null)
+                    {
+                        AddItem(downloadBase64);
 
-                    ConsumptionTimes();
+                        ConsumptionTimes();
+                    }
                 }
                 else
                 {
@@ -799,12 +807,13 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
         // event comes from ConsumptionTimes.
         AnalysisReportHelper.SendAIImageEvent(SelectAIImageProcessing.ToString());
         // A free trial is checked before VIP status. While the stored count for this processing
-        // type is 0, any logged-in user may run it once without spending points.
+        // type is 0, any logged-in user may run it once without spending points, as long as a
+        // picture is selected (the callers read SelectImageItem right after this check).
         if (AppManager.Current.Account.IsLogin)
         {
             if (GetTrialCount() == 0)
             {
-                return true;
+                return SelectImageItem != null;
             }
 
             if (AppManager.Current.Account.User.IsVip)
@@ -882,6 +891,8 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
     {
         try
         {
+            // A loop still playing from an earlier call is stopped before its source is replaced.
+            _cancellationTokenSource?.Cancel();
             _cancellationTokenSource = new CancellationTokenSource();
             var token = _cancellationTokenSource.Token; // 创建CancellationToken
             Task.Run(() =>
@@ -982,17 +993,29 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
 
     private static async Task<string> DownloadImageFromUrl(string url)
     {
-        using (var client = new HttpClient())
+        try
         {
-            using (var response = await client.GetAsync(url))
+            using (var client = new HttpClient())
             {
-                using (var content = response.Content)
+                using (var response = await client.GetAsync(url))
                 {
-                    var bytes = await content.ReadAsByteArrayAsync();
-                    return Convert.ToBase64String(bytes);
+                    // A non-success status counts as failure, like any exception below, and
+                    // returns null, so an error body is never taken for the image.
+                    response.EnsureSuccessStatusCode();
+
+                    using (var content = response.Content)
+                    {
+                        var bytes = await content.ReadAsByteArrayAsync();
+                        return Convert.ToBase64String(bytes);
+                    }
                 }
             }
         }
+        catch (Exception e)
+        {
+        }
+
+        return null;
     }
 
     private static async Task<bool> DownloadVideoAsync(string videoUrl, string outputPath)
