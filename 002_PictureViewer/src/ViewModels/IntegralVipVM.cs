@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Torlavex.AppBase;
+using Torlavex.Common;
 using Torlavex.Models.App;
 using Torlavex.Server;
 using Torlavex.Server.Models;
@@ -142,6 +143,16 @@ namespace PictureViewer.ViewModels
             }
         }
 
+        /// <summary>
+        /// Called when the window closes: the countdown timer stops and the login handler is
+        /// removed, so the closed window's view model is no longer kept alive.
+        /// </summary>
+        public override void Unloaded()
+        {
+            _dispatcherTimer.Stop();
+            AppManager.Current.Account.LoginStateChanged -= Account_LoginStateChanged;
+        }
+
         void Close()
         {
             Window?.Close();
@@ -213,7 +224,7 @@ namespace PictureViewer.ViewModels
 
         private async Task LoadQRCode()
         {
-            if (!AppManager.Current.Account.IsLogin)
+            if (!AppManager.Current.Account.IsLogin || SelectedPurchaseItem == null)
                 return;
 
             // Every call creates a new server order for the current pack and pay type.
@@ -221,7 +232,17 @@ namespace PictureViewer.ViewModels
             order.GoodsId = SelectedPurchaseItem.StoreID;
             order.PayType = Category;
             IsIntermodal = true;
-            QRCode = (await AppManager.Current.Payment.CreateQrcodeOrderAsync(order, Window)).QrcodeImage;
+            try
+            {
+                QRCode = (await AppManager.Current.Payment.CreateQrcodeOrderAsync(order, Window)).QrcodeImage;
+            }
+            catch (Exception ex)
+            {
+                // The setters do not await this task, so a failed order is logged here, and the
+                // previous pack's QR code is cleared rather than left shown for the new selection.
+                QRCode = null;
+                TorlavexDev.Logger.Error(ex);
+            }
 
         }
 
