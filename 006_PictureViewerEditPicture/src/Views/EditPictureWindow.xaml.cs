@@ -59,6 +59,8 @@ namespace PictureViewer.EditPicture.Views
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            // The app-wide event would otherwise keep the closed window alive and keep calling it.
+            Torlavex.AppBase.AppManager.Current.Account.UserChanged -= Account_UserChanged;
 
             if (this.Owner != null)
             {
