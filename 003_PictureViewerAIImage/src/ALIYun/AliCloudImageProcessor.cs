@@ -71,7 +71,7 @@ namespace PictureViewer.AIImage.ALIYun
             }
             catch (TeaException error)
             {
-                AlibabaCloud.TeaUtil.Common.AssertAsString(error.Message);
+                Console.WriteLine(error.Message);
             }
             catch (Exception _error)
             {
@@ -118,7 +118,7 @@ namespace PictureViewer.AIImage.ALIYun
             }
             catch (TeaException error)
             {
-                AlibabaCloud.TeaUtil.Common.AssertAsString(error.Message);
+                Console.WriteLine(error.Message);
             }
             catch (Exception _error)
             {
@@ -182,7 +182,7 @@ namespace PictureViewer.AIImage.ALIYun
             }
             catch (TeaException error)
             {
-                AlibabaCloud.TeaUtil.Common.AssertAsString(error.Message);
+                Console.WriteLine(error.Message);
             }
             catch (Exception _error)
             {
@@ -226,7 +226,7 @@ namespace PictureViewer.AIImage.ALIYun
             }
             catch (TeaException error)
             {
-                AlibabaCloud.TeaUtil.Common.AssertAsString(error.Message);
+                Console.WriteLine(error.Message);
             }
             catch (Exception _error)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the AlibabaCloud SDK's Tea core (Tea.TeaException) and TeaUtil (RuntimeOptions, Common).
+// Stand-in for the AlibabaCloud SDK's Tea core (Tea.TeaException) and TeaUtil (RuntimeOptions).
 using System;
 using System.Collections.Generic;
 
@@ -12,21 +12,6 @@ namespace Tea
             : base(dict.TryGetValue("message", out var message) ? message?.ToString() : null)
         {
             Code = dict.TryGetValue("code", out var code) ? code?.ToString() : null;
-        }
-    }
-}
-
-namespace AlibabaCloud.TeaUtil
-{
-    public static class Common
-    {
-        public static string AssertAsString(object value)
-        {
-            if (value is string s)
-            {
-                return s;
-            }
-            throw new ArgumentException($"{value} is not a string");
         }
     }
 }
