@@ -233,8 +233,8 @@ namespace PictureViewer.ViewModels
             PrinterList = GetPrintList().ToObservableCollection();
             PaperSizeList = GetPaperSizeList().ToObservableCollection();
 
-            // If the default printer offers no A4 size, SelectPaperSize stays null.
-            SelectPaperSize = PaperSizeList.FirstOrDefault(x => x.Kind == PaperKind.A4);
+            // A4 when the default printer offers it, otherwise its first listed size.
+            SelectPaperSize = PaperSizeList.FirstOrDefault(x => x.Kind == PaperKind.A4) ?? PaperSizeList.FirstOrDefault();
             SelectPrinter = PrinterList.FirstOrDefault();
         }
         private void OnLoad(CADPictureBox pictureBox)
@@ -309,7 +309,8 @@ namespace PictureViewer.ViewModels
                 cADEditor.Image.Painter.Settings.IsShowLineWeight = false;
                 cADEditor.Image.Painter.Settings.TTFSmoothing = TTFSmoothing.HighQuality;
                 cADEditor.Image.IsWithoutMargins = true;
-                cADEditor.Image.Painter.Draw(g.Graphics, new RectangleF());
+                // Drawn where the preview shows it; the transform above scales the box to the page.
+                cADEditor.Image.Painter.Draw(g.Graphics, cADEditor.ImageRectangleF);
 
                 g.Graphics.ResetTransform();
                 // The whole drawing goes on a single page.
@@ -419,9 +420,9 @@ namespace PictureViewer.ViewModels
             {
                 RectangleF imageBaseSizeF;
                 var radio = cADEditor.ImageBaseSize.Width / cADEditor.ImageBaseSize.Height;
-                // Wide drawings fill the client width, others fill the height. Example: a 400x200
-                // base (radio 2) in a box 600 wide becomes 600x300.
-                if (radio > 1)
+                // Drawings wider than the box's own shape fill the client width, others fill the
+                // height. Example: a 400x200 base (radio 2) in a 600x424 box becomes 600x300.
+                if (radio > (float)cADPictureBox.ClientRectangle.Width / cADPictureBox.ClientRectangle.Height)
                 {
                     imageBaseSizeF = new RectangleF(0, 0, cADPictureBox.ClientRectangle.Width, cADPictureBox.ClientRectangle.Width / radio);
                 }
