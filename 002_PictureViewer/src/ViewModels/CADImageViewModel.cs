@@ -121,7 +121,7 @@ namespace PictureViewer.ViewModels
                 string shxpath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "shx");
                 if (Directory.Exists(shxpath))
                 {
-                    CADConst.SHXSearchPaths += shxpath;
+                    CADConst.SHXSearchPaths += (CADConst.SHXSearchPaths.Length > 0 ? ";" : "") + shxpath;
                 }
                 CADConst.DefaultSHXParameters.UseTTFFonts = false;
                 CADConst.DefaultSHXParameters.UseMultyTTFFonts = false;
