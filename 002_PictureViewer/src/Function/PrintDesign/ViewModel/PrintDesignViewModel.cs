@@ -439,7 +439,7 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
                 if (indexTmp >= PrintList.Count) {
                     CurrentPrintItem = PrintList.LastOrDefault();
                 } else {
-                    CurrentPrintItem = PrintList[indexTmp];
+                    CurrentPrintItem = PrintList[indexTmp - 1];
                 }
             }
         }
@@ -531,6 +531,7 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
         private void ClearPictureList()
         {
             PrintList.Clear();
+            CurrentPrintItem = null;
         }
 
 
