@@ -26,7 +26,7 @@ namespace PictureViewer.Function.PrintDesign.Beahvior
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var behavior = Interaction.GetBehaviors(d).OfType<SelectedItemBehavior>().FirstOrDefault();
+            var behavior = d as SelectedItemBehavior;
             if (behavior == null)
                 return;
             

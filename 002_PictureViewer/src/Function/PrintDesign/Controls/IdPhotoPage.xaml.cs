@@ -21,6 +21,10 @@ namespace PictureViewer.Function.PrintDesign.Controls
 
         private void IdPhotoPage_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            // Loaded comes again each time the page is put back into the visual tree; the tiles
+            // are added only once.
+            if (!IsFirstLoad) return;
+            IsFirstLoad = false;
             PrintDesignModel pdMdo = (PrintDesignModel)this.DataContext;
 
             // Orientation comes from the preview canvas, not the paper, so the same paper is laid

@@ -49,8 +49,11 @@ namespace PictureViewer.Function.PrintDesign.Controls
         public MainCanvas()
         {
             InitCanvas();
-
-
+            PreviewMouseLeftButtonDown += MainCanvas_PreviewMouseLeftButtonDown;
+            MouseDown += MainCanvas_MouseDown;
+            MouseMove += MainCanvas_MouseMove;
+            MouseUp += MainCanvas_MouseUp;
+            MouseWheel += MainCanvas_MouseWheel;
         }
 
         /// <summary>

@@ -118,6 +118,7 @@ namespace PictureViewer.Function.PrintDesign.Model
         public void UpdateDesignControl()
         {
             DesignControl = DesignUiHelper.GenerateDesignControl(this);
+            OnPropertiesChanged(nameof(DesignControl));
         }
 
         #region 打印水印
@@ -267,7 +268,7 @@ namespace PictureViewer.Function.PrintDesign.Model
         /// </summary>
         private void UpdateImageSource(object obj)
         {
-            string what = obj.ToString();
+            string what = obj?.ToString();
             if (string.IsNullOrEmpty(what))
             {
                 what = "";
