@@ -1,7 +1,10 @@
 using System;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using ImageMagick;
 using PictureViewer.Filter;
+using PictureViewer.Helper;
 using Xunit;
 
 namespace PictureViewer.Tests
@@ -162,6 +165,49 @@ namespace PictureViewer.Tests
                     Assert.NotEqual(0, image.Compare(before, ErrorMetric.RootMeanSquared));
                 }
             }
+        }
+
+        [Fact]
+        public void AnimatedGifReadsBackFrameByFrame()
+        {
+            // Colours from the encoder's 3-3-2 table, at random so the LZW table fills and restarts.
+            byte[] levels = { 0, 36, 72, 109, 145, 182, 218, 255 };
+            var random = new Random(1);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".gif");
+            var frames = new[] { new Bitmap(200, 150), new Bitmap(200, 150) };
+            var encoder = new AnimatedGifEncoder();
+            encoder.Start(path);
+            encoder.SetSize(200, 150);
+            encoder.SetDelay(500);
+            encoder.SetRepeat(0);
+            foreach (var frame in frames)
+            {
+                for (int y = 0; y < 150; y++)
+                {
+                    for (int x = 0; x < 200; x++)
+                    {
+                        frame.SetPixel(x, y, Color.FromArgb(levels[random.Next(8)], levels[random.Next(8)], random.Next(4) * 85));
+                    }
+                }
+                encoder.AddFrame(frame);
+            }
+            encoder.Finish();
+            using (var gif = new MagickImageCollection(path))
+            {
+                Assert.Equal(2, gif.Count);
+                Assert.Equal(0u, gif[0].AnimationIterations);
+                Assert.Equal(50u, gif[1].AnimationDelay);
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Equal(new uint[] { 200, 150 }, new[] { gif[i].Width, gif[i].Height });
+                    using (var pixels = gif[i].GetPixels())
+                    {
+                        Assert.All(pixels, p => Assert.Equal(frames[i].GetPixel(p.X, p.Y).ToArgb() & 0xFFFFFF,
+                            (int)(p.ToColor().R << 16 | p.ToColor().G << 8 | p.ToColor().B)));
+                    }
+                }
+            }
+            File.Delete(path);
         }
     }
 }
