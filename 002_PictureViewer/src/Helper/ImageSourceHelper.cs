@@ -135,6 +135,7 @@ namespace PictureViewer.Helper
         {
             MemoryStream stream = new MemoryStream();
             bmp.Save(stream, ImageFormat.Png);
+            stream.Position = 0;
             BitmapImage image = new BitmapImage();
             image.BeginInit();
             image.StreamSource = stream;
@@ -161,7 +162,10 @@ namespace PictureViewer.Helper
                 }
                 // Magick.NET decodes formats WPF has no codec for. A missing file or any read
                 // error gives null.
-                return new MagickImage(imagePath).ToBitmapSource();
+                using (MagickImage image = new MagickImage(imagePath))
+                {
+                    return image.ToBitmapSource();
+                }
             }
             catch (Exception)
             {
@@ -205,14 +209,13 @@ namespace PictureViewer.Helper
             {
                 return null;
             }
-            using (MemoryStream stream = new MemoryStream())
-            {
-                PngBitmapEncoder encoder = new PngBitmapEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
-                encoder.Save(stream);
-                stream.Position = 0;
-                return Image.FromStream(stream);
-            }
+            // The stream stays open: the image reads from it for as long as it lives.
+            MemoryStream stream = new MemoryStream();
+            PngBitmapEncoder encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
+            encoder.Save(stream);
+            stream.Position = 0;
+            return Image.FromStream(stream);
         }
 
         /// <summary>
