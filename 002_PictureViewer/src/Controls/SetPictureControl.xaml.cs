@@ -148,7 +148,7 @@ public partial class SetPictureControl : UserControl, INotifyPropertyChanged
         var setpicture = (SetPictureControl)d;
         // A grayscale copy is rebuilt every time the picture source changes, so the overlay always
         // matches the current picture.
-        var magickImage = LoadFromImageSourceHelper.LoadFromImageSource(setpicture.PictureImageSource);
+        using var magickImage = LoadFromImageSourceHelper.LoadFromImageSource(setpicture.PictureImageSource);
         magickImage.Grayscale();
         setpicture.GrayscalePictureImageSource = magickImage.ToBitmapSource();
     }
@@ -216,10 +216,11 @@ public ImageSource GrayscalePictureImageSource
 
         if (PropertiesName == "PictureTop")
         {
-            // Canvas.GetTop returns NaN when no top was set, so the model only ever receives a
+            // Relative to the white page, like the left. Canvas.GetTop returns NaN when no top was
+            // set and content.Height follows ContentGridHeight, so the model only ever receives a
             // real number.
-            if (double.IsNaN(Canvas.GetTop(SelectGrid))) return;
-            PictureCanvasTop = Canvas.GetTop(SelectGrid);
+            if (double.IsNaN(Canvas.GetTop(SelectGrid) - (content.Height - WhiteBackground.Height) / 2)) return;
+            PictureCanvasTop = Canvas.GetTop(SelectGrid) - (content.Height - WhiteBackground.Height) / 2;
             if (thisdataContext is not null) thisdataContext.PictureCanvasTop = PictureCanvasTop;
         }
 
@@ -436,7 +437,7 @@ public ImageSource GrayscalePictureImageSource
             {
                 if (e.LeftButton != MouseButtonState.Pressed)
                     if (mouse.Y + 30 >= top && mouse.Y >= 0 && mouse.Y - 30 <= bottom &&
-                        mouse.X <= content.ActualHeight)
+                        mouse.Y <= content.ActualHeight)
                     {
                         if (mouse.Y <= top)
                         {
