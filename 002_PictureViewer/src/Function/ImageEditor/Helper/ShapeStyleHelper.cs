@@ -48,10 +48,10 @@ namespace PictureViewer.Function.ImageEditor.Helper
             get => lineStyle;
             set
             {
-                // The current lineStyle is dereferenced before assignment, so the field must not
-                // be null. Setting null makes the next set throw NullReferenceException. The same
-                // holds for the other four setters.
-                ConstStyle.UpdateBrushSize(lineStyle.BrushSize);
+                // The new style's brush size becomes the shared one, so value must not be null;
+                // setting null throws NullReferenceException. The same holds for the other four
+                // setters.
+                ConstStyle.UpdateBrushSize(value.BrushSize);
                 SetValue(ref lineStyle, value);
             }
         }
@@ -65,7 +65,7 @@ namespace PictureViewer.Function.ImageEditor.Helper
             get => rectangleStyle;
             set
             {
-                ConstStyle.UpdateBrushSize(rectangleStyle.BrushSize);
+                ConstStyle.UpdateBrushSize(value.BrushSize);
                 SetValue(ref rectangleStyle, value);
             }
         }
@@ -79,7 +79,7 @@ namespace PictureViewer.Function.ImageEditor.Helper
             get => ellipseStyle;
             set
             {
-                ConstStyle.UpdateBrushSize(ellipseStyle.BrushSize);
+                ConstStyle.UpdateBrushSize(value.BrushSize);
                 SetValue(ref ellipseStyle, value);
             }
         }
@@ -93,7 +93,7 @@ namespace PictureViewer.Function.ImageEditor.Helper
             get => arrowStyle;
             set
             {
-                ConstStyle.UpdateBrushSize(arrowStyle.BrushSize);
+                ConstStyle.UpdateBrushSize(value.BrushSize);
                 SetValue(ref arrowStyle, value);
             }
         }
@@ -107,7 +107,7 @@ namespace PictureViewer.Function.ImageEditor.Helper
             get => inkStyle;
             set
             {
-                ConstStyle.UpdateBrushSize(inkStyle.BrushSize);
+                ConstStyle.UpdateBrushSize(value.BrushSize);
                 SetValue(ref inkStyle, value);
             }
         }

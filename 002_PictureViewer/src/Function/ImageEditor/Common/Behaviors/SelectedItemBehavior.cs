@@ -28,7 +28,7 @@ namespace PictureViewer.Function.ImageEditor.Common.Behaviors
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var behavior = Interaction.GetBehaviors(d).OfType<SelectedItemBehavior>().FirstOrDefault();
+            var behavior = d as SelectedItemBehavior;
             if (behavior is null)
             {
                 return;
