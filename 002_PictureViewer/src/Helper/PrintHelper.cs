@@ -25,10 +25,10 @@ namespace PictureViewer.Helper
         {
             Size renderSize = element.RenderSize;
             double width = imgWidth;
-            // Height follows the element's aspect ratio and is truncated. A 400x300 element at
-            // width 8 gives 6, drawn as 768x576 DIPs, which is 2400x1800 pixels; the rest of the
-            // bitmap stays blank.
-            double height = (int)(width * (renderSize.Height / renderSize.Width));
+            // Height follows the element's aspect ratio. A 400x300 element at width 8 gives 6,
+            // drawn as 768x576 DIPs, which is 2400x1800 pixels; the rest of the bitmap stays
+            // blank.
+            double height = width * (renderSize.Height / renderSize.Width);
             Rect rect = new Rect(new Size(width * 96d, height * 96d));
             DrawingVisual visual = new DrawingVisual();
             using (DrawingContext context = visual.RenderOpen())
