@@ -131,6 +131,17 @@ namespace PictureViewer.Tests
         }
 
         [Fact]
+        public void RenameBatchStopsAtATakenNameAndMarksThatFileFailed()
+        {
+            File.WriteAllText(Path.Combine(_out, "pic3.png"), "taken");
+            var vm = new RenameViewModel { NamePrefix = "pic", StartingNumber = "1", NumberInterval = "2", CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
+            foreach (var name in new[] { "x.png", "y.png", "z.png" }) vm.AddFile(Picture(name));
+
+            vm.OnExecute(vm.RenameModels.First());
+            Assert.Equal(new[] { TaskState.ExecuteSucceed, TaskState.ExecuteFailed, TaskState.Waiting }, vm.RenameModels.Select(m => m.TaskState).ToArray());
+        }
+
+        [Fact]
         public void ImagesToPdfOnePerPictureAndOneMerged()
         {
             var vm = new ToPdfViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };

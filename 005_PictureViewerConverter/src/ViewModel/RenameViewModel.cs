@@ -112,7 +112,8 @@ namespace PictureViewer.Converter.ViewModel
                     return;
                 }
 
-                if (int.TryParse(value, out int n))
+                // A zero step would give every file the same name.
+                if (int.TryParse(value, out int n) && n != 0)
                 {
                     _numberInterval = n.ToString();
                     this.RaisePropertyChanged(nameof(NumberInterval));
@@ -257,10 +258,11 @@ namespace PictureViewer.Converter.ViewModel
 
         /// <summary>
         /// Renames every item in RenameModels in list order, whatever model is passed. The model is
-        /// used only to mark failure.
+        /// marked failed only when the run fails before reaching any item.
         /// </summary>
         public override void OnExecute(RenameModel model)
         {
+            RenameModel current = model;
             try
             {
                 AnalysisReportHelper.Report_ConvertRelatedEvents($"重命名", "开始", "", "");
@@ -269,10 +271,12 @@ namespace PictureViewer.Converter.ViewModel
                 int index = int.Parse(this.NumberInterval);
                 int start = int.Parse(this.StartingNumber);
                 int tempIndex = 0;
-                // Each failure ends the whole loop. Files already handled stay copied or moved and
-                // marked succeeded, and the rest keep their earlier state.
+                // Each failure ends the whole loop and marks the failing item failed. Files already
+                // handled stay copied or moved and marked succeeded, and the rest keep their earlier
+                // state.
                 foreach (var item in RenameModels)
                 {
+                    current = item;
                     item.TaskState = TaskState.Executing;
                     item.Set_PvcValue();
 
@@ -307,8 +311,8 @@ namespace PictureViewer.Converter.ViewModel
             catch (Exception ex)
             {
                 AnalysisReportHelper.Report_ConvertRelatedEvents($"重命名", "结束", "异常", ex.Message);
-                model.Set_PvcCompleteState();
-                model.TaskState = TaskState.ExecuteFailed;
+                current.Set_PvcCompleteState();
+                current.TaskState = TaskState.ExecuteFailed;
             }
         }
 
