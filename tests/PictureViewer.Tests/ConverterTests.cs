@@ -73,6 +73,24 @@ namespace PictureViewer.Tests
         }
 
         [Fact]
+        public void FormatConversionWritesTheChosenQuality()
+        {
+            var vm = new FormatConversionViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out, SelectConvertSuffix = ConvertSuffix.JPG };
+            var path = Path.Combine(_dir, "q.png");
+            using (var image = new MagickImage("plasma:", new MagickReadSettings { Width = 400, Height = 300 })) image.Write(path);
+            vm.AddFile(path);
+            var model = vm.FormatConversionModels.Single();
+
+            var sizes = vm.ImageQualityModels.Select(quality =>
+            {
+                vm.SelectImageQualityModel = quality;
+                vm.OnExecute(model);
+                return new FileInfo(model.SaveFilePath).Length;
+            }).ToArray();
+            Assert.True(sizes[0] > sizes[1] && sizes[1] > sizes[2], string.Join(", ", sizes));
+        }
+
+        [Fact]
         public void CompressWritesASmallerFileWithEachMode()
         {
             var path = Path.Combine(_dir, "big.png");
@@ -110,6 +128,30 @@ namespace PictureViewer.Tests
             vm.CustomHeight = 40;
             vm.OnExecute(model);
             using (var sized = new MagickImage(model.SaveFilePath)) Assert.Equal((30u, 40u), (sized.Width, sized.Height));
+        }
+
+        [Fact]
+        public void ResizedGifKeepsAPartialFrameInPlace()
+        {
+            // The second frame stores only a 20 x 20 change at the bottom-right corner.
+            var path = Path.Combine(_dir, "anim.gif");
+            using (var frames = new MagickImageCollection())
+            {
+                frames.Add(new MagickImage(MagickColors.Red, 100, 100));
+                frames.Add(new MagickImage(MagickColors.Blue, 20, 20) { Page = new MagickGeometry(80, 80, 20, 20) });
+                frames.Write(path);
+            }
+            var vm = new ResizeViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out, SliderValue = 50 };
+            vm.AddFile(path);
+            var model = vm.ResizeModels.Single();
+
+            vm.OnExecute(model);
+            using var resized = new MagickImageCollection(model.SaveFilePath);
+            resized.Coalesce();
+            Assert.Equal((50u, 50u), (resized[1].Width, resized[1].Height));
+            using var pixels = resized[1].GetPixels();
+            Assert.Equal(MagickColors.Blue, pixels.GetPixel(45, 45).ToColor());
+            Assert.Equal(MagickColors.Red, pixels.GetPixel(30, 30).ToColor());
         }
 
         [Fact]
@@ -202,6 +244,9 @@ namespace PictureViewer.Tests
         {
             using var server = new OutsideServicesProgram();
             var vm = new ToWordViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
+            AppManager.Current.Account.SetUser(new User { Id = "test", IsVip = true });
+            try { vm.StartAllTask(); }
+            finally { AppManager.Current.Account.SetUser(null); }
             vm.AddFile(Picture("w1.png", text: "Hello one"));
             vm.AddFile(Picture("w2.png", text: "Second picture"));
 
@@ -214,6 +259,13 @@ namespace PictureViewer.Tests
             var doc = File.ReadAllText(Path.Combine(_out, "w1_等2个文件.doc"));
             Assert.StartsWith(@"{\rtf1", doc);
             Assert.Contains(@"Hello one\par Second picture", doc);
+
+            // A picture that cannot be read is not recognised, so it is the one that fails.
+            var broken = Path.Combine(_dir, "w3.png");
+            File.WriteAllText(broken, "not a picture");
+            vm.AddFile(broken);
+            vm.OnExecute(vm.ToWordModels.First());
+            Assert.Equal(new[] { TaskState.ExecuteSucceed, TaskState.ExecuteSucceed, TaskState.ExecuteFailed }, vm.ToWordModels.Select(m => m.TaskState).ToArray());
         }
 
         [Fact]

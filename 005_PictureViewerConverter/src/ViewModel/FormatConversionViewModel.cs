@@ -177,6 +177,16 @@ namespace PictureViewer.Converter.ViewModel
                 {
                     // Sharpening is applied to every conversion, whatever quality is selected.
                     orImage.AdaptiveSharpen();
+                    // Original keeps the encoder's quality; medium and low lower it.
+                    switch (this.SelectImageQualityModel.ImageQuality)
+                    {
+                        case ImageQualityEnum.Medium:
+                            orImage.Quality = 60;
+                            break;
+                        case ImageQualityEnum.Low:
+                            orImage.Quality = 30;
+                            break;
+                    }
                     // For any save folder type other than these two, SaveFilePath keeps its
                     // earlier value, and Write uses that value.
                     switch (this.CurrentSaveFolderType)

@@ -241,11 +241,13 @@ namespace PictureViewer.Converter.ViewModel
                 model.Set_PvcValue();
 
                 // GIFs are loaded as a collection so every frame is resized and written back; a
-                // single MagickImage would keep only the first frame.
+                // single MagickImage would keep only the first frame. Coalescing first makes each
+                // frame a whole picture, so frames stored as offset parts scale in place.
                 if (System.IO.Path.GetExtension(model.SourceFilePath).ToLowerInvariant() == ".gif")
                 {
                     using (MagickImageCollection images = new MagickImageCollection(model.SourceFilePath))
                     {
+                        images.Coalesce();
                         switch (SelectResizeTypeModel.ResizeType)
                         {
                             case ResizeTypeEnum.ProportionalScaling:

@@ -153,13 +153,17 @@ namespace PictureViewer.Converter.ViewModel
                 // only supplies the output name and folder.
                 foreach (var item in ToWordModels)
                 {
-                    model.TaskState = TaskState.Executing;
-                    model.Set_PvcValue();
-                    // When recognition fails for a picture, its RecognizeContent is left unchanged
-                    // and the run continues.
+                    item.TaskState = TaskState.Executing;
+                    item.Set_PvcValue();
+                    // When recognition fails for a picture, its RecognizeContent is left unchanged,
+                    // it is marked failed and the run continues.
                     if (BaiduOCRInterfaceTool.RequestToOCRInterface(item.BinaryData, opations, out string WordResult, out int WordsNum))
                     {
                         item.RecognizeContent = WordResult;
+                    }
+                    else
+                    {
+                        item.TaskState = TaskState.ExecuteFailed;
                     }
                 }
 
@@ -193,21 +197,30 @@ namespace PictureViewer.Converter.ViewModel
                         break;
                 }
 
-                // Every item is given the same output path and marked succeeded, including items
+                // Every item is given the same output path and marked succeeded, except items
                 // whose recognition returned false.
                 foreach (var item in ToWordModels)
                 {
                     item.SaveFilePath = savePath;
                     item.Set_PvcCompleteState();
-                    item.TaskState = TaskState.ExecuteSucceed;
+                    if (item.TaskState != TaskState.ExecuteFailed)
+                    {
+                        item.TaskState = TaskState.ExecuteSucceed;
+                    }
                 }
 
                 AnalysisReportHelper.Report_ConvertRelatedEvents("转WORD", "结束", "成功", "");
             }
             catch (Exception ex)
             {
-                // On an exception, only the passed model is marked failed.
+                // On an exception, the passed model and every picture still executing are marked
+                // failed.
                 AnalysisReportHelper.Report_ConvertRelatedEvents("转WORD", "结束", "异常", ex.Message);
+                foreach (var item in ToWordModels.Where(v => v.TaskState == TaskState.Executing))
+                {
+                    item.Set_PvcCompleteState();
+                    item.TaskState = TaskState.ExecuteFailed;
+                }
                 model.Set_PvcCompleteState();
                 model.TaskState = TaskState.ExecuteFailed;
             }
@@ -232,9 +245,11 @@ namespace PictureViewer.Converter.ViewModel
                 Main.OpenIntegralAction?.Invoke("VIP", "转WORD批量修改");
                 return;
             }
-            // First() throws on an empty list. That exception is not caught here, because this
-            // call sits outside OnExecute's try block.
-            OnExecute(ToWordModels.First());
+            // An empty list has nothing to recognise.
+            if (ToWordModels.Count() > 0)
+            {
+                OnExecute(ToWordModels.First());
+            }
         }
         #endregion
     }
