@@ -5,6 +5,7 @@ using System.Linq;
 using CADImport;
 using ImageMagick;
 using PictureViewer.Converter.Enums;
+using PictureViewer.Converter.Helper;
 using PictureViewer.Converter.ViewModel;
 using PictureViewer.Helper;
 using Xunit;
@@ -45,6 +46,14 @@ namespace PictureViewer.Tests
             Assert.Equal(Color.White.ToArgb(), png.GetPixel(0, 0).ToArgb());
             int dark = Enumerable.Range(0, png.Width).Count(x => png.GetPixel(x, png.Height / 2).GetBrightness() < 0.5);
             Assert.InRange(dark, 3, 12);
+
+            // SVG written over a longer file leaves none of its old bytes.
+            var svg = Path.Combine(_out, "plan.svg");
+            File.WriteAllText(svg, new string('x', 100000));
+            using var editor = new CADImport.CADImportControls.CADEditorControl();
+            editor.LoadFile(dxf);
+            Assert.True(CadHelper.SaveToFile(editor, svg));
+            Assert.EndsWith("</svg>", File.ReadAllText(svg).TrimEnd());
         }
 
         [Fact]

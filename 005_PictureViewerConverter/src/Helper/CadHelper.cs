@@ -93,9 +93,9 @@ namespace PictureViewer.Converter.Helper
                     case CADImport.FileFormat.SVG:
                         {
                             CADtoSVGFrame ex = new CADtoSVGFrame(cADEditor?.Image);
-                            // OpenOrCreate does not truncate, so a shorter SVG written over an
-                            // existing longer file leaves old bytes at its end.
-                            using (FileStream fs = new FileStream(fileName, FileMode.OpenOrCreate))
+                            // Create truncates, so no old bytes of an existing longer file stay at
+                            // the end.
+                            using (FileStream fs = new FileStream(fileName, FileMode.Create))
                             {
                                 StreamWriter sw = new StreamWriter(fs);
                                 ex.SaveToStream(sw.BaseStream);
