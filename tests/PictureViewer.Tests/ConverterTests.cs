@@ -214,7 +214,9 @@ namespace PictureViewer.Tests
             finally { AppManager.Current.Account.SetUser(null); }
             var merged = vm.ToPdfModels.First().SaveFilePath;
             Assert.Equal(Path.Combine(_out, "p1_3个文件合并.pdf"), merged);
-            Assert.Equal(3, new PdfReader(merged).NumberOfPages);
+            var mergedReader = new PdfReader(merged);
+            Assert.Equal(3, mergedReader.NumberOfPages);
+            Assert.Equal((100f, 200f), (mergedReader.GetPageSize(3).Width, mergedReader.GetPageSize(3).Height));
         }
 
         [Fact]
@@ -287,6 +289,9 @@ namespace PictureViewer.Tests
             using var server = new OutsideServicesProgram();
             var vm = new TranslateViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
             vm.AddFile(Picture("t.png", text: "Good morning"));
+            // Outside the app each entry shows its text key.
+            Assert.Equal(TranslateLanguage.el, vm.ToLanguage.Single(l => l.LanguageDesc == "Translation_Greek").Language);
+            Assert.Equal(TranslateLanguage.en, vm.ToLanguage.Single(l => l.LanguageDesc == "Translation_English").Language);
             vm.SelectToLanguageModel = vm.ToLanguage.Single(l => l.Language == TranslateLanguage.de);
 
             var model = vm.TranslateModels.Single();

@@ -282,7 +282,7 @@ namespace PictureViewer.Converter.ViewModel
                 {
                     // The conversion runs on a pool thread, but GetResult blocks the caller until
                     // it finishes. The steps below therefore always see the final result.
-                    // ToPdfSettings is the snapshot that StartAllTask built.
+                    // ToPdfSettings is the snapshot that StartSingleTask or StartAllTask built.
                     return Image2PDFHepler.Image2PDFConvert(model.SourceFilePath, model.SaveFilePath, ToPdfSettings);
                 }).GetAwaiter().GetResult();
 
