@@ -14,7 +14,7 @@ namespace PictureViewer.Converter.Helper
             List<string> fontList = new List<string>();
             // The collection reflects the fonts installed when the call runs, so each call
             // rebuilds the list.
-            InstalledFontCollection installedFontCollection = new InstalledFontCollection();
+            using InstalledFontCollection installedFontCollection = new InstalledFontCollection();
 
             // Get the array of FontFamily objects.
             foreach (System.Drawing.FontFamily fontFamily in installedFontCollection.Families)

@@ -91,10 +91,11 @@ namespace PictureViewer.Converter.Helper
             foreach (string imgPath in fileList)
             {
                 // Image.FromStream needs its stream kept open for the image's lifetime, and this
-                // stream is closed right after loading.
+                // stream is closed right after loading, so a copy made while it is open is kept.
                 using (FileStream fs = new FileStream(imgPath, FileMode.Open))
+                using (Image loaded = Image.FromStream(fs))
                 {
-                    images.Add(Image.FromStream(fs));
+                    images.Add(new Bitmap(loaded));
                 }
             }
 

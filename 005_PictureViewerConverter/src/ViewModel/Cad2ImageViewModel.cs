@@ -184,9 +184,9 @@ namespace PictureViewer.Converter.ViewModel
                         break;
                 }
 
-                // A fresh control is created per task, so no loaded drawing carries over from one
-                // file to the next.
-                CADEditorControl cadControl = new CADEditorControl();
+                // A fresh control is created per task and disposed after it, so no loaded drawing
+                // carries over from one file to the next.
+                using CADEditorControl cadControl = new CADEditorControl();
                 cadControl.LoadFile(model.SourceFilePath);
                 CadHelper.SaveToFile(cadControl, model.SaveFilePath, 1);
 

@@ -176,8 +176,8 @@ namespace PictureViewer.Converter.ViewModel
                     }
                 }
 
-                // The picture is loaded through an editor control and saved from it.
-                CADEditorControl drawing = new CADEditorControl();
+                // The picture is loaded through an editor control, saved from it and disposed.
+                using CADEditorControl drawing = new CADEditorControl();
                 drawing.LoadFile(model.SourceFilePath);
 
                 CadHelper.SaveToFile(drawing, model.SaveFilePath, 1);

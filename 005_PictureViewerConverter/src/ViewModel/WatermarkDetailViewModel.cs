@@ -419,7 +419,9 @@ namespace PictureViewer.Converter.ViewModel
                 Color color = (Color)ColorConverter.ConvertFromString(colorFont);
 
                 // The image is drawn at its pixel size as device-independent units. The render
-                // target below uses the same numbers, so the two line up.
+                // target below scales by its DPI over 96, so this scale undoes that and the two
+                // line up for a 72 or 300 dpi picture too.
+                drawingContext.PushTransform(new ScaleTransform(96 / originalImage.DpiX, 96 / originalImage.DpiY));
                 drawingContext.DrawImage
                     (originalImage, new Rect(0, 0, originalImage.PixelWidth, originalImage.PixelHeight));
 
@@ -468,6 +470,7 @@ namespace PictureViewer.Converter.ViewModel
                         }
                     }
                 }
+                drawingContext.Pop();
             }
 
             // Pbgra32 with the source DPI keeps the result the same size as the original when it
