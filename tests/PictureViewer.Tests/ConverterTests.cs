@@ -73,6 +73,24 @@ namespace PictureViewer.Tests
         }
 
         [Fact]
+        public void FormatConversionWritesTheChosenQuality()
+        {
+            var vm = new FormatConversionViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out, SelectConvertSuffix = ConvertSuffix.JPG };
+            var path = Path.Combine(_dir, "q.png");
+            using (var image = new MagickImage("plasma:", new MagickReadSettings { Width = 400, Height = 300 })) image.Write(path);
+            vm.AddFile(path);
+            var model = vm.FormatConversionModels.Single();
+
+            var sizes = vm.ImageQualityModels.Select(quality =>
+            {
+                vm.SelectImageQualityModel = quality;
+                vm.OnExecute(model);
+                return new FileInfo(model.SaveFilePath).Length;
+            }).ToArray();
+            Assert.True(sizes[0] > sizes[1] && sizes[1] > sizes[2], string.Join(", ", sizes));
+        }
+
+        [Fact]
         public void CompressWritesASmallerFileWithEachMode()
         {
             var path = Path.Combine(_dir, "big.png");
@@ -113,6 +131,30 @@ namespace PictureViewer.Tests
         }
 
         [Fact]
+        public void ResizedGifKeepsAPartialFrameInPlace()
+        {
+            // The second frame stores only a 20 x 20 change at the bottom-right corner.
+            var path = Path.Combine(_dir, "anim.gif");
+            using (var frames = new MagickImageCollection())
+            {
+                frames.Add(new MagickImage(MagickColors.Red, 100, 100));
+                frames.Add(new MagickImage(MagickColors.Blue, 20, 20) { Page = new MagickGeometry(80, 80, 20, 20) });
+                frames.Write(path);
+            }
+            var vm = new ResizeViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out, SliderValue = 50 };
+            vm.AddFile(path);
+            var model = vm.ResizeModels.Single();
+
+            vm.OnExecute(model);
+            using var resized = new MagickImageCollection(model.SaveFilePath);
+            resized.Coalesce();
+            Assert.Equal((50u, 50u), (resized[1].Width, resized[1].Height));
+            using var pixels = resized[1].GetPixels();
+            Assert.Equal(MagickColors.Blue, pixels.GetPixel(45, 45).ToColor());
+            Assert.Equal(MagickColors.Red, pixels.GetPixel(30, 30).ToColor());
+        }
+
+        [Fact]
         public void RenameNumbersABatch_CopiesToAFolder_MovesBesideTheSource()
         {
             var vm = new RenameViewModel { NamePrefix = "pic", StartingNumber = "1", NumberInterval = "2", CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
@@ -128,6 +170,17 @@ namespace PictureViewer.Tests
             vm.OnExecute(vm.RenameModels.First());
             Assert.All(sources, s => Assert.False(File.Exists(s)));
             Assert.Equal(new[] { "moved1.png", "moved3.png", "moved5.png" }, Directory.GetFiles(_dir).Select(Path.GetFileName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void RenameBatchStopsAtATakenNameAndMarksThatFileFailed()
+        {
+            File.WriteAllText(Path.Combine(_out, "pic3.png"), "taken");
+            var vm = new RenameViewModel { NamePrefix = "pic", StartingNumber = "1", NumberInterval = "2", CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
+            foreach (var name in new[] { "x.png", "y.png", "z.png" }) vm.AddFile(Picture(name));
+
+            vm.OnExecute(vm.RenameModels.First());
+            Assert.Equal(new[] { TaskState.ExecuteSucceed, TaskState.ExecuteFailed, TaskState.Waiting }, vm.RenameModels.Select(m => m.TaskState).ToArray());
         }
 
         [Fact]
@@ -161,7 +214,9 @@ namespace PictureViewer.Tests
             finally { AppManager.Current.Account.SetUser(null); }
             var merged = vm.ToPdfModels.First().SaveFilePath;
             Assert.Equal(Path.Combine(_out, "p1_3个文件合并.pdf"), merged);
-            Assert.Equal(3, new PdfReader(merged).NumberOfPages);
+            var mergedReader = new PdfReader(merged);
+            Assert.Equal(3, mergedReader.NumberOfPages);
+            Assert.Equal((100f, 200f), (mergedReader.GetPageSize(3).Width, mergedReader.GetPageSize(3).Height));
         }
 
         [Fact]
@@ -191,6 +246,9 @@ namespace PictureViewer.Tests
         {
             using var server = new OutsideServicesProgram();
             var vm = new ToWordViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
+            AppManager.Current.Account.SetUser(new User { Id = "test", IsVip = true });
+            try { vm.StartAllTask(); }
+            finally { AppManager.Current.Account.SetUser(null); }
             vm.AddFile(Picture("w1.png", text: "Hello one"));
             vm.AddFile(Picture("w2.png", text: "Second picture"));
 
@@ -203,6 +261,13 @@ namespace PictureViewer.Tests
             var doc = File.ReadAllText(Path.Combine(_out, "w1_等2个文件.doc"));
             Assert.StartsWith(@"{\rtf1", doc);
             Assert.Contains(@"Hello one\par Second picture", doc);
+
+            // A picture that cannot be read is not recognised, so it is the one that fails.
+            var broken = Path.Combine(_dir, "w3.png");
+            File.WriteAllText(broken, "not a picture");
+            vm.AddFile(broken);
+            vm.OnExecute(vm.ToWordModels.First());
+            Assert.Equal(new[] { TaskState.ExecuteSucceed, TaskState.ExecuteSucceed, TaskState.ExecuteFailed }, vm.ToWordModels.Select(m => m.TaskState).ToArray());
         }
 
         [Fact]
@@ -224,6 +289,9 @@ namespace PictureViewer.Tests
             using var server = new OutsideServicesProgram();
             var vm = new TranslateViewModel { CurrentSaveFolderType = SaveFolderEnum.Custom, SaveCustomPath = _out };
             vm.AddFile(Picture("t.png", text: "Good morning"));
+            // Outside the app each entry shows its text key.
+            Assert.Equal(TranslateLanguage.el, vm.ToLanguage.Single(l => l.LanguageDesc == "Translation_Greek").Language);
+            Assert.Equal(TranslateLanguage.en, vm.ToLanguage.Single(l => l.LanguageDesc == "Translation_English").Language);
             vm.SelectToLanguageModel = vm.ToLanguage.Single(l => l.Language == TranslateLanguage.de);
 
             var model = vm.TranslateModels.Single();
