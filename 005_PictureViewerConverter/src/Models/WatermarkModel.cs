@@ -15,7 +15,13 @@ namespace PictureViewer.Converter.Models
             // Disposed when the constructor ends; only the converted bitmap source is kept.
             using var image = new MagickImage(path);
             ShowImage = image.ToBitmapSource();
+            OriginalImage = ShowImage;
         }
+
+        /// <summary>
+        /// The picture as opened; the watermark preview is always drawn on it.
+        /// </summary>
+        public ImageSource OriginalImage { get; }
 
 
         public ImageSource ShowImage { get => _showImage; set { _showImage = value; RaisePropertyChanged(); } }

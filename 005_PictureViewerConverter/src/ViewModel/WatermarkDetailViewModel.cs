@@ -90,8 +90,8 @@ namespace PictureViewer.Converter.ViewModel
                 //为空重显示原图
                 if (String.IsNullOrEmpty(value))
                 {
-                    // Empty text shows the model's stored image as it is, with no watermark drawn.
-                    ShowImage = CurrentWatermarkModel.ShowImage as BitmapSource;
+                    // Empty text shows the model's original image, with no watermark drawn.
+                    ShowImage = CurrentWatermarkModel.OriginalImage as BitmapSource;
                 }
                 else
                 {
@@ -287,7 +287,7 @@ namespace PictureViewer.Converter.ViewModel
         private void NextImage()
         {
             // Both bounds stop navigation at the ends. The current preview is written into the
-            // model first, so its watermark becomes part of that model's base image.
+            // model first, so its watermark is kept for saving; the model's original stays the base.
             if (CurrentModelIndex == WatermarkModels.Count() - 1)
             {
                 return;
@@ -319,8 +319,8 @@ namespace PictureViewer.Converter.ViewModel
 
         private void CancelModification()
         {
-            // Cancel returns the preview to the last stored image without closing the window.
-            ShowImage = CurrentWatermarkModel.ShowImage as BitmapSource;
+            // Cancel returns the preview to the original image without closing the window.
+            ShowImage = CurrentWatermarkModel.OriginalImage as BitmapSource;
         }
 
         private void ChangeWatermarkPosition(WatermarkPositionEnum watermarkPosition)
@@ -384,12 +384,12 @@ namespace PictureViewer.Converter.ViewModel
         /// </summary>
         public void ChangeImageParameter()
         {
-            // The watermark is always drawn on the model's stored image, not on the current
-            // preview, so changing the size from 36 to 48 replaces the text instead of layering a
+            // The watermark is always drawn on the model's original image, not on the current
+            // preview or the stored one, so changing the size from 36 to 48 replaces the text instead of layering a
             // second copy.
             if (CurrentWatermarkModel != null)
             {
-                var current = CurrentWatermarkModel.ShowImage as BitmapSource;
+                var current = CurrentWatermarkModel.OriginalImage as BitmapSource;
 
                 ShowImage = AddWatermark
                     (
