@@ -34,14 +34,11 @@ namespace PictureViewer.Analysis
             });
         }
 
-        /// <summary>
-        /// Although the parameter is named type, its value is reported under the key ImagePath.
-        /// </summary>
-        public static void Report_OpenImagePath(string type)
+        public static void Report_OpenImagePath(string imagePath)
         {
             SendCustomEvent("OpenImagePath", new Dictionary<string, object>()
             {
-                {"ImagePath",type}
+                {"ImagePath",imagePath}
             });
         }
 
@@ -279,7 +276,7 @@ namespace PictureViewer.Analysis
 
         //格式转换相关的统计
 
-        public static void Report_ConvertRelatedEvents(string functionType, string acitonType = "", string isSuccess = "", string ex = "")
+        public static void Report_ConvertRelatedEvents(string functionType, string actionType = "", string isSuccess = "", string ex = "")
         {
             AppManager.Current.Analysis.SendEvent(new CustomEventData
             {
@@ -287,7 +284,7 @@ namespace PictureViewer.Analysis
                 Params = new CustomEventParams
                 {
                     {"FunctionType", functionType},
-                    {"AcitonType", acitonType},
+                    {"AcitonType", actionType},
                     {"IsSuccess", isSuccess},
                     {"Exception", ex},
                 }
