@@ -29,7 +29,7 @@ namespace PictureViewer.AIImage.ALIYun
                 AccessKeyId = AccessKeyId,
                 AccessKeySecret = AccessKeySecret,
 
-                Endpoint = $"imageenhan.cn-shanghai.aliyuncs.com",
+                Endpoint = "imageenhan.cn-shanghai.aliyuncs.com",
             };
             return new Client(config);
         }
@@ -44,7 +44,7 @@ namespace PictureViewer.AIImage.ALIYun
 
                 EnhanceImageColorAdvanceRequest enhanceImageColorAdvanceRequest = new EnhanceImageColorAdvanceRequest();
 
-                FileUtils fileUtils = FileUtils.getInstance($"{AccessKeyId}", $"{AccessKeySecret}");
+                FileUtils fileUtils = FileUtils.getInstance(AccessKeyId, AccessKeySecret);
 
                 // Null or invalid base64 throws here, before any upload. The general catch below
                 // then turns it into a null result.
@@ -100,7 +100,7 @@ namespace PictureViewer.AIImage.ALIYun
                 byte[] imageBytes = Convert.FromBase64String(base64);
                 using (MemoryStream memoryStream = new MemoryStream(imageBytes))
                 {
-                    FileUtils fileUtils = FileUtils.getInstance($"{AccessKeyId}", $"{AccessKeySecret}");
+                    FileUtils fileUtils = FileUtils.getInstance(AccessKeyId, AccessKeySecret);
                     string imgPath = fileUtils.Upload(filename, memoryStream);
 
                     MakeSuperResolutionImageRequest makeSuperResolutionImageRequest = new MakeSuperResolutionImageRequest
@@ -141,7 +141,7 @@ namespace PictureViewer.AIImage.ALIYun
             var runtime = new AlibabaCloud.TeaUtil.Models.RuntimeOptions();
             try
             {
-                FileUtils fileUtils = FileUtils.getInstance($"{AccessKeyId}", $"{AccessKeySecret}");
+                FileUtils fileUtils = FileUtils.getInstance(AccessKeyId, AccessKeySecret);
                 string imgPath = fileUtils.Upload(path);
 
                 RemoveImageWatermarkRequest removeImageWatermarkRequest = new RemoveImageWatermarkRequest
@@ -164,7 +164,7 @@ namespace PictureViewer.AIImage.ALIYun
             {
                 Client client = CreateClient();
 
-                FileUtils fileUtils = FileUtils.getInstance($"{AccessKeyId}", $"{AccessKeySecret}");
+                FileUtils fileUtils = FileUtils.getInstance(AccessKeyId, AccessKeySecret);
                 byte[] imageBytes = Convert.FromBase64String(base64);
                 using (MemoryStream memoryStream = new MemoryStream(imageBytes))
                 {
@@ -207,7 +207,7 @@ namespace PictureViewer.AIImage.ALIYun
 
                 ImitatePhotoStyleRequest imitatePhotoStyleRequest = new ImitatePhotoStyleRequest();
 
-                FileUtils fileUtils = FileUtils.getInstance($"{AccessKeyId}", $"{AccessKeySecret}");
+                FileUtils fileUtils = FileUtils.getInstance(AccessKeyId, AccessKeySecret);
                 // If the style upload fails, the method stops before the photo is decoded or
                 // uploaded.
                 string styleUrl = fileUtils.Upload(stylePath);
@@ -251,7 +251,7 @@ namespace PictureViewer.AIImage.ALIYun
             try
             {
                 Client client = CreateClient();
-                FileUtils fileUtils = FileUtils.getInstance($"{AccessKeyId}", $"{AccessKeySecret}");
+                FileUtils fileUtils = FileUtils.getInstance(AccessKeyId, AccessKeySecret);
 
                 byte[] imageBytes = Convert.FromBase64String(base64);
                 using (MemoryStream memoryStream = new MemoryStream(imageBytes))

@@ -28,10 +28,10 @@ namespace PictureViewer.AIImage.ALIYun
         /// </summary>
         public async Task<string> GetAccessToken()
         {
-            var request = new RestRequest($"/oauth/2.0/token", Method.Post);
+            var request = new RestRequest("/oauth/2.0/token", Method.Post);
             request.AddParameter("grant_type", "client_credentials");
-            request.AddParameter("client_id", $"{AccessKeyId}");
-            request.AddParameter("client_secret", $"{AccessKeySecret}");
+            request.AddParameter("client_id", AccessKeyId);
+            request.AddParameter("client_secret", AccessKeySecret);
             var response = await _RestClient.ExecuteAsync(request);
             dynamic responseData = JsonConvert.DeserializeObject(response.Content);
             string accessToken = responseData.access_token.ToString();
