@@ -30,7 +30,7 @@ namespace PictureViewer.EditPicture.Views
         {
             InitializeComponent();
             this.Loaded += EditPictureWindow_Loaded;
-            SelectedIndexChanged = new Action<EditPictureType>(SelectedIndexChangedHandler);
+            SelectedIndexChanged = SelectedIndexChangedHandler;
             // Runs again whenever the account changes, so the capture setting follows the current
             // user.
             Torlavex.AppBase.AppManager.Current.Account.UserChanged+=Account_UserChanged;
