@@ -22,9 +22,9 @@ namespace Uninstall
             CommandArgs.TryParseFrom(e.Args);
 
             AppInfo.Instance.InitializeData();
-            // p is null when the product has no uninstall entry. In that case the setup branch
+            // productInfo is null when the product has no uninstall entry. In that case the setup branch
             // still installs the service but writes no registry values.
-            var p = RegistryHelper.GetProductInfo(AppInfo.Instance.ProductCode, AppInfo.Instance.RegistryHive, AppInfo.Instance.RegistryView);
+            var productInfo = RegistryHelper.GetProductInfo(AppInfo.Instance.ProductCode, AppInfo.Instance.RegistryHive, AppInfo.Instance.RegistryView);
 
             // In setup mode no pages or actions are registered and the app shuts down at once.
             // Every failure inside this block is swallowed, so the shutdown is still reached.
@@ -34,9 +34,9 @@ namespace Uninstall
                 {
                     WinServiceInstallerHelper.Instance.Install();
 
-                    if (p != null)
+                    if (productInfo != null)
                     {
-                        var productLocation = p?.InstallLocation;
+                        var productLocation = productInfo?.InstallLocation;
 
                         // All four values launch the main executable with the UninstallVIP
                         // argument rather than this uninstaller.
