@@ -61,14 +61,14 @@ namespace Uninstall.ViewModels
         /// <returns></returns>
         private async Task<bool> ShowConfigMsgToastAsync()
         {
-            var buttons = await Dialog.Show<UninstallInform>("MainWindow")
+            var confirmed = await Dialog.Show<UninstallInform>("MainWindow")
            .Initialize<UninstallInfomatVM>(v => { })
            .GetResultAsync<bool>();
-            if (buttons)
+            if (confirmed)
             {
                 UninstallProgressVm.Instance.Uninstall();
             }
-            return buttons;
+            return confirmed;
         }
         public virtual void Next()
         {
