@@ -61,9 +61,9 @@ namespace Uninstall.ViewModels
                     paths = paths.Select(p => Path.Combine(p, "Programs", folder)).ToArray();
                 }
 
-                foreach (var desktopPath in paths)
+                foreach (var menuPath in paths)
                 {
-                    FileHelper.TryDeleteFile(Path.Combine(desktopPath, shortcutName));
+                    FileHelper.TryDeleteFile(Path.Combine(menuPath, shortcutName));
                 }
 
                 // True does not mean a shortcut existed or was removed.
