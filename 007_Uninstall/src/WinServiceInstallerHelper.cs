@@ -66,9 +66,9 @@ namespace Uninstall
                             {
                                 installConfig.Sem_CreativeId = creativeid;
                             }
-                            if (dictionary.TryGetValue("keywordId", out string keyword))
+                            if (dictionary.TryGetValue("keywordId", out string keywordId))
                             {
-                                installConfig.Sem_Kid = keyword;
+                                installConfig.Sem_Kid = keywordId;
                             }
                             if (dictionary.TryGetValue("groupid", out string groupId))
                             {
