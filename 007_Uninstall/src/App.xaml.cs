@@ -55,7 +55,7 @@ namespace Uninstall
 
                         // The key name is the product name, a space, then the version, so a
                         // different version writes to a different key.
-                        RegistryHelper.TrySetValue($"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{AppInfo.Instance.ProductName} {AppInfo.Instance.ProductVersion}",
+                        RegistryHelper.TrySetValue($"{RegistryHelper.UninstallKey}{AppInfo.Instance.ProductName} {AppInfo.Instance.ProductVersion}",
                         installs,
                         AppInfo.Instance.RegistryHive,
                         AppInfo.Instance.RegistryView);
