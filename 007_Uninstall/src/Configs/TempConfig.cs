@@ -144,7 +144,7 @@ namespace Uninstall.Configs
                     // parse. A null value throws in Enum.Parse and falls to the default.
                     if (int.TryParse(value, out int r))
                         return (T)Enum.ToObject(type, r);
-                    return (T)Enum.Parse(type, value.ToString());
+                    return (T)Enum.Parse(type, value);
                 }
                 // A null or unconvertible value throws here, and the catch returns defaultValue.
                 return (T)Convert.ChangeType(value, type);
