@@ -10,8 +10,7 @@ namespace PictureViewer.Helper
     public class WMIRegistry : IDisposable
     {
         /// <summary>
-        /// SUCCESS and KEY_NOT_FOUND are StdRegProv return codes. Only the enumeration methods
-        /// compare against them; the other methods test against 0 directly.
+        /// SUCCESS and KEY_NOT_FOUND are StdRegProv return codes.
         /// </summary>
         private const uint SUCCESS = 0;
         private const uint KEY_NOT_FOUND = 2;
@@ -51,7 +50,7 @@ namespace PictureViewer.Helper
                 using (var result = registry.InvokeMethod("CreateKey", inputArgs, null))
                 {
                     // Any nonzero return code, whatever its cause, is reported only as false.
-                    return ((uint)result.Properties["ReturnValue"].Value == 0);
+                    return ((uint)result.Properties["ReturnValue"].Value == SUCCESS);
                 }
             }
         }
@@ -70,7 +69,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("DeleteKey", inputArgs, null))
                 {
-                    return ((uint)result.Properties["ReturnValue"].Value == 0);
+                    return ((uint)result.Properties["ReturnValue"].Value == SUCCESS);
                 }
             }
         }
@@ -139,7 +138,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod(methodName, inputArgs, null))
                 {
-                    return ((uint)result.Properties["ReturnValue"].Value == 0);
+                    return ((uint)result.Properties["ReturnValue"].Value == SUCCESS);
                 }
             }
         }
@@ -166,7 +165,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("GetStringValue", inputArgs, null))
                 {
-                    if (((uint)result.Properties["ReturnValue"].Value == 0) && (result.Properties["sValue"].Value != null))
+                    if (((uint)result.Properties["ReturnValue"].Value == SUCCESS) && (result.Properties["sValue"].Value != null))
                     {
                         return (string)result.Properties["sValue"].Value;
                     }
@@ -182,7 +181,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("GetDWORDValue", inputArgs, null))
                 {
-                    if (((uint)result.Properties["ReturnValue"].Value == 0) && (result.Properties["uValue"].Value != null))
+                    if (((uint)result.Properties["ReturnValue"].Value == SUCCESS) && (result.Properties["uValue"].Value != null))
                     {
                         // A DWORD always comes back as uint and a QWORD as ulong, whatever type
                         // stored it. An int 5 written through SetValue reads back as uint 5.
@@ -200,7 +199,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("GetQWORDValue", inputArgs, null))
                 {
-                    if (((uint)result.Properties["ReturnValue"].Value == 0) && (result.Properties["uValue"].Value != null))
+                    if (((uint)result.Properties["ReturnValue"].Value == SUCCESS) && (result.Properties["uValue"].Value != null))
                     {
                         return (ulong)result.Properties["uValue"].Value;
                     }
@@ -216,7 +215,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("GetBinaryValue", inputArgs, null))
                 {
-                    if (((uint)result.Properties["ReturnValue"].Value == 0) && (result.Properties["uValue"].Value != null))
+                    if (((uint)result.Properties["ReturnValue"].Value == SUCCESS) && (result.Properties["uValue"].Value != null))
                     {
                         return (byte[])result.Properties["uValue"].Value;
                     }
@@ -232,7 +231,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("GetExpandedStringValue", inputArgs, null))
                 {
-                    if (((uint)result.Properties["ReturnValue"].Value == 0) && (result.Properties["sValue"].Value != null))
+                    if (((uint)result.Properties["ReturnValue"].Value == SUCCESS) && (result.Properties["sValue"].Value != null))
                     {
                         return (string)result.Properties["sValue"].Value;
                     }
@@ -248,7 +247,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("GetMultiStringValue", inputArgs, null))
                 {
-                    if (((uint)result.Properties["ReturnValue"].Value == 0) && (result.Properties["sValue"].Value != null))
+                    if (((uint)result.Properties["ReturnValue"].Value == SUCCESS) && (result.Properties["sValue"].Value != null))
                     {
                         return (string[])result.Properties["sValue"].Value;
                     }
@@ -276,7 +275,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("DeleteValue", inputArgs, null))
                 {
-                    return ((uint)result.Properties["ReturnValue"].Value == 0);
+                    return ((uint)result.Properties["ReturnValue"].Value == SUCCESS);
                 }
             }
         }
@@ -296,7 +295,7 @@ namespace PictureViewer.Helper
 
                 using (var result = registry.InvokeMethod("EnumKey", inputArgs, null))
                 {
-                    return ((uint)result.Properties["ReturnValue"].Value == 0);
+                    return ((uint)result.Properties["ReturnValue"].Value == SUCCESS);
                 }
             }
         }
