@@ -98,7 +98,7 @@ namespace PictureViewer.Helper
             }
         }
 
-        private static bool AddScheduledTask(string appID, string appNamePath, string remark, string data1 = null)
+        private static bool AddScheduledTask(string appID, string appNamePath, string remark, string arguments = null)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace PictureViewer.Helper
                     // register. Otherwise registration throws and false is returned.
                     definition.Principal.RunLevel = TaskRunLevel.Highest;
                     definition.Triggers.Add(new LogonTrigger());
-                    definition.Actions.Add(new ExecAction(appNamePath, data1, null));
+                    definition.Actions.Add(new ExecAction(appNamePath, arguments, null));
                     // Both battery flags are off, so the task also starts on a laptop running on
                     // battery.
                     definition.Settings.StopIfGoingOnBatteries = false;
