@@ -291,18 +291,18 @@ namespace PictureViewer
                     mergedDictionaries.Add(item);
                 }
                 var requestedCulture = $"pack://application:,,,/PictureViewer;component/Languages/{SettingService.Instance.Language}.xaml";
-                var app = mergedDictionaries.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
-                if (app == null)
+                var languageDictionary = mergedDictionaries.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
+                if (languageDictionary == null)
                 {
                     requestedCulture = "pack://application:,,,/PictureViewer;component/Languages/en-US.xaml";
-                    app = mergedDictionaries.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
+                    languageDictionary = mergedDictionaries.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
                 }
                 // Remove then re-add moves the chosen language dictionary to the end of
                 // MergedDictionaries. WPF looks up keys from the last merged dictionary first, so
                 // its strings override those in the earlier ones. For example, culture "zh-CN"
                 // looks for Languages/zh-CN.xaml and falls back to Languages/en-US.xaml.
-                Application.Current.Resources.MergedDictionaries.Remove(app);
-                Application.Current.Resources.MergedDictionaries.Add(app);
+                Application.Current.Resources.MergedDictionaries.Remove(languageDictionary);
+                Application.Current.Resources.MergedDictionaries.Add(languageDictionary);
             }
             catch (System.Exception ex)
             {
