@@ -421,7 +421,6 @@ namespace PictureViewer
 
         private async void Main_Loaded(object sender, RoutedEventArgs e)
         {
-            var args = Environment.GetCommandLineArgs();
             if (Args.Length != 0)
             {
                 await ViewModelLocator.Instance.DefaultView.LoadedFile(Args);

@@ -241,7 +241,6 @@ namespace PictureViewer.Windows
             {
                 return true;
             }
-            var handle = source.Handle;
             var targetBounds = GetScreenBounds(target);
             // Overlapping any screen by any amount counts as visible.
             return !System.Windows.Forms.Screen.AllScreens.Any(x => x.Bounds.IntersectsWith(targetBounds));
