@@ -178,9 +178,9 @@ namespace PictureViewer.Windows
         /// </summary>
         private void SaveWindowSizeLocation()
         {
-            if (AppManager.Current.DataManager.LocalStore.TryGet("IsSaveMianWindowSizeLocation", out bool _isSaveMainWindowSizeLocation))
+            if (AppManager.Current.DataManager.LocalStore.TryGet("IsSaveMianWindowSizeLocation", out bool isSaveMainWindowSizeLocation))
             {
-                if (_isSaveMainWindowSizeLocation)
+                if (isSaveMainWindowSizeLocation)
                 {
                     // RestoreBounds, not Left/Top/Width/Height, so a maximized window stores its
                     // normal size.
@@ -202,22 +202,22 @@ namespace PictureViewer.Windows
         /// </summary>
         private void SetWindowSizeLocation()
         {
-            AppManager.Current.DataManager.LocalStore.TryGet("MianWindowRestoreBounds", out Rect MianWindowRestoreBounds);
+            AppManager.Current.DataManager.LocalStore.TryGet("MianWindowRestoreBounds", out Rect savedBounds);
             // Only a stored rect with non-zero X, width and height is applied. Otherwise the XAML
             // size with CenterScreen stays.
-            if (MianWindowRestoreBounds.X != 0 && MianWindowRestoreBounds.X != 0 && MianWindowRestoreBounds.Width != 0 && MianWindowRestoreBounds.Height != 0)
+            if (savedBounds.X != 0 && savedBounds.X != 0 && savedBounds.Width != 0 && savedBounds.Height != 0)
             {
-                AppManager.Current.DataManager.LocalStore.TryGet("MainWindowState", out WindowState MainWindowState);
+                AppManager.Current.DataManager.LocalStore.TryGet("MainWindowState", out WindowState savedWindowState);
                 // Manual, so the saved Left/Top decide placement instead of centring.
                 WindowStartupLocation = WindowStartupLocation.Manual;
-                Left = MianWindowRestoreBounds.Left;
-                Top = MianWindowRestoreBounds.Top;
-                Width = MianWindowRestoreBounds.Width;
-                Height = MianWindowRestoreBounds.Height;
+                Left = savedBounds.Left;
+                Top = savedBounds.Top;
+                Width = savedBounds.Width;
+                Height = savedBounds.Height;
                 // A minimized state is not restored, so the window never starts minimized.
-                if (MainWindowState != WindowState.Minimized)
+                if (savedWindowState != WindowState.Minimized)
                 {
-                    WindowState = MainWindowState;
+                    WindowState = savedWindowState;
                 }
                 // If the saved rect overlaps no current screen, fall back to 1160x810 centred on
                 // the primary screen. On a 1920x1080 screen: Left = 960 - 580 = 380, Top = 540 -
