@@ -35,7 +35,7 @@ namespace PictureViewer.Windows
         {
             // Confirmation is asked only when the view model holds pictures; an empty list or any
             // other DataContext closes at once.
-            if(this.DataContext is AdvancedPrintingWindowViewModel VM && VM.PrintList.Count > 0)
+            if(this.DataContext is AdvancedPrintingWindowViewModel viewModel && viewModel.PrintList.Count > 0)
             {
                 ConfirmDialog confirm = new ConfirmDialog(this, LanguageHelper.GetValue("PrintExitTips"));
                 // Declining the prompt leaves the window open with the list intact.

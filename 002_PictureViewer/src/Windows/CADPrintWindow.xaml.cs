@@ -24,9 +24,9 @@ namespace PictureViewer.Windows
             Owner = System.Windows.Application.Current.MainWindow;
             // The editor reaches the view model only when XAML has set a CADPrintWindowVM as
             // DataContext.
-            if (this.DataContext is CADPrintWindowVM VM)
+            if (this.DataContext is CADPrintWindowVM viewModel)
             {
-                VM.cADEditor = cADEditorControl;
+                viewModel.cADEditor = cADEditorControl;
             }
         }
     }
