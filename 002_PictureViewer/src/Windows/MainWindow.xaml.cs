@@ -414,9 +414,7 @@ namespace PictureViewer.Windows
                 var direction = thumb.Tag as string;
                 if (direction != null)
                 {
-                    var horizontalChange = e.HorizontalChange;
-                    var verticalChange = e.VerticalChange;
-                    AdjustWindow(direction, horizontalChange, verticalChange);
+                    AdjustWindow(direction, e.HorizontalChange, e.VerticalChange);
                 }
             }
         }
