@@ -17,7 +17,7 @@ namespace PictureViewer.Windows
         {
             InitializeComponent(); 
         }
-        public CADPrintWindow(CADEditorControl cADEditorControl)
+        public CADPrintWindow(CADEditorControl cadEditorControl)
         {
             InitializeComponent();
             // Owned by the main window so the print window stays above it.
@@ -26,7 +26,7 @@ namespace PictureViewer.Windows
             // DataContext.
             if (this.DataContext is CADPrintWindowVM viewModel)
             {
-                viewModel.cADEditor = cADEditorControl;
+                viewModel.cADEditor = cadEditorControl;
             }
         }
     }
