@@ -42,14 +42,14 @@ namespace PictureViewer.Helper
         /// Scales the font to fit both sides, then halves it. A 100x20 measure at 12pt in a 200x40
         /// box gives 24, returned as 12.
         /// </summary>
-        public static Font CalculateFontSize(Graphics g, string longString, Size size, Font PreferedFont)
+        public static Font CalculateFontSize(Graphics g, string longString, Size size, Font preferredFont)
         {
-            SizeF measured = g.MeasureString(longString, PreferedFont);
+            SizeF measured = g.MeasureString(longString, preferredFont);
             float heightRatio = size.Height / measured.Height;
             float widthRatio = size.Width / measured.Width;
             float ratio = heightRatio < widthRatio ? heightRatio : widthRatio;
-            float fontSize = PreferedFont.Size * ratio;
-            return new Font(PreferedFont.FontFamily, fontSize / 2f);
+            float fontSize = preferredFont.Size * ratio;
+            return new Font(preferredFont.FontFamily, fontSize / 2f);
         }
 
         public static Rectangle GetBoundingRectangle(List<PointF> points)

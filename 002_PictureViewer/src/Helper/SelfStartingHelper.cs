@@ -39,7 +39,7 @@ namespace PictureViewer.Helper
         /// <summary>
         /// Returns true even when there was nothing to delete; any registry exception gives false.
         /// </summary>
-        public static bool SelfRunning(bool IsEnable)
+        public static bool SelfRunning(bool isEnable)
         {
             try
             {
@@ -49,7 +49,7 @@ namespace PictureViewer.Helper
                 {
                     runKey = currentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
                 }
-                if (IsEnable)
+                if (isEnable)
                 {
                     runKey.SetValue(regName, "\"" + exePath + "\" BootAutoRun", RegistryValueKind.String);
                     runKey.Close();
