@@ -39,7 +39,7 @@ namespace PictureViewer.Helper
         /// <summary>
         /// Returns true even when there was nothing to delete; any registry exception gives false.
         /// </summary>
-        public static bool SelfRunning(bool IsEnable)
+        public static bool SelfRunning(bool isEnable)
         {
             try
             {
@@ -49,7 +49,7 @@ namespace PictureViewer.Helper
                 {
                     runKey = currentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
                 }
-                if (IsEnable)
+                if (isEnable)
                 {
                     runKey.SetValue(regName, "\"" + exePath + "\" BootAutoRun", RegistryValueKind.String);
                     runKey.Close();
@@ -98,7 +98,7 @@ namespace PictureViewer.Helper
             }
         }
 
-        private static bool AddScheduledTask(string appID, string appNamePath, string remark, string data1 = null)
+        private static bool AddScheduledTask(string appID, string appNamePath, string remark, string arguments = null)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace PictureViewer.Helper
                     // register. Otherwise registration throws and false is returned.
                     definition.Principal.RunLevel = TaskRunLevel.Highest;
                     definition.Triggers.Add(new LogonTrigger());
-                    definition.Actions.Add(new ExecAction(appNamePath, data1, null));
+                    definition.Actions.Add(new ExecAction(appNamePath, arguments, null));
                     // Both battery flags are off, so the task also starts on a laptop running on
                     // battery.
                     definition.Settings.StopIfGoingOnBatteries = false;

@@ -17,16 +17,16 @@ namespace PictureViewer.Windows
         {
             InitializeComponent(); 
         }
-        public CADPrintWindow(CADEditorControl cADEditorControl)
+        public CADPrintWindow(CADEditorControl cadEditorControl)
         {
             InitializeComponent();
             // Owned by the main window so the print window stays above it.
             Owner = System.Windows.Application.Current.MainWindow;
             // The editor reaches the view model only when XAML has set a CADPrintWindowVM as
             // DataContext.
-            if (this.DataContext is CADPrintWindowVM VM)
+            if (this.DataContext is CADPrintWindowVM viewModel)
             {
-                VM.cADEditor = cADEditorControl;
+                viewModel.cADEditor = cadEditorControl;
             }
         }
     }
