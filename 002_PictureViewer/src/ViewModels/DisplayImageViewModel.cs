@@ -352,17 +352,17 @@ namespace PictureViewer.ViewModels
 
             // The thumbnail strip and ratio lock default to off. Assigning through the properties
             // writes the loaded values straight back to the store.
-            ShowThunbImage = AppManager.Current.DataManager.LocalStore.TryGet("ShowThunbImage", out bool flag) ? flag : false;
-            LockingRatio = AppManager.Current.DataManager.LocalStore.TryGet("LockingRatio", out bool flag2) ? flag2 : false;
+            ShowThunbImage = AppManager.Current.DataManager.LocalStore.TryGet("ShowThunbImage", out bool isThunbImageShown) ? isThunbImageShown : false;
+            LockingRatio = AppManager.Current.DataManager.LocalStore.TryGet("LockingRatio", out bool isRatioLocked) ? isRatioLocked : false;
             ShowAerialView = AppManager.Current.DataManager.LocalStore.Has("ShowImgMap") ? AppManager.Current.DataManager.LocalStore.Get<bool>("ShowImgMap") : true; //判断是否有 ShowImgMap key，如果没有则设置默认值为true，如果有则获取该值
-            ScrollWheelMode = AppManager.Current.DataManager.LocalStore.TryGet("ScrollWheelMode", out bool flag4) && flag4;
+            ScrollWheelMode = AppManager.Current.DataManager.LocalStore.TryGet("ScrollWheelMode", out bool scrollWheelMode) && scrollWheelMode;
             Messenger.Default.Register<bool>(this, "ScrollWheelMode", mode => ScrollWheelMode = mode);
             // The score-view threshold is loaded only when ViewPictrueCount is stored and
             // NoMoreShowScoreView is absent; otherwise the field stays 0. Both navigation handlers
             // check the same two keys before comparing against it.
             if (AppManager.Current.DataManager.LocalStore.Has("ViewPictrueCount") && !AppManager.Current.DataManager.LocalStore.Has("NoMoreShowScoreView"))
             {
-                var flag3 = AppManager.Current.DataManager.LocalStore.TryGet("ViewPictrueCount", out ViewPictrueCount);
+                AppManager.Current.DataManager.LocalStore.TryGet("ViewPictrueCount", out ViewPictrueCount);
             }
         }
         private void RevokeCommandHandler()
@@ -664,7 +664,7 @@ namespace PictureViewer.ViewModels
         {
             // RotateMode is read from the local store on every click; a missing key means
             // view-only rotation.
-            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool flag) && flag;
+            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool rotateMode) && rotateMode;
             if (isRotate)
             {
                 AnalysisReportHelper.Report_General("RotateOrginalImageRight");
@@ -691,7 +691,7 @@ namespace PictureViewer.ViewModels
         }
         private void OnRotateImageLeft()
         {
-            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool flag) && flag;
+            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool rotateMode) && rotateMode;
             if (isRotate)
             {
                 AnalysisReportHelper.Report_General("RotateOrginalImageLeft");
