@@ -826,7 +826,7 @@ namespace PictureViewer.ViewModels
 
         public ImageInfoModel GetPreviousItem(List<ImageInfoModel> list)
         {
-            ImageInfoModel[] childimagename = list.ToArray();
+            ImageInfoModel[] images = list.ToArray();
             // Stepping back from the first item wraps to the last, and a FileIndex of -1 also
             // lands on the last. An empty list (the opened file matched no pattern) is treated like
             // a single item.
@@ -855,7 +855,7 @@ namespace PictureViewer.ViewModels
                 ShowInformationToastView(LanguageHelper.GetValue("SwitchImageTip3"));
             }
 
-            return childimagename[FileIndex];
+            return images[FileIndex];
         }
         private void ShowInformationToastView(string content)
         {
@@ -898,11 +898,11 @@ namespace PictureViewer.ViewModels
         /// </summary>
         public ImageInfoModel GetNextItem(List<ImageInfoModel> list)
         {
-            ImageInfoModel[] childimagename = list.ToArray();
+            ImageInfoModel[] images = list.ToArray();
 
             // Stepping past the last item wraps to 0, and -1 also moves to 0. An empty list (the
             // opened file matched no pattern) is treated like a single item.
-            if (FileIndex < childimagename.Length - 1)
+            if (FileIndex < images.Length - 1)
             {
                 FileIndex++;
             }
@@ -924,7 +924,7 @@ namespace PictureViewer.ViewModels
                 ShowInformationToastView(LanguageHelper.GetValue("SwitchImageTip3"));
             }
 
-            return childimagename[FileIndex];
+            return images[FileIndex];
         }
         #endregion
 
@@ -1040,9 +1040,9 @@ namespace PictureViewer.ViewModels
                         ScaleImage.UriSource = new Uri(filePath);
                         ScaleImage.EndInit();
                         AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, ScaleImage);
-                        using var image1 = new MagickImage(filePath);
+                        using var magickImage = new MagickImage(filePath);
 
-                        ShowImage = image1.ToBitmapSource();
+                        ShowImage = magickImage.ToBitmapSource();
                     }
                     else
                     {
@@ -1050,9 +1050,9 @@ namespace PictureViewer.ViewModels
                         // playing. The decoded bitmap is then set both on ShowImage and directly
                         // on the Image part.
                         AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, null);
-                        using var image1 = new MagickImage(filePath);
-                        ShowImage = image1.ToBitmapSource();
-                        image.Source = image1.ToBitmapSource();
+                        using var magickImage = new MagickImage(filePath);
+                        ShowImage = magickImage.ToBitmapSource();
+                        image.Source = magickImage.ToBitmapSource();
                     }
                 });
                 Messenger.Default.Send<string>(showImagePath, "ImagePath");
@@ -1162,15 +1162,15 @@ namespace PictureViewer.ViewModels
                                 ScaleImage.UriSource = new Uri(path);
                                 ScaleImage.EndInit();
                                 AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, ScaleImage);
-                                using var image1 = new MagickImage(path);
-                                ShowImage = image1.ToBitmapSource();
+                                using var magickImage = new MagickImage(path);
+                                ShowImage = magickImage.ToBitmapSource();
                             }
                             else
                             {
                                 AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, null);
-                                using var image1 = new MagickImage(path);
-                                ShowImage = image1.ToBitmapSource();
-                                image.Source = image1.ToBitmapSource();
+                                using var magickImage = new MagickImage(path);
+                                ShowImage = magickImage.ToBitmapSource();
+                                image.Source = magickImage.ToBitmapSource();
                             }
                         });
                         Messenger.Default.Send<string>(showImagePath, "ImagePath");
