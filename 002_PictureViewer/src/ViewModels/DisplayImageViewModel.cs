@@ -814,7 +814,7 @@ namespace PictureViewer.ViewModels
                 // threshold. With 50 stored, that means a count of 40 or more, and it opens again
                 // on each later navigation while both store checks pass. The previous and next
                 // handlers both raise the counter before this check.
-                if (PayHelper.ViewPictrueCount >= (double)ViewPictrueCount * 0.8)
+                if (PayHelper.ViewPictrueCount >= ViewPictrueCount * 0.8)
                 {
                     PayHelper.OpenScoreView();
                 }
