@@ -537,14 +537,14 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 IsProcessing = true;
                 var aliYunIImageProcessor = new AliCloudImageProcessor();
                 var newFileName = GenerateFileName(OriginalFilePath);
-                var imageBase64 =
+                var imageUrl =
                     await aliYunIImageProcessor.LosslessScaleImage(newFileName, SelectImageItem.Base64, 2);
 
-                if (!string.IsNullOrEmpty(imageBase64))
+                if (!string.IsNullOrEmpty(imageUrl))
                 {
                     // The Ali call returns a URL rather than image data. It is fetched and
                     // re-encoded as Base64 so every item stores the same form.
-                    var downloadBase64 = await DownloadImageFromUrl(imageBase64);
+                    var downloadBase64 = await DownloadImageFromUrl(imageUrl);
                     if (downloadBase64 != null)
                     {
                         AddItem(downloadBase64, newFileName);
@@ -583,11 +583,11 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 IsProcessing = true;
                 var aliYunIImageProcessor = new AliCloudImageProcessor();
                 var newFileName = GenerateFileName(OriginalFilePath);
-                var imageBase64 = await aliYunIImageProcessor.ColorizeImage(newFileName, SelectImageItem.Base64);
+                var imageUrl = await aliYunIImageProcessor.ColorizeImage(newFileName, SelectImageItem.Base64);
 
-                if (!string.IsNullOrEmpty(imageBase64))
+                if (!string.IsNullOrEmpty(imageUrl))
                 {
-                    var downloadBase64 = await DownloadImageFromUrl(imageBase64);
+                    var downloadBase64 = await DownloadImageFromUrl(imageUrl);
                     if (downloadBase64 != null)
                     {
                         AddItem(downloadBase64, newFileName);
@@ -696,12 +696,12 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 IsProcessing = true;
                 var aliYunImageProcessor = new AliCloudImageProcessor();
                 var newFileName = GenerateFileName(OriginalFilePath);
-                var imageBase64 =
+                var imageUrl =
                     await aliYunImageProcessor.ImitatePhotoStyle(newFileName, SelectImageItem.Base64,
                         openFileDialog.FileName);
-                if (!string.IsNullOrEmpty(imageBase64))
+                if (!string.IsNullOrEmpty(imageUrl))
                 {
-                    var downloadBase64 = await DownloadImageFromUrl(imageBase64);
+                    var downloadBase64 = await DownloadImageFromUrl(imageUrl);
                     if (downloadBase64 != null)
                     {
                         AddItem(downloadBase64);
