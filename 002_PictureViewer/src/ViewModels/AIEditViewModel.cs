@@ -901,17 +901,17 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 // thread back between frames, so the UI stays responsive.
                 Application.Current.Dispatcher.Invoke(async () =>
                 {
-                    var image = new List<(BitmapSource, int)>();
+                    var frames = new List<(BitmapSource, int)>();
                     using (var collection = new MagickImageCollection(gifFilePath))
                     {
                         // Required step to correct optimized gif frames
                         collection.Coalesce();
 
-                        foreach (var image1 in collection)
+                        foreach (var frame in collection)
                         {
                             // AnimationDelay is in hundredths of a second, so multiplying by 10
                             // gives milliseconds; for example, 8 becomes 80 ms.
-                            image.Add((image1.ToBitmapSource(), (int)image1.AnimationDelay * 10));
+                            frames.Add((frame.ToBitmapSource(), (int)frame.AnimationDelay * 10));
                         }
                     }
 
@@ -920,16 +920,16 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                     // a GIF.
                     while (!token.IsCancellationRequested && SelectImageItem.IsGif)
                     {
-                        Application.Current.Dispatcher.Invoke(() => { SelectImageItem.ImageSource = image[index].Item1; });
+                        Application.Current.Dispatcher.Invoke(() => { SelectImageItem.ImageSource = frames[index].Item1; });
 
                         ++index;
                         // Wrapping back to the first frame makes the animation repeat.
-                        if (index == image.Count)
+                        if (index == frames.Count)
                         {
                             index = 0;
                         }
 
-                        await Task.Delay(image[index].Item2, token);
+                        await Task.Delay(frames[index].Item2, token);
                     }
                 });
             }, token);
