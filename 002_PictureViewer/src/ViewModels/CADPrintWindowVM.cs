@@ -466,10 +466,10 @@ namespace PictureViewer.ViewModels
             }
             // The smaller of the two ratios wins. Example: extents 200x100 in an 800x600 client
             // give 4, and 100*4=400 fits within 600, so 4 is kept.
-            double num = rectangle.Width / extents.Width;
-            if (extents.Height * num > rectangle.Height)
+            double fitScale = rectangle.Width / extents.Width;
+            if (extents.Height * fitScale > rectangle.Height)
             {
-                num = rectangle.Height / extents.Height;
+                fitScale = rectangle.Height / extents.Height;
             }
             if (!cADEditor.Image.NavigateDrawMatrix)
             {
@@ -479,7 +479,7 @@ namespace PictureViewer.ViewModels
             CADMatrix cADMatrix = (CADMatrix)cADEditor.Image.Painter.DrawMatrix.Clone();
             if (resize)
             {
-                DPoint scale = new DPoint(num, num, num);
+                DPoint scale = new DPoint(fitScale, fitScale, fitScale);
                 if (cADEditor.Image.GraphicsOutMode == DrawGraphicsMode.ProjectionOfFlatPageOfEmf)
                 {
                     scale.Z = 0.0 - scale.Z;
@@ -506,14 +506,14 @@ namespace PictureViewer.ViewModels
         /// <summary>
         /// 重新计算绘图区域的大小
         /// </summary>
-        private void CalculatePictureBoxSize(bool Landscape)
+        private void CalculatePictureBoxSize(bool landscape)
         {
             // 计算画布比例
             // The first SizeChanged comes before Loaded, while there is no picture box yet; OnLoad
             // computes the size then.
             if (cADPictureBox?.Height > 0)
             {
-                var radio = Landscape ? 
+                var radio = landscape ? 
                     (double)SelectPaperSize.Height / (double)SelectPaperSize.Width : 
                     (double)SelectPaperSize.Width / (double)SelectPaperSize.Height;
                 cADPictureBox.Width = (int)(cADPictureBox.Height * radio);
@@ -550,12 +550,12 @@ namespace PictureViewer.ViewModels
             List<PaperSize> posterPageSizes = new List<PaperSize>();
             PrinterSettings ps = new PrinterSettings();
             //遍历纸张大小名称
-            foreach (PaperSize ps2 in ps.PaperSizes)
+            foreach (PaperSize paperSize in ps.PaperSizes)
             {
                 // Sizes without a name are left out of the list.
-                if (!String.IsNullOrEmpty(ps2.PaperName))
+                if (!String.IsNullOrEmpty(paperSize.PaperName))
                 {
-                    posterPageSizes.Add(ps2);
+                    posterPageSizes.Add(paperSize);
                 }
             }
             return posterPageSizes;
