@@ -457,7 +457,7 @@ namespace PictureViewer.ViewModels
                 return;
             }
             DRect extents = cADEditor.Image.Extents;
-            DRect rectangle = (DRect)((Control)(object)cADEditor).ClientRectangle;
+            DRect rectangle = (DRect)cADEditor.ClientRectangle;
             if (cADEditor.Image.GraphicsOutMode == DrawGraphicsMode.LayoutViewport)
             {
                 // In layout-viewport mode, the target is shrunk by 1 and shifted by half a unit.
