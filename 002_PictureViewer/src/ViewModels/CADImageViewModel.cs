@@ -357,13 +357,13 @@ namespace PictureViewer.ViewModels
                         {
                             CADCollection<DPoint> dPoints = new CADCollection<DPoint>();
                             List<System.Drawing.PointF> newPoints = new List<System.Drawing.PointF>();
-                            foreach (var item2 in area.DPoints)
+                            foreach (var areaPoint in area.DPoints)
                             {
                                 // Converted to screen position on every paint so the mark follows
                                 // zoom and pan. The drawing-unit copy feeds the area and perimeter
                                 // calculation.
-                                var newPoint = CADEditor.Image.GetPoint(item2);
-                                dPoints.Add(new DPoint(item2.X,item2.Y,0));
+                                var newPoint = CADEditor.Image.GetPoint(areaPoint);
+                                dPoints.Add(new DPoint(areaPoint.X,areaPoint.Y,0));
                                 newPoints.Add(new System.Drawing.Point(newPoint.X, newPoint.Y));
                             }
                             graphics.DrawClosedCurve(new System.Drawing.Pen(System.Drawing.Color.Yellow, 1), newPoints.ToArray());
