@@ -290,15 +290,15 @@ namespace PictureViewer.ViewModels
         /// <returns></returns>
         public string GetPreviousItem(List<string> list)
         {
-            var array = list.ToArray();
+            var paths = list.ToArray();
             // With three files, index 0 wraps to 2. Init leaves at least one path in the list.
             if (this.fileIdex > 0)
             {
                 this.fileIdex--;
-                return array[this.fileIdex];
+                return paths[this.fileIdex];
             }
             this.fileIdex = list.Count - 1;
-            return array[this.fileIdex];
+            return paths[this.fileIdex];
 
         }
         /// <summary>
@@ -308,15 +308,15 @@ namespace PictureViewer.ViewModels
         /// <returns></returns>
         public string GetNextItem(List<string> list)
         {
-            var array = list.ToArray();
+            var paths = list.ToArray();
             // With three files, index 2 wraps to 0.
-            if (this.fileIdex < array.Length - 1)
+            if (this.fileIdex < paths.Length - 1)
             {
                 this.fileIdex++;
-                return array[this.fileIdex];
+                return paths[this.fileIdex];
             }
             this.fileIdex = 0;
-            return array[this.fileIdex];
+            return paths[this.fileIdex];
         }
 
 
