@@ -113,9 +113,9 @@ namespace PictureViewer.ViewModels
         /// </summary>
         private void CaculateTime()
         {
-            var nowDate = DateTime.Today.Add(new TimeSpan(23,59,59));
-            var target = DateTime.Now;
-            var ts = nowDate - target;
+            var endTime = DateTime.Today.Add(new TimeSpan(23,59,59));
+            var now = DateTime.Now;
+            var ts = endTime - now;
             int day = ts.Days;
             int H = ts.Hours;
             int F = ts.Minutes;
