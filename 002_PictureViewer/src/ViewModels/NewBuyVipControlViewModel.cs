@@ -79,9 +79,9 @@ namespace PictureViewer.ViewModels
                     // Labels are filled in before sorting; UpdateGoods leaves Price untouched, so
                     // the order follows the store price.
                     UpdateGoods(items);
-				var items2 = items.OrderByDescending(p => p.Price).ToArray();
+				var sortedItems = items.OrderByDescending(p => p.Price).ToArray();
 				GoodsCollection.Clear();
-				foreach (var item in items2)
+				foreach (var item in sortedItems)
 				{
 					GoodsCollection.Add(item);
 				}
@@ -99,9 +99,9 @@ namespace PictureViewer.ViewModels
         /// Only Year, Month and Permanent offers are relabelled; other types pass through
         /// unchanged.
         /// </summary>
-        protected virtual void UpdateGoods(GoodsInfo[] array)
+        protected virtual void UpdateGoods(GoodsInfo[] goods)
         {
-            foreach (var item in array)
+            foreach (var item in goods)
             {
                 switch (item.VipType)
                 {
