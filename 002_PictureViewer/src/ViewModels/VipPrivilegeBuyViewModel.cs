@@ -159,12 +159,11 @@ namespace PictureViewer.ViewModels
             LoadingQRCode = true;
             // Example: OrgPrice 298 and Price 128 give a Discount of 170.
             Discount = SelectedGoods.OrgPrice - SelectedGoods.Price;
-            var model = await AppManager.Current.Payment.CreateQrcodeOrderAsync(new OrderInfo()
+            CurrentQrcodeModel = await AppManager.Current.Payment.CreateQrcodeOrderAsync(new OrderInfo()
             {
                 GoodsId = SelectedGoods.Id,
                 PayType = Torlavex.Models.App.PayType.PcWxQrcode
             }, this.Window);
-            CurrentQrcodeModel = model;
             QrcodeImage = CurrentQrcodeModel.QrcodeImage;
             LoadedQRCode = true;
             LoadingQRCode = false;
