@@ -237,10 +237,10 @@ namespace PictureViewer.ViewModels
         /// The window stored here is the one closed by CloseCommand and passed when creating the QR
         /// order.
         /// </summary>
-        public ICommand LoadedCommand => base.EnsureCommand<Window>(new Action<Window>(LoadedCommandHandler));
-        public ICommand LoginCommand => base.EnsureCommand(new Action(LoginCommandHandler));
+        public ICommand LoadedCommand => base.EnsureCommand<Window>(LoadedCommandHandler);
+        public ICommand LoginCommand => base.EnsureCommand(LoginCommandHandler);
 
-        public ICommand CloseCommand => base.EnsureCommand(new Action(ClsoeCommandHandler));
+        public ICommand CloseCommand => base.EnsureCommand(ClsoeCommandHandler);
 
 
 
