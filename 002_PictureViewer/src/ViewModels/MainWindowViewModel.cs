@@ -615,11 +615,11 @@ namespace PictureViewer.ViewModels
             {
                 editPictureWindow = new EditPictureWindow() { Owner = Application.Current.MainWindow, WindowStartupLocation = WindowStartupLocation.CenterOwner };
                 string showImagePath = ViewModelLocator.Instance.DispalyImage.showImagePath;
-                var viewMode = editPictureWindow.DataContext as EditPictureWindowViewModel;
+                var viewModel = editPictureWindow.DataContext as EditPictureWindowViewModel;
                 // The tool is selected and the image path passed before Show, so the window first
                 // appears with both in place.
                 editPictureWindow.SelectedIndexChanged(type);
-                viewMode.OnNavigated(showImagePath);
+                viewModel.OnNavigated(showImagePath);
                 editPictureWindow.Show();
             }
         }
@@ -658,8 +658,8 @@ namespace PictureViewer.ViewModels
                 // replaces the old one, so the open window restarts on the requested conversion
                 // type and the current image. A null image path is passed as an empty string.
                 existWindow.DataContext = null;
-                var ConvertMainViewModel = new ConvertMainViewModel(showImagePath ?? "", convertTypeEnum);
-                existWindow.DataContext = ConvertMainViewModel;
+                var convertMainViewModel = new ConvertMainViewModel(showImagePath ?? "", convertTypeEnum);
+                existWindow.DataContext = convertMainViewModel;
                 if (existWindow.WindowState == WindowState.Minimized)
                 {
                     existWindow.WindowState = WindowState.Normal;
