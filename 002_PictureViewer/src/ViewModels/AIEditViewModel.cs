@@ -628,10 +628,10 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 if (RectangleRegionList?.Count > 0)
                 {
                     // 调用去除水印方法
-                    var imageClarityEnhancement = new BaiDuCloudImageProcessor();
+                    var baiDuCloudImageProcessor = new BaiDuCloudImageProcessor();
                     IsProcessing = true;
                     var imageBase64 =
-                        await imageClarityEnhancement.ClearWatermarks(SelectImageItem.Base64,
+                        await baiDuCloudImageProcessor.ClearWatermarks(SelectImageItem.Base64,
                             RectangleRegionList.ToArray());
 
                     if (!string.IsNullOrEmpty(imageBase64))
