@@ -1035,11 +1035,11 @@ namespace PictureViewer.ViewModels
                     // part, while ShowImage gets a still frame decoded by Magick.NET.
                     if (Path.GetExtension(filePath).Equals(".gif", StringComparison.OrdinalIgnoreCase))
                     {
-                        BitmapImage ScaleImage = new BitmapImage();
-                        ScaleImage.BeginInit();
-                        ScaleImage.UriSource = new Uri(filePath);
-                        ScaleImage.EndInit();
-                        AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, ScaleImage);
+                        BitmapImage gifSource = new BitmapImage();
+                        gifSource.BeginInit();
+                        gifSource.UriSource = new Uri(filePath);
+                        gifSource.EndInit();
+                        AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, gifSource);
                         using var magickImage = new MagickImage(filePath);
 
                         ShowImage = magickImage.ToBitmapSource();
@@ -1157,11 +1157,11 @@ namespace PictureViewer.ViewModels
                             Image image = FindChild<Image>(displayImageView.cimViewer, "PART_ImageMain");
                             if (Path.GetExtension(path).Equals(".gif", StringComparison.OrdinalIgnoreCase))
                             {
-                                BitmapImage ScaleImage = new BitmapImage();
-                                ScaleImage.BeginInit();
-                                ScaleImage.UriSource = new Uri(path);
-                                ScaleImage.EndInit();
-                                AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, ScaleImage);
+                                BitmapImage gifSource = new BitmapImage();
+                                gifSource.BeginInit();
+                                gifSource.UriSource = new Uri(path);
+                                gifSource.EndInit();
+                                AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, gifSource);
                                 using var magickImage = new MagickImage(path);
                                 ShowImage = magickImage.ToBitmapSource();
                             }
