@@ -537,14 +537,14 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 IsProcessing = true;
                 var aliYunIImageProcessor = new AliCloudImageProcessor();
                 var newFileName = GenerateFileName(OriginalFilePath);
-                var imageBase64 =
+                var imageUrl =
                     await aliYunIImageProcessor.LosslessScaleImage(newFileName, SelectImageItem.Base64, 2);
 
-                if (!string.IsNullOrEmpty(imageBase64))
+                if (!string.IsNullOrEmpty(imageUrl))
                 {
                     // The Ali call returns a URL rather than image data. It is fetched and
                     // re-encoded as Base64 so every item stores the same form.
-                    var downloadBase64 = await DownloadImageFromUrl(imageBase64);
+                    var downloadBase64 = await DownloadImageFromUrl(imageUrl);
                     if (downloadBase64 != null)
                     {
                         AddItem(downloadBase64, newFileName);
@@ -583,11 +583,11 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 IsProcessing = true;
                 var aliYunIImageProcessor = new AliCloudImageProcessor();
                 var newFileName = GenerateFileName(OriginalFilePath);
-                var imageBase64 = await aliYunIImageProcessor.ColorizeImage(newFileName, SelectImageItem.Base64);
+                var imageUrl = await aliYunIImageProcessor.ColorizeImage(newFileName, SelectImageItem.Base64);
 
-                if (!string.IsNullOrEmpty(imageBase64))
+                if (!string.IsNullOrEmpty(imageUrl))
                 {
-                    var downloadBase64 = await DownloadImageFromUrl(imageBase64);
+                    var downloadBase64 = await DownloadImageFromUrl(imageUrl);
                     if (downloadBase64 != null)
                     {
                         AddItem(downloadBase64, newFileName);
@@ -628,10 +628,10 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 if (RectangleRegionList?.Count > 0)
                 {
                     // 调用去除水印方法
-                    var imageClarityEnhancement = new BaiDuCloudImageProcessor();
+                    var baiDuCloudImageProcessor = new BaiDuCloudImageProcessor();
                     IsProcessing = true;
                     var imageBase64 =
-                        await imageClarityEnhancement.ClearWatermarks(SelectImageItem.Base64,
+                        await baiDuCloudImageProcessor.ClearWatermarks(SelectImageItem.Base64,
                             RectangleRegionList.ToArray());
 
                     if (!string.IsNullOrEmpty(imageBase64))
@@ -696,12 +696,12 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 IsProcessing = true;
                 var aliYunImageProcessor = new AliCloudImageProcessor();
                 var newFileName = GenerateFileName(OriginalFilePath);
-                var imageBase64 =
+                var imageUrl =
                     await aliYunImageProcessor.ImitatePhotoStyle(newFileName, SelectImageItem.Base64,
                         openFileDialog.FileName);
-                if (!string.IsNullOrEmpty(imageBase64))
+                if (!string.IsNullOrEmpty(imageUrl))
                 {
-                    var downloadBase64 = await DownloadImageFromUrl(imageBase64);
+                    var downloadBase64 = await DownloadImageFromUrl(imageUrl);
                     if (downloadBase64 != null)
                     {
                         AddItem(downloadBase64);
@@ -901,17 +901,17 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                 // thread back between frames, so the UI stays responsive.
                 Application.Current.Dispatcher.Invoke(async () =>
                 {
-                    var image = new List<(BitmapSource, int)>();
+                    var frames = new List<(BitmapSource, int)>();
                     using (var collection = new MagickImageCollection(gifFilePath))
                     {
                         // Required step to correct optimized gif frames
                         collection.Coalesce();
 
-                        foreach (var image1 in collection)
+                        foreach (var frame in collection)
                         {
                             // AnimationDelay is in hundredths of a second, so multiplying by 10
                             // gives milliseconds; for example, 8 becomes 80 ms.
-                            image.Add((image1.ToBitmapSource(), (int)image1.AnimationDelay * 10));
+                            frames.Add((frame.ToBitmapSource(), (int)frame.AnimationDelay * 10));
                         }
                     }
 
@@ -920,16 +920,16 @@ public class AIEditViewModel : UIVm, INavigatableModel, EditPictureWindowViewMod
                     // a GIF.
                     while (!token.IsCancellationRequested && SelectImageItem.IsGif)
                     {
-                        Application.Current.Dispatcher.Invoke(() => { SelectImageItem.ImageSource = image[index].Item1; });
+                        Application.Current.Dispatcher.Invoke(() => { SelectImageItem.ImageSource = frames[index].Item1; });
 
                         ++index;
                         // Wrapping back to the first frame makes the animation repeat.
-                        if (index == image.Count)
+                        if (index == frames.Count)
                         {
                             index = 0;
                         }
 
-                        await Task.Delay(image[index].Item2, token);
+                        await Task.Delay(frames[index].Item2, token);
                     }
                 });
             }, token);

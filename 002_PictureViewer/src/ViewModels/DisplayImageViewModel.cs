@@ -352,17 +352,17 @@ namespace PictureViewer.ViewModels
 
             // The thumbnail strip and ratio lock default to off. Assigning through the properties
             // writes the loaded values straight back to the store.
-            ShowThunbImage = AppManager.Current.DataManager.LocalStore.TryGet("ShowThunbImage", out bool flag) ? flag : false;
-            LockingRatio = AppManager.Current.DataManager.LocalStore.TryGet("LockingRatio", out bool flag2) ? flag2 : false;
+            ShowThunbImage = AppManager.Current.DataManager.LocalStore.TryGet("ShowThunbImage", out bool isThunbImageShown) ? isThunbImageShown : false;
+            LockingRatio = AppManager.Current.DataManager.LocalStore.TryGet("LockingRatio", out bool isRatioLocked) ? isRatioLocked : false;
             ShowAerialView = AppManager.Current.DataManager.LocalStore.Has("ShowImgMap") ? AppManager.Current.DataManager.LocalStore.Get<bool>("ShowImgMap") : true; //判断是否有 ShowImgMap key，如果没有则设置默认值为true，如果有则获取该值
-            ScrollWheelMode = AppManager.Current.DataManager.LocalStore.TryGet("ScrollWheelMode", out bool flag4) && flag4;
+            ScrollWheelMode = AppManager.Current.DataManager.LocalStore.TryGet("ScrollWheelMode", out bool scrollWheelMode) && scrollWheelMode;
             Messenger.Default.Register<bool>(this, "ScrollWheelMode", mode => ScrollWheelMode = mode);
             // The score-view threshold is loaded only when ViewPictrueCount is stored and
             // NoMoreShowScoreView is absent; otherwise the field stays 0. Both navigation handlers
             // check the same two keys before comparing against it.
             if (AppManager.Current.DataManager.LocalStore.Has("ViewPictrueCount") && !AppManager.Current.DataManager.LocalStore.Has("NoMoreShowScoreView"))
             {
-                var flag3 = AppManager.Current.DataManager.LocalStore.TryGet("ViewPictrueCount", out ViewPictrueCount);
+                AppManager.Current.DataManager.LocalStore.TryGet("ViewPictrueCount", out ViewPictrueCount);
             }
         }
         private void RevokeCommandHandler()
@@ -664,7 +664,7 @@ namespace PictureViewer.ViewModels
         {
             // RotateMode is read from the local store on every click; a missing key means
             // view-only rotation.
-            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool flag) && flag;
+            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool rotateMode) && rotateMode;
             if (isRotate)
             {
                 AnalysisReportHelper.Report_General("RotateOrginalImageRight");
@@ -691,7 +691,7 @@ namespace PictureViewer.ViewModels
         }
         private void OnRotateImageLeft()
         {
-            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool flag) && flag;
+            var isRotate = AppManager.Current.DataManager.LocalStore.TryGet("RotateMode", out bool rotateMode) && rotateMode;
             if (isRotate)
             {
                 AnalysisReportHelper.Report_General("RotateOrginalImageLeft");
@@ -814,7 +814,7 @@ namespace PictureViewer.ViewModels
                 // threshold. With 50 stored, that means a count of 40 or more, and it opens again
                 // on each later navigation while both store checks pass. The previous and next
                 // handlers both raise the counter before this check.
-                if (PayHelper.ViewPictrueCount >= (double)ViewPictrueCount * 0.8)
+                if (PayHelper.ViewPictrueCount >= ViewPictrueCount * 0.8)
                 {
                     PayHelper.OpenScoreView();
                 }
@@ -826,7 +826,7 @@ namespace PictureViewer.ViewModels
 
         public ImageInfoModel GetPreviousItem(List<ImageInfoModel> list)
         {
-            ImageInfoModel[] childimagename = list.ToArray();
+            ImageInfoModel[] images = list.ToArray();
             // Stepping back from the first item wraps to the last, and a FileIndex of -1 also
             // lands on the last. An empty list (the opened file matched no pattern) is treated like
             // a single item.
@@ -855,7 +855,7 @@ namespace PictureViewer.ViewModels
                 ShowInformationToastView(LanguageHelper.GetValue("SwitchImageTip3"));
             }
 
-            return childimagename[FileIndex];
+            return images[FileIndex];
         }
         private void ShowInformationToastView(string content)
         {
@@ -898,11 +898,11 @@ namespace PictureViewer.ViewModels
         /// </summary>
         public ImageInfoModel GetNextItem(List<ImageInfoModel> list)
         {
-            ImageInfoModel[] childimagename = list.ToArray();
+            ImageInfoModel[] images = list.ToArray();
 
             // Stepping past the last item wraps to 0, and -1 also moves to 0. An empty list (the
             // opened file matched no pattern) is treated like a single item.
-            if (FileIndex < childimagename.Length - 1)
+            if (FileIndex < images.Length - 1)
             {
                 FileIndex++;
             }
@@ -924,7 +924,7 @@ namespace PictureViewer.ViewModels
                 ShowInformationToastView(LanguageHelper.GetValue("SwitchImageTip3"));
             }
 
-            return childimagename[FileIndex];
+            return images[FileIndex];
         }
         #endregion
 
@@ -1035,14 +1035,14 @@ namespace PictureViewer.ViewModels
                     // part, while ShowImage gets a still frame decoded by Magick.NET.
                     if (Path.GetExtension(filePath).Equals(".gif", StringComparison.OrdinalIgnoreCase))
                     {
-                        BitmapImage ScaleImage = new BitmapImage();
-                        ScaleImage.BeginInit();
-                        ScaleImage.UriSource = new Uri(filePath);
-                        ScaleImage.EndInit();
-                        AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, ScaleImage);
-                        using var image1 = new MagickImage(filePath);
+                        BitmapImage gifSource = new BitmapImage();
+                        gifSource.BeginInit();
+                        gifSource.UriSource = new Uri(filePath);
+                        gifSource.EndInit();
+                        AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, gifSource);
+                        using var magickImage = new MagickImage(filePath);
 
-                        ShowImage = image1.ToBitmapSource();
+                        ShowImage = magickImage.ToBitmapSource();
                     }
                     else
                     {
@@ -1050,9 +1050,9 @@ namespace PictureViewer.ViewModels
                         // playing. The decoded bitmap is then set both on ShowImage and directly
                         // on the Image part.
                         AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, null);
-                        using var image1 = new MagickImage(filePath);
-                        ShowImage = image1.ToBitmapSource();
-                        image.Source = image1.ToBitmapSource();
+                        using var magickImage = new MagickImage(filePath);
+                        ShowImage = magickImage.ToBitmapSource();
+                        image.Source = magickImage.ToBitmapSource();
                     }
                 });
                 Messenger.Default.Send<string>(showImagePath, "ImagePath");
@@ -1157,20 +1157,20 @@ namespace PictureViewer.ViewModels
                             Image image = FindChild<Image>(displayImageView.cimViewer, "PART_ImageMain");
                             if (Path.GetExtension(path).Equals(".gif", StringComparison.OrdinalIgnoreCase))
                             {
-                                BitmapImage ScaleImage = new BitmapImage();
-                                ScaleImage.BeginInit();
-                                ScaleImage.UriSource = new Uri(path);
-                                ScaleImage.EndInit();
-                                AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, ScaleImage);
-                                using var image1 = new MagickImage(path);
-                                ShowImage = image1.ToBitmapSource();
+                                BitmapImage gifSource = new BitmapImage();
+                                gifSource.BeginInit();
+                                gifSource.UriSource = new Uri(path);
+                                gifSource.EndInit();
+                                AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, gifSource);
+                                using var magickImage = new MagickImage(path);
+                                ShowImage = magickImage.ToBitmapSource();
                             }
                             else
                             {
                                 AnimatedImage.Wpf.ImageBehavior.SetAnimatedSource(image, null);
-                                using var image1 = new MagickImage(path);
-                                ShowImage = image1.ToBitmapSource();
-                                image.Source = image1.ToBitmapSource();
+                                using var magickImage = new MagickImage(path);
+                                ShowImage = magickImage.ToBitmapSource();
+                                image.Source = magickImage.ToBitmapSource();
                             }
                         });
                         Messenger.Default.Send<string>(showImagePath, "ImagePath");

@@ -159,12 +159,11 @@ namespace PictureViewer.ViewModels
             LoadingQRCode = true;
             // Example: OrgPrice 298 and Price 128 give a Discount of 170.
             Discount = SelectedGoods.OrgPrice - SelectedGoods.Price;
-            var model = await AppManager.Current.Payment.CreateQrcodeOrderAsync(new OrderInfo()
+            CurrentQrcodeModel = await AppManager.Current.Payment.CreateQrcodeOrderAsync(new OrderInfo()
             {
                 GoodsId = SelectedGoods.Id,
                 PayType = Torlavex.Models.App.PayType.PcWxQrcode
             }, this.Window);
-            CurrentQrcodeModel = model;
             QrcodeImage = CurrentQrcodeModel.QrcodeImage;
             LoadedQRCode = true;
             LoadingQRCode = false;
@@ -192,9 +191,9 @@ namespace PictureViewer.ViewModels
         /// </summary>
         private void CaculateTime()
         {
-            var nowDate = DateTime.Today.Add(new TimeSpan(23, 59, 59));
-            var target = DateTime.Now;
-            var ts = nowDate - target;
+            var endTime = DateTime.Today.Add(new TimeSpan(23, 59, 59));
+            var now = DateTime.Now;
+            var ts = endTime - now;
             int day = ts.Days;
             int H = ts.Hours;
             int F = ts.Minutes;
