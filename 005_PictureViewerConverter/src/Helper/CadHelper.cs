@@ -112,10 +112,10 @@ namespace PictureViewer.Converter.Helper
         }
 
         /// <summary>
-        /// Renders the editor that loaded the drawing: P_0 is the target path and P_1 the image
-        /// format; nothing is written when the editor is null or the size dialog is cancelled.
+        /// Renders the editor that loaded the drawing to fileName in imageFormat; nothing is written
+        /// when the editor is null or the size dialog is cancelled.
         /// </summary>
-        private static void SaveAsImage(CADEditorControl CADEditor, string P_0, System.Drawing.Imaging.ImageFormat P_1)
+        private static void SaveAsImage(CADEditorControl CADEditor, string fileName, System.Drawing.Imaging.ImageFormat imageFormat)
         {
             if (CADEditor == null)
             {
@@ -129,7 +129,7 @@ namespace PictureViewer.Converter.Helper
                 dRect = new CADImport.DRect(0, 0, CADEditor.ImageRectangleF.Width, CADEditor.ImageRectangleF.Height);
                 CADEditor.SetRasterSizeForm.Image = CADEditor.Image;
                 CADEditor.SetRasterSizeForm.CurrentSize = dRect;
-                CADEditor.SetRasterSizeForm.SaveFileName = P_0;
+                CADEditor.SetRasterSizeForm.SaveFileName = fileName;
                 if (CADEditor.SetRasterSizeForm.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
@@ -143,7 +143,7 @@ namespace PictureViewer.Converter.Helper
             CADEditor.Image.Painter.Settings.DefaultColor = System.Drawing.Color.Black.ToArgb();
             // Metafiles get a transparent, hidden background; raster formats get a solid white
             // one.
-            if (P_1 == System.Drawing.Imaging.ImageFormat.Emf || P_1 == System.Drawing.Imaging.ImageFormat.Wmf)
+            if (imageFormat == System.Drawing.Imaging.ImageFormat.Emf || imageFormat == System.Drawing.Imaging.ImageFormat.Wmf)
             {
                 CADEditor.Image.Painter.Settings.BackgroundColor = System.Drawing.Color.Transparent.ToArgb();
                 CADEditor.Image.Painter.Settings.IsShowBackground = false;
@@ -160,22 +160,22 @@ namespace PictureViewer.Converter.Helper
                 CADEditor.Image.NumberOfPartsInCircle = CADImport.CADConst.SetNumberOfPartsInCurve(dRect);
                 if (CADEditor.Enabled)
                 {
-                    if (P_1 == System.Drawing.Imaging.ImageFormat.Emf || P_1 == System.Drawing.Imaging.ImageFormat.Wmf)
+                    if (imageFormat == System.Drawing.Imaging.ImageFormat.Emf || imageFormat == System.Drawing.Imaging.ImageFormat.Wmf)
                     {
-                        CADEditor.Image.ExportToMetafile(P_0, dRect, CADEditor.ClientRectangle);
+                        CADEditor.Image.ExportToMetafile(fileName, dRect, CADEditor.ClientRectangle);
                     }
                     else
                     {
-                        CADEditor.Image.SaveToFile(P_0, P_1, dRect, CADEditor.ClientRectangle, CADEditor.SetRasterSizeForm.ImagePixelFormat);
+                        CADEditor.Image.SaveToFile(fileName, imageFormat, dRect, CADEditor.ClientRectangle, CADEditor.SetRasterSizeForm.ImagePixelFormat);
                     }
                 }
-                else if (P_1 == System.Drawing.Imaging.ImageFormat.Emf || P_1 == System.Drawing.Imaging.ImageFormat.Wmf)
+                else if (imageFormat == System.Drawing.Imaging.ImageFormat.Emf || imageFormat == System.Drawing.Imaging.ImageFormat.Wmf)
                 {
-                    CADEditor.Image.ExportToMetafile(P_0, dRect);
+                    CADEditor.Image.ExportToMetafile(fileName, dRect);
                 }
                 else
                 {
-                    CADEditor.Image.SaveToFile(P_0, P_1, dRect, CADEditor.SetRasterSizeForm.ImagePixelFormat);
+                    CADEditor.Image.SaveToFile(fileName, imageFormat, dRect, CADEditor.SetRasterSizeForm.ImagePixelFormat);
                 }
             }
             finally
