@@ -78,27 +78,27 @@ namespace PictureViewer.Converter.Helper
                     // Disposed in finally so the exporter is released even when the save throws.
                     case CADImport.FileFormat.PDF:
                         {
-                            CADToPDF ex = new CADToPDF(cADEditor?.Image);
+                            CADToPDF exporter = new CADToPDF(cADEditor?.Image);
                             try
                             {
-                                ex.SaveToFile(fileName);
+                                exporter.SaveToFile(fileName);
                             }
                             finally
                             {
-                                ex.Dispose();
-                                ex = null;
+                                exporter.Dispose();
+                                exporter = null;
                             }
                         }
                         break;
                     case CADImport.FileFormat.SVG:
                         {
-                            CADtoSVGFrame ex = new CADtoSVGFrame(cADEditor?.Image);
+                            CADtoSVGFrame exporter = new CADtoSVGFrame(cADEditor?.Image);
                             // Create truncates, so no old bytes of an existing longer file stay at
                             // the end.
                             using (FileStream fs = new FileStream(fileName, FileMode.Create))
                             {
                                 StreamWriter sw = new StreamWriter(fs);
-                                ex.SaveToStream(sw.BaseStream);
+                                exporter.SaveToStream(sw.BaseStream);
                             }
                         }
                         break;
