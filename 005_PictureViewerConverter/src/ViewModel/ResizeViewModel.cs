@@ -265,26 +265,26 @@ namespace PictureViewer.Converter.ViewModel
 
                                 break;
                             case ResizeTypeEnum.SpecifySize:
-                                MagickGeometry geometry1 = new MagickGeometry((uint)CustomWidth,
+                                MagickGeometry customSizeGeometry = new MagickGeometry((uint)CustomWidth,
                                     (uint)CustomHeight)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };
                                 foreach (var image in images)
                                 {
-                                    image.Resize(geometry1);
+                                    image.Resize(customSizeGeometry);
                                 }
 
                                 break;
                             case ResizeTypeEnum.CommonSize:
-                                MagickGeometry geometry2 = new MagickGeometry((uint)SelectCommonSizeModel.Width,
+                                MagickGeometry commonSizeGeometry = new MagickGeometry((uint)SelectCommonSizeModel.Width,
                                     (uint)SelectCommonSizeModel.Height)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };
                                 foreach (var image in images)
                                 {
-                                    image.Resize(geometry2);
+                                    image.Resize(commonSizeGeometry);
                                 }
 
                                 break;
@@ -329,20 +329,20 @@ namespace PictureViewer.Converter.ViewModel
                                 image.Resize((uint)model.AfterModificationWidth, (uint)model.AfterModificationHeight);
                                 break;
                             case ResizeTypeEnum.SpecifySize:
-                                MagickGeometry geometry1 = new MagickGeometry((uint)CustomWidth,
+                                MagickGeometry customSizeGeometry = new MagickGeometry((uint)CustomWidth,
                                     (uint)CustomHeight)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };
-                                image.Resize(geometry1);
+                                image.Resize(customSizeGeometry);
                                 break;
                             case ResizeTypeEnum.CommonSize:
-                                MagickGeometry geometry2 = new MagickGeometry((uint)SelectCommonSizeModel.Width,
+                                MagickGeometry commonSizeGeometry = new MagickGeometry((uint)SelectCommonSizeModel.Width,
                                     (uint)SelectCommonSizeModel.Height)
                                 {
                                     IgnoreAspectRatio = true //是否忽略比例
                                 };
-                                image.Resize(geometry2);
+                                image.Resize(commonSizeGeometry);
                                 break;
                         }
 
