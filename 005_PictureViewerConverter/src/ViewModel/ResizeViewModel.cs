@@ -22,7 +22,7 @@ namespace PictureViewer.Converter.ViewModel
     {
         private ResizeModel _selectResizeModel;
         private ResizeTypeModel _selectResizeTypeModel;
-        private CommonSizeModel selectcommonsizemodel;
+        private CommonSizeModel _selectCommonSizeModel;
 
         public override ConvertTypeEnum CurrentConvertType { get; set; } = ConvertTypeEnum.Resize;
 
@@ -130,10 +130,10 @@ namespace PictureViewer.Converter.ViewModel
 
         public CommonSizeModel SelectCommonSizeModel
         {
-            get { return selectcommonsizemodel; }
+            get { return _selectCommonSizeModel; }
             set
             {
-                selectcommonsizemodel = value;
+                _selectCommonSizeModel = value;
                 RaisePropertyChanged("SelectCommonSizeModel");
             }
         }
