@@ -266,11 +266,10 @@ namespace PictureViewer.Converter.ViewModel
             try
             {
                 AnalysisReportHelper.Report_ConvertRelatedEvents($"重命名", "开始", "", "");
-                // Despite its name, index holds the step. With start 5 and step 2, the files
-                // become prefix5, prefix7, prefix9 and so on.
-                int index = int.Parse(this.NumberInterval);
+                // With start 5 and step 2, the files become prefix5, prefix7, prefix9 and so on.
+                int step = int.Parse(this.NumberInterval);
                 int start = int.Parse(this.StartingNumber);
-                int tempIndex = 0;
+                int offset = 0;
                 // Each failure ends the whole loop and marks the failing item failed. Files already
                 // handled stay copied or moved and marked succeeded, and the rest keep their earlier
                 // state.
@@ -285,14 +284,14 @@ namespace PictureViewer.Converter.ViewModel
                     switch (this.CurrentSaveFolderType)
                     {
                         case SaveFolderEnum.Custom:
-                            saveFilePath = System.IO.Path.Combine(this.SaveCustomPath, $"{this.NamePrefix}{start + tempIndex}{item.SourceFileExtension}");
+                            saveFilePath = System.IO.Path.Combine(this.SaveCustomPath, $"{this.NamePrefix}{start + offset}{item.SourceFileExtension}");
                             // File.Copy without overwrite throws if the target name already
                             // exists, and that stops the run.
                             File.Copy(item.SourceFilePath, saveFilePath);
                             item.SaveFilePath = saveFilePath;
                             break;
                         case SaveFolderEnum.SourceFile:
-                            saveFilePath = System.IO.Path.Combine(item.SourceFilePathFolder, $"{this.NamePrefix}{start + tempIndex}{item.SourceFileExtension}");
+                            saveFilePath = System.IO.Path.Combine(item.SourceFilePathFolder, $"{this.NamePrefix}{start + offset}{item.SourceFileExtension}");
                             // The move changes the file on disk, so SourceFilePath is updated to
                             // the new name for later runs.
                             File.Move(item.SourceFilePath, saveFilePath);
@@ -302,7 +301,7 @@ namespace PictureViewer.Converter.ViewModel
                     }
                     // The step is added after each file, so the number for item k is start + k ×
                     // step.
-                    tempIndex = tempIndex + index;
+                    offset = offset + step;
                     item.Set_PvcCompleteState();
                     item.TaskState = TaskState.ExecuteSucceed;
                 }
