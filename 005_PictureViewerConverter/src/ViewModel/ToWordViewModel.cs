@@ -157,9 +157,9 @@ namespace PictureViewer.Converter.ViewModel
                     item.Set_PvcValue();
                     // When recognition fails for a picture, its RecognizeContent is left unchanged,
                     // it is marked failed and the run continues.
-                    if (BaiduOCRInterfaceTool.RequestToOCRInterface(item.BinaryData, opations, out string WordResult, out int WordsNum))
+                    if (BaiduOCRInterfaceTool.RequestToOCRInterface(item.BinaryData, opations, out string wordResult, out int resultCode))
                     {
-                        item.RecognizeContent = WordResult;
+                        item.RecognizeContent = wordResult;
                     }
                     else
                     {
