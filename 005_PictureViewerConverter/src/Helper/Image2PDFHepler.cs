@@ -375,13 +375,13 @@ namespace PictureViewer.Converter.Helper
                     foreach (var prop in thumb.PropertyItems)
                     {
                         //Orientation--274 Exif信息中携带的旋转属性编号
-                        RotateFlipType fipType = RotateFlipType.RotateNoneFlipNone;
+                        RotateFlipType flipType = RotateFlipType.RotateNoneFlipNone;
                         // Only the 6, 3 and 8 values of the EXIF orientation tag (274) add a turn;
                         // mirrored values are treated as no turn.
                         if (prop.Id == 274)
                         {
                             // 修正数码相机90度或180度的问题
-                            fipType = prop.Value[0] == 6
+                            flipType = prop.Value[0] == 6
                                 ? RotateFlipType.Rotate90FlipNone
                                 : prop.Value[0] == 3
                                     ? RotateFlipType.Rotate180FlipNone
@@ -395,7 +395,7 @@ namespace PictureViewer.Converter.Helper
                             // time after it has been physically rotated.
                             prop.Value[0] = 0;
                         }
-                        switch (fipType)
+                        switch (flipType)
                         {
                             case RotateFlipType.Rotate90FlipNone:
                                 {

@@ -373,18 +373,18 @@ namespace PictureViewer.Converter.ViewModel
                 var savePath = string.Empty;
                 // The output name comes from the first item. With an empty list this indexer
                 // throws, and the catch block reports it.
-                var fristItem = ToPdfModels[0];
+                var firstItem = ToPdfModels[0];
                 switch (CurrentSaveFolderType)
                 {
                     case SaveFolderEnum.Custom:
                         // The file count is placed in the name. For example, with three pictures
                         // starting with "a.jpg", the output is "a_3个文件合并.pdf" in the chosen
                         // folder.
-                        savePath = Path.Combine(SaveCustomPath, fristItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
+                        savePath = Path.Combine(SaveCustomPath, firstItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
                         savePath = FileNameCheckHelper.GetNewPathForDupes(savePath);
                         break;
                     case SaveFolderEnum.SourceFile:
-                        savePath = Path.Combine(fristItem.SourceFilePathFolder, fristItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
+                        savePath = Path.Combine(firstItem.SourceFilePathFolder, firstItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
                         savePath = FileNameCheckHelper.GetNewPathForDupes(savePath);
                         break;
                 }

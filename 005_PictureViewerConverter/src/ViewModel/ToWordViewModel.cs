@@ -144,8 +144,8 @@ namespace PictureViewer.Converter.ViewModel
             try
             {
                 // The "paragraph" option is passed to the recognition request for every picture.
-                var opations = new Dictionary<string, object>();
-                opations.Add("paragraph", true);
+                var options = new Dictionary<string, object>();
+                options.Add("paragraph", true);
 
                 AnalysisReportHelper.Report_ConvertRelatedEvents("转WORD", "开始", "", "");
 
@@ -157,7 +157,7 @@ namespace PictureViewer.Converter.ViewModel
                     item.Set_PvcValue();
                     // When recognition fails for a picture, its RecognizeContent is left unchanged,
                     // it is marked failed and the run continues.
-                    if (BaiduOCRInterfaceTool.RequestToOCRInterface(item.BinaryData, opations, out string wordResult, out int resultCode))
+                    if (BaiduOCRInterfaceTool.RequestToOCRInterface(item.BinaryData, options, out string wordResult, out int resultCode))
                     {
                         item.RecognizeContent = wordResult;
                     }
