@@ -108,13 +108,13 @@ namespace PictureViewer.Converter.ViewModel
         /// <summary>
         /// 选中的PDF纸张方向
         /// </summary>
-        PDFDirectionEnumModel _selecPDFDirectionEnumModel;
+        PDFDirectionEnumModel _selectPDFDirectionEnumModel;
         public PDFDirectionEnumModel SelectPDFDirectionEnumModel
         {
-            get { return _selecPDFDirectionEnumModel; }
+            get { return _selectPDFDirectionEnumModel; }
             set
             {
-                _selecPDFDirectionEnumModel = value;
+                _selectPDFDirectionEnumModel = value;
                 RaisePropertyChanged("SelectPDFDirectionEnumModel");
             }
         }
@@ -136,13 +136,13 @@ namespace PictureViewer.Converter.ViewModel
         /// <summary>
         /// 选中的页边距大小
         /// </summary>
-        PDFMarginsEnumModel _PDFMarginsEnumModel;
+        PDFMarginsEnumModel _selectPDFMarginsEnumModel;
         public PDFMarginsEnumModel SelectPDFMarginsEnumModel
         {
-            get { return _PDFMarginsEnumModel; }
+            get { return _selectPDFMarginsEnumModel; }
             set
             {
-                _PDFMarginsEnumModel = value;
+                _selectPDFMarginsEnumModel = value;
                 RaisePropertyChanged("SelectPDFMarginsEnumModel");
             }
         }

@@ -39,13 +39,13 @@ namespace PictureViewer.Converter.ViewModel
         /// <summary>
         /// The default output format is Word.
         /// </summary>
-        ToWordEnum _SelectToWordEnum = ToWordEnum.WORD;
+        ToWordEnum _selectToWordEnum = ToWordEnum.WORD;
         public ToWordEnum SelectToWordEnum
         {
-            get { return _SelectToWordEnum; }
+            get { return _selectToWordEnum; }
             set
             {
-                _SelectToWordEnum = value;
+                _selectToWordEnum = value;
                 RaisePropertyChanged("SelectToWordEnum");
             }
         }
