@@ -340,8 +340,7 @@ namespace PictureViewer.Converter.ViewModel
             // The current selections are copied into a new settings object before any work starts.
             // Every task in this run then uses the same settings, even if the selections change
             // while tasks are waiting.
-            var settings = new ToPdfSettingsModel() { PDFSize = SelectPDFSizeEnumModel.PDFSize, PDFDirection = SelectPDFDirectionEnumModel.PDFDirection, PDFMargins = SelectPDFMarginsEnumModel.PDFMargins };
-            ToPdfSettings = settings;
+            ToPdfSettings = new ToPdfSettingsModel() { PDFSize = SelectPDFSizeEnumModel.PDFSize, PDFDirection = SelectPDFDirectionEnumModel.PDFDirection, PDFMargins = SelectPDFMarginsEnumModel.PDFMargins };
 
             // In one-to-one mode, every queued picture becomes its own queued task. In any other
             // mode, the whole list is merged at once on the calling thread.
