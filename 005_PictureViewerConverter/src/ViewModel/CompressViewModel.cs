@@ -144,7 +144,7 @@ namespace PictureViewer.Converter.ViewModel
                     // 2600x1000 becomes 1300x500; narrower ones keep their size.
                     if (width > maxWidth)
                     {
-                        var d = (double)height / (double)width;
+                        var d = (double)height / width;
                         newWidth = maxWidth;
                         newHeight = (int)((maxWidth) * d);
                     }
