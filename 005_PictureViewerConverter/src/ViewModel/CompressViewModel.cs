@@ -144,9 +144,9 @@ namespace PictureViewer.Converter.ViewModel
                     // 2600x1000 becomes 1300x500; narrower ones keep their size.
                     if (width > maxWidth)
                     {
-                        var d = (double)height / width;
+                        var aspectRatio = (double)height / width;
                         newWidth = maxWidth;
-                        newHeight = (int)((maxWidth) * d);
+                        newHeight = (int)((maxWidth) * aspectRatio);
                     }
                     image.Resize((uint)newWidth, (uint)newHeight);
 
