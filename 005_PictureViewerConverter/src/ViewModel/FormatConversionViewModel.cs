@@ -173,18 +173,18 @@ namespace PictureViewer.Converter.ViewModel
                 AnalysisReportHelper.Report_ConvertRelatedEvents($"修改格式", "开始", "", "");
                 model.TaskState = TaskState.Executing;
                 model.Set_PvcValue();
-                using (MagickImage orImage = new MagickImage(model.SourceFilePath))
+                using (MagickImage image = new MagickImage(model.SourceFilePath))
                 {
                     // Sharpening is applied to every conversion, whatever quality is selected.
-                    orImage.AdaptiveSharpen();
+                    image.AdaptiveSharpen();
                     // Original keeps the encoder's quality; medium and low lower it.
                     switch (this.SelectImageQualityModel.ImageQuality)
                     {
                         case ImageQualityEnum.Medium:
-                            orImage.Quality = 60;
+                            image.Quality = 60;
                             break;
                         case ImageQualityEnum.Low:
-                            orImage.Quality = 30;
+                            image.Quality = 30;
                             break;
                     }
                     // For any save folder type other than these two, SaveFilePath keeps its
@@ -201,7 +201,7 @@ namespace PictureViewer.Converter.ViewModel
                             model.SaveFilePath = FileNameCheckHelper.GetNewPathForDupes(System.IO.Path.Combine(model.SourceFilePathFolder, $"{model.SourceFilePathWithoutExtension}.{this.SelectConvertSuffix.ToString().ToLower()}"));
                             break;
                     }
-                    orImage.Write(model.SaveFilePath);
+                    image.Write(model.SaveFilePath);
                     model.Set_PvcCompleteState();
                     model.TaskState = TaskState.ExecuteSucceed;
                     AnalysisReportHelper.Report_ConvertRelatedEvents($"修改格式", "结束", "成功", "");
