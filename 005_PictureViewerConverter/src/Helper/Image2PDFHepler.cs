@@ -46,16 +46,16 @@ namespace PictureViewer.Converter.Helper
         /// <summary>
         /// 多张图片转换到一个PDF文档中
         /// </summary>
-        /// <param name="taskModels"></param>
+        /// <param name="imagePaths"></param>
         /// <param name="savepath"></param>
         /// <param name="settings"></param>
         /// <returns></returns>
-        public static async Task<Tuple<bool, string>> AllImgaeToPDFAsync(List<string> taskModels, string savepath, ToPdfSettingsModel settings)
+        public static async Task<Tuple<bool, string>> AllImgaeToPDFAsync(List<string> imagePaths, string savepath, ToPdfSettingsModel settings)
         {
             // Dictionary.Add throws on a repeated path, and this happens before the try, so a
             // duplicate in the list escapes as an exception.
             Dictionary<string, int> imageDic = new Dictionary<string, int>();
-            foreach (var item in taskModels)
+            foreach (var item in imagePaths)
             {
                 imageDic.Add(item, 0);
             }
