@@ -149,8 +149,7 @@ namespace PictureViewer.Converter.ViewModel
         /// </summary>
         private void Loaded(ConvertMainWindow window)
         {
-            DropDownFileIgnoreAdminHelper<ConvertMainWindow> dropDownFileIgnoreAdminHelper = new DropDownFileIgnoreAdminHelper<ConvertMainWindow>(window);
-            dropDownFileIgnoreAdminHelper.AddDropDownFileHandler(window, ConvertDropDownFile);
+            new DropDownFileIgnoreAdminHelper<ConvertMainWindow>(window).AddDropDownFileHandler(window, ConvertDropDownFile);
         }
 
         /// <summary>
