@@ -26,20 +26,20 @@ namespace PictureViewer.Converter.Helper
                 switch (format)
                 {
                     case CADImport.FileFormat.DXF:
-                        CADtoDXF _CADtoDXF = new CADtoDXF(cADEditor?.Image);
+                        CADtoDXF dxfExporter = new CADtoDXF(cADEditor?.Image);
                         // filterIndex picks the DXF version, where 1 is R12 and 2 is R13; any
                         // other value leaves the exporter's default.
                         switch (filterIndex)
                         {
                             case 1:
-                                _CADtoDXF.Version = CADImport.DWGVersion.R12;
+                                dxfExporter.Version = CADImport.DWGVersion.R12;
                                 break;
 
                             case 2:
-                                _CADtoDXF.Version = CADImport.DWGVersion.R13;
+                                dxfExporter.Version = CADImport.DWGVersion.R13;
                                 break;
                         }
-                        _CADtoDXF.SaveToFile(fileName);
+                        dxfExporter.SaveToFile(fileName);
                         break;
 
                     case CADImport.FileFormat.DWG:
