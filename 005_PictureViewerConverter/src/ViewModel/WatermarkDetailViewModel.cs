@@ -451,16 +451,16 @@ namespace PictureViewer.Converter.ViewModel
 
                     // Tiles are spaced at 1.5 times the text size. Text measuring 100 by 40 steps
                     // 150 by 60, so a 600 by 300 image gets 4 columns and 5 rows.
-                    double charWidth = formattedText.Width * 1.5;
-                    double charHeight = formattedText.Height * 1.5;
+                    double tileWidth = formattedText.Width * 1.5;
+                    double tileHeight = formattedText.Height * 1.5;
 
                     // Draw watermarks to fill entire image
 
-                    if (charWidth > 0 && charHeight > 0)
+                    if (tileWidth > 0 && tileHeight > 0)
                     {
-                        for (double y = 0; y < originalImage.PixelHeight; y += charHeight)
+                        for (double y = 0; y < originalImage.PixelHeight; y += tileHeight)
                         {
-                            for (double x = 0; x < originalImage.PixelWidth; x += charWidth)
+                            for (double x = 0; x < originalImage.PixelWidth; x += tileWidth)
                             {
                                 // Apply rotation transformation
                                 drawingContext.PushTransform(new RotateTransform(angle, x + formattedText.Width / 2, y + formattedText.Height / 2));
