@@ -184,23 +184,23 @@ namespace PictureViewer.Converter.Helper
         /// <summary>
         /// 图片转PDF
         /// </summary>
-        /// <param name="imageList"></param>
+        /// <param name="imageRotations"></param>
         /// <param name="buildPath"></param>
         /// <param name="pDFDirection"></param>
         /// <param name="pDFSize"></param>
         /// <param name="pDFMargins"></param>
         /// <returns></returns>
         public static async Task<Tuple<bool, string>> PictureToPDF(
-            Dictionary<string, int> imageList, string buildPath,
+            Dictionary<string, int> imageRotations, string buildPath,
             PDFDirectionEnum pDFDirection, PDFSizeEnum pDFSize,
             PDFMarginsEnum pDFMargins)
         {
-            // Each value in imageList is an extra rotation in degrees, added to any EXIF
+            // Each value in imageRotations is an extra rotation in degrees, added to any EXIF
             // orientation before the image is written to a temporary copy.
             return await Task.Run(() =>
             {
                 List<string> imageFilePathList = new List<string>();
-                foreach (var image in imageList)
+                foreach (var image in imageRotations)
                 {
                     // The rotated copy goes to a separate path so the source file is left
                     // untouched; every copy is deleted in finally.
