@@ -46,16 +46,16 @@ namespace PictureViewer.Converter.Helper
         /// <summary>
         /// 多张图片转换到一个PDF文档中
         /// </summary>
-        /// <param name="taskModels"></param>
+        /// <param name="imagePaths"></param>
         /// <param name="savepath"></param>
         /// <param name="settings"></param>
         /// <returns></returns>
-        public static async Task<Tuple<bool, string>> AllImgaeToPDFAsync(List<string> taskModels, string savepath, ToPdfSettingsModel settings)
+        public static async Task<Tuple<bool, string>> AllImgaeToPDFAsync(List<string> imagePaths, string savepath, ToPdfSettingsModel settings)
         {
             // Dictionary.Add throws on a repeated path, and this happens before the try, so a
             // duplicate in the list escapes as an exception.
             Dictionary<string, int> imageDic = new Dictionary<string, int>();
-            foreach (var item in taskModels)
+            foreach (var item in imagePaths)
             {
                 imageDic.Add(item, 0);
             }
@@ -184,23 +184,23 @@ namespace PictureViewer.Converter.Helper
         /// <summary>
         /// 图片转PDF
         /// </summary>
-        /// <param name="imageList"></param>
+        /// <param name="imageRotations"></param>
         /// <param name="buildPath"></param>
         /// <param name="pDFDirection"></param>
         /// <param name="pDFSize"></param>
         /// <param name="pDFMargins"></param>
         /// <returns></returns>
         public static async Task<Tuple<bool, string>> PictureToPDF(
-            Dictionary<string, int> imageList, string buildPath,
+            Dictionary<string, int> imageRotations, string buildPath,
             PDFDirectionEnum pDFDirection, PDFSizeEnum pDFSize,
             PDFMarginsEnum pDFMargins)
         {
-            // Each value in imageList is an extra rotation in degrees, added to any EXIF
+            // Each value in imageRotations is an extra rotation in degrees, added to any EXIF
             // orientation before the image is written to a temporary copy.
             return await Task.Run(() =>
             {
                 List<string> imageFilePathList = new List<string>();
-                foreach (var image in imageList)
+                foreach (var image in imageRotations)
                 {
                     // The rotated copy goes to a separate path so the source file is left
                     // untouched; every copy is deleted in finally.
@@ -375,13 +375,13 @@ namespace PictureViewer.Converter.Helper
                     foreach (var prop in thumb.PropertyItems)
                     {
                         //Orientation--274 Exif信息中携带的旋转属性编号
-                        RotateFlipType fipType = RotateFlipType.RotateNoneFlipNone;
+                        RotateFlipType flipType = RotateFlipType.RotateNoneFlipNone;
                         // Only the 6, 3 and 8 values of the EXIF orientation tag (274) add a turn;
                         // mirrored values are treated as no turn.
                         if (prop.Id == 274)
                         {
                             // 修正数码相机90度或180度的问题
-                            fipType = prop.Value[0] == 6
+                            flipType = prop.Value[0] == 6
                                 ? RotateFlipType.Rotate90FlipNone
                                 : prop.Value[0] == 3
                                     ? RotateFlipType.Rotate180FlipNone
@@ -395,7 +395,7 @@ namespace PictureViewer.Converter.Helper
                             // time after it has been physically rotated.
                             prop.Value[0] = 0;
                         }
-                        switch (fipType)
+                        switch (flipType)
                         {
                             case RotateFlipType.Rotate90FlipNone:
                                 {

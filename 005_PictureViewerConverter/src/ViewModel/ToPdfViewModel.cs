@@ -108,13 +108,13 @@ namespace PictureViewer.Converter.ViewModel
         /// <summary>
         /// 选中的PDF纸张方向
         /// </summary>
-        PDFDirectionEnumModel _selecPDFDirectionEnumModel;
+        PDFDirectionEnumModel _selectPDFDirectionEnumModel;
         public PDFDirectionEnumModel SelectPDFDirectionEnumModel
         {
-            get { return _selecPDFDirectionEnumModel; }
+            get { return _selectPDFDirectionEnumModel; }
             set
             {
-                _selecPDFDirectionEnumModel = value;
+                _selectPDFDirectionEnumModel = value;
                 RaisePropertyChanged("SelectPDFDirectionEnumModel");
             }
         }
@@ -136,13 +136,13 @@ namespace PictureViewer.Converter.ViewModel
         /// <summary>
         /// 选中的页边距大小
         /// </summary>
-        PDFMarginsEnumModel _PDFMarginsEnumModel;
+        PDFMarginsEnumModel _selectPDFMarginsEnumModel;
         public PDFMarginsEnumModel SelectPDFMarginsEnumModel
         {
-            get { return _PDFMarginsEnumModel; }
+            get { return _selectPDFMarginsEnumModel; }
             set
             {
-                _PDFMarginsEnumModel = value;
+                _selectPDFMarginsEnumModel = value;
                 RaisePropertyChanged("SelectPDFMarginsEnumModel");
             }
         }
@@ -340,8 +340,7 @@ namespace PictureViewer.Converter.ViewModel
             // The current selections are copied into a new settings object before any work starts.
             // Every task in this run then uses the same settings, even if the selections change
             // while tasks are waiting.
-            var settings = new ToPdfSettingsModel() { PDFSize = SelectPDFSizeEnumModel.PDFSize, PDFDirection = SelectPDFDirectionEnumModel.PDFDirection, PDFMargins = SelectPDFMarginsEnumModel.PDFMargins };
-            ToPdfSettings = settings;
+            ToPdfSettings = new ToPdfSettingsModel() { PDFSize = SelectPDFSizeEnumModel.PDFSize, PDFDirection = SelectPDFDirectionEnumModel.PDFDirection, PDFMargins = SelectPDFMarginsEnumModel.PDFMargins };
 
             // In one-to-one mode, every queued picture becomes its own queued task. In any other
             // mode, the whole list is merged at once on the calling thread.
@@ -373,18 +372,18 @@ namespace PictureViewer.Converter.ViewModel
                 var savePath = string.Empty;
                 // The output name comes from the first item. With an empty list this indexer
                 // throws, and the catch block reports it.
-                var fristItem = ToPdfModels[0];
+                var firstItem = ToPdfModels[0];
                 switch (CurrentSaveFolderType)
                 {
                     case SaveFolderEnum.Custom:
                         // The file count is placed in the name. For example, with three pictures
                         // starting with "a.jpg", the output is "a_3个文件合并.pdf" in the chosen
                         // folder.
-                        savePath = Path.Combine(SaveCustomPath, fristItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
+                        savePath = Path.Combine(SaveCustomPath, firstItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
                         savePath = FileNameCheckHelper.GetNewPathForDupes(savePath);
                         break;
                     case SaveFolderEnum.SourceFile:
-                        savePath = Path.Combine(fristItem.SourceFilePathFolder, fristItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
+                        savePath = Path.Combine(firstItem.SourceFilePathFolder, firstItem.SourceFilePathWithoutExtension + $"_{ToPdfModels.Count()}个文件合并" + ".pdf");
                         savePath = FileNameCheckHelper.GetNewPathForDupes(savePath);
                         break;
                 }

@@ -39,13 +39,13 @@ namespace PictureViewer.Converter.ViewModel
         /// <summary>
         /// The default output format is Word.
         /// </summary>
-        ToWordEnum _SelectToWordEnum = ToWordEnum.WORD;
+        ToWordEnum _selectToWordEnum = ToWordEnum.WORD;
         public ToWordEnum SelectToWordEnum
         {
-            get { return _SelectToWordEnum; }
+            get { return _selectToWordEnum; }
             set
             {
-                _SelectToWordEnum = value;
+                _selectToWordEnum = value;
                 RaisePropertyChanged("SelectToWordEnum");
             }
         }
@@ -144,8 +144,8 @@ namespace PictureViewer.Converter.ViewModel
             try
             {
                 // The "paragraph" option is passed to the recognition request for every picture.
-                var opations = new Dictionary<string, object>();
-                opations.Add("paragraph", true);
+                var options = new Dictionary<string, object>();
+                options.Add("paragraph", true);
 
                 AnalysisReportHelper.Report_ConvertRelatedEvents("转WORD", "开始", "", "");
 
@@ -157,9 +157,9 @@ namespace PictureViewer.Converter.ViewModel
                     item.Set_PvcValue();
                     // When recognition fails for a picture, its RecognizeContent is left unchanged,
                     // it is marked failed and the run continues.
-                    if (BaiduOCRInterfaceTool.RequestToOCRInterface(item.BinaryData, opations, out string WordResult, out int WordsNum))
+                    if (BaiduOCRInterfaceTool.RequestToOCRInterface(item.BinaryData, options, out string wordResult, out int resultCode))
                     {
-                        item.RecognizeContent = WordResult;
+                        item.RecognizeContent = wordResult;
                     }
                     else
                     {
