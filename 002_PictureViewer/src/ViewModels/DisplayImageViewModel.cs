@@ -309,7 +309,7 @@ namespace PictureViewer.ViewModels
         List<ImageInfoModel> fileImagePath = new List<ImageInfoModel>(); //获取文件加下文件绝对路径
         /// <summary>
         /// The explicit length must equal the number of patterns or the initializer does not
-        /// compile, so adding a format means raising 51 as well.
+        /// compile, so adding a format means raising 52 as well.
         /// </summary>
         readonly string[] suffix = new string[52] { "*.APNG", "*.ART", "*.BPG", "*.BRF", "*.CMYK", "*.CMYKA", "*.CUBE", "*.CUR", "*.CUT", "*.DCM", "*.DDS", "*.EXR", "*.GIF", "*.GRAY", "*.HDR", "*.ICO", "*.JNG", "*.JP2", "*.JFIF", "*.JPT", "*.J2C", "*.J2K", "*.JPEG", "*.JPE", "*.JPG", "*.ORF", "*.ORA", "*.PAM", "*.WEBP", "*.BMP", "*.PCX", "*.TIF", "*.TGA", "*.EXIF", "*.FPX",  "*.SVG", "*.PSD", "*.PNG", "*.CDR", "*.PCD", "*.DXF", "*.UFO", "*.EPS", "*.AI", "*.HDRI", "*.WMF", "*.FLIC", "*.EMF", "*.AVIF","*.HEIC","*.HEIF","*.JXL"};
 
