@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Microsoft.Xaml.Behaviors;
 
-namespace PictureViewer.Function.PrintDesign.Beahvior
+namespace PictureViewer.Function.PrintDesign.Behavior
 {
     /// <summary>
     /// Keeps radio buttons in sync with SelectedItem by comparing each button's Tag.
