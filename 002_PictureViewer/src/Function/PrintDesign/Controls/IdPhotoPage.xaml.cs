@@ -38,7 +38,7 @@ namespace PictureViewer.Function.PrintDesign.Controls
             double maxVal = Math.Max(paperWidth, paperHeight);
             double minVal = Math.Min(paperWidth, paperHeight);
             // The longer paper side maps to 600 units; e.g. 296.93 / 600 ≈ 0.495 per unit.
-            double ratio = (double)maxVal / 600.0;
+            double ratio = maxVal / 600.0;
             double valuableWidth = isLandscape ? maxVal : minVal;
             double valuableHeight = isLandscape ? minVal : maxVal;
 

@@ -16,7 +16,7 @@ namespace PictureViewer.Function.PrintDesign.Converts
             int v = (int)value;
             if (v != 0)
             {
-                return Math.Round((double)(25.4*v)/100);
+                return Math.Round((25.4*v)/100);
             }
             else
             {

@@ -14,8 +14,8 @@ namespace PictureViewer.Function.PrintDesign.Helper
     {
         public static void AdaptBorderSmart(TransformLayout TFLayout, double canvasWidth, double canvasHeight, bool isSmartRotate)
         {
-            double canvasWidth1 = (double)canvasWidth;
-            double canvasHeight1 = (double)canvasHeight;
+            double canvasWidth1 = canvasWidth;
+            double canvasHeight1 = canvasHeight;
 
             // An explicit Width or Height wins. ActualWidth and ActualHeight are used only while
             // the size is unset.
