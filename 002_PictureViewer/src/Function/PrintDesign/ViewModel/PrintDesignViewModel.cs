@@ -410,10 +410,10 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
             if (item is null) {
                 return;
             }
-            int indexTmp = item.Index;
+            int removedIndex = item.Index;
             // With nothing current this is 0, which no 1-based Index matches, so the selection is
             // left alone.
-            int indexTmp2 = CurrentPrintItem != null ? CurrentPrintItem.Index : 0;
+            int currentIndex = CurrentPrintItem != null ? CurrentPrintItem.Index : 0;
             if (item == null) return; // 没有选择的话，不删除，也不进行下一步
             if (item != null && PrintList.Contains(item)) {
                 PrintList.Remove(item);
@@ -423,7 +423,7 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
                     PrintList[i].Index = i + 1;
                 }
                 // 当前选中项的删除，要选择后一项为选中项，最后一项除外
-                if (indexTmp2 != indexTmp) {
+                if (currentIndex != removedIndex) {
                     return;
                 }
                 if (PrintList.Count == 0) {
@@ -431,15 +431,15 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
                     return;
                 }
                 // Removing the first item selects the new first item.
-                if (indexTmp2 == 1) {
-                    CurrentPrintItem = PrintList[indexTmp2 - 1];
+                if (currentIndex == 1) {
+                    CurrentPrintItem = PrintList[currentIndex - 1];
                     return;
                 }
                 // An old index at or past the new count falls back to the last item.
-                if (indexTmp >= PrintList.Count) {
+                if (removedIndex >= PrintList.Count) {
                     CurrentPrintItem = PrintList.LastOrDefault();
                 } else {
-                    CurrentPrintItem = PrintList[indexTmp - 1];
+                    CurrentPrintItem = PrintList[removedIndex - 1];
                 }
             }
         }
@@ -552,13 +552,13 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
         private void InitUi() {
             InitPrinterCollectionAndPaperSize();
 
-            bool IsGrayscaleMode2;
-            StoreEx.TryGet<bool>(AppManager.Current.DataManager.LocalStore, "IsGrayscaleMode", out IsGrayscaleMode2);
-            IsGrayscaleMode = IsGrayscaleMode2;
+            bool savedGrayscaleMode;
+            StoreEx.TryGet<bool>(AppManager.Current.DataManager.LocalStore, "IsGrayscaleMode", out savedGrayscaleMode);
+            IsGrayscaleMode = savedGrayscaleMode;
 
-            bool IsLandScape2;
-            StoreEx.TryGet<bool>(AppManager.Current.DataManager.LocalStore, "IsLandScape", out IsLandScape2);
-            IsLandScape = IsLandScape2;
+            bool savedLandScape;
+            StoreEx.TryGet<bool>(AppManager.Current.DataManager.LocalStore, "IsLandScape", out savedLandScape);
+            IsLandScape = savedLandScape;
             UpdateDesignAreaSize(SelectedPaperSize, IsLandScape);
 
             if (PrintList.Count > 0) {
@@ -663,15 +663,15 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
 
             // The saved printer is used if it is still installed, then the system default, then
             // the first installed printer, or null when there are none.
-            string sp1;
-            StoreEx.TryGet<string>(AppManager.Current.DataManager.LocalStore, "SelectedPrinter", out sp1);
+            string savedPrinter;
+            StoreEx.TryGet<string>(AppManager.Current.DataManager.LocalStore, "SelectedPrinter", out savedPrinter);
             // A new PrintDocument starts on the system default printer. Its name is used even if
             // it is absent from the installed list.
-            string sp2 = new PrintDocument().PrinterSettings.PrinterName;
-            if (!string.IsNullOrEmpty(sp1) && PrinterCollection.Contains(sp1)) {
-                SelectedPrinter = sp1;
-            } else if (!string.IsNullOrEmpty(sp2)) {
-                SelectedPrinter = sp2;
+            string defaultPrinter = new PrintDocument().PrinterSettings.PrinterName;
+            if (!string.IsNullOrEmpty(savedPrinter) && PrinterCollection.Contains(savedPrinter)) {
+                SelectedPrinter = savedPrinter;
+            } else if (!string.IsNullOrEmpty(defaultPrinter)) {
+                SelectedPrinter = defaultPrinter;
             } else {
                 SelectedPrinter = PrinterCollection.FirstOrDefault();
             }
