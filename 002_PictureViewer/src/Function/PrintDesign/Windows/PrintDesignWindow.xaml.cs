@@ -45,21 +45,21 @@ namespace PictureViewer.Function.PrintDesign.Windows
         {
             if (sender is Border border)
             {
-                var allModels = VisualHelper.FindChildrenOfType<TransformLayout>(border);
+                var allLayouts = VisualHelper.FindChildrenOfType<TransformLayout>(border);
                 bool hasSelected = false;
-                foreach (var tempmodel in allModels)
+                foreach (var layout in allLayouts)
                 {
-                    Point point = e.GetPosition(tempmodel);
-                    var obj = VisualTreeHelper.HitTest(tempmodel, point);
-                    if (obj != null)
+                    Point point = e.GetPosition(layout);
+                    var hit = VisualTreeHelper.HitTest(layout, point);
+                    if (hit != null)
                     {
-                        tempmodel.IsShowAdorner = !tempmodel.IsShowAdorner;
-                        this.dataContext.CurrentSelectedImage = tempmodel;
+                        layout.IsShowAdorner = !layout.IsShowAdorner;
+                        this.dataContext.CurrentSelectedImage = layout;
                         hasSelected = true;
                     }
                     else
                     {
-                        tempmodel.IsShowAdorner = false;
+                        layout.IsShowAdorner = false;
                     }
                 }
 
