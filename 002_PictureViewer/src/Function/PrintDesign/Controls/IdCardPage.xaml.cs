@@ -51,12 +51,12 @@ namespace PictureViewer.Function.PrintDesign.Controls
         {
             // The sender carries the side name, "front" or "back"; anything else, including a
             // non-string sender, is ignored.
-            string type = sender as string;
-            if (string.IsNullOrEmpty(type))
+            string side = sender as string;
+            if (string.IsNullOrEmpty(side))
             {
                 return;
             }
-            if (type.Equals("front"))
+            if (side.Equals("front"))
             {
                 // Forces a layout pass and builds the template before the border is adapted, so
                 // the adaptation sees current sizes.
@@ -68,7 +68,7 @@ namespace PictureViewer.Function.PrintDesign.Controls
                     DesignImageHelper.AdaptBorderSmart(FrontTF, false);
                 }
             }
-            else if (type.Equals("back"))
+            else if (side.Equals("back"))
             {
                 BackTF.UpdateLayout();
                 BackTF.ApplyTemplate();
@@ -96,10 +96,10 @@ namespace PictureViewer.Function.PrintDesign.Controls
 
                 // PaperSize is in hundredths of an inch, so this gives millimetres, e.g. 827 gives
                 // 210.06 mm.
-                double a = 25.4 * paperSize.Width / 100;
-                double b = 25.4 * paperSize.Height / 100;
-                double max = Math.Max(a, b);
-                double min = Math.Min(a, b);
+                double paperWidthMm = 25.4 * paperSize.Width / 100;
+                double paperHeightMm = 25.4 * paperSize.Height / 100;
+                double max = Math.Max(paperWidthMm, paperHeightMm);
+                double min = Math.Min(paperWidthMm, paperHeightMm);
 
                 // An 85.7 x 54 mm card is scaled so the paper's longer side maps to 600 units.
                 // Both sides divide by the same value, which keeps the card's aspect ratio. For a

@@ -266,12 +266,12 @@ namespace PictureViewer.Function.PrintDesign.Model
         /// The command parameter selects the side: "front" or "back". Any other value still opens
         /// the dialog but assigns nothing.
         /// </summary>
-        private void UpdateImageSource(object obj)
+        private void UpdateImageSource(object parameter)
         {
-            string what = obj?.ToString();
-            if (string.IsNullOrEmpty(what))
+            string side = parameter?.ToString();
+            if (string.IsNullOrEmpty(side))
             {
-                what = "";
+                side = "";
             }
 
             Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog();
@@ -287,12 +287,12 @@ namespace PictureViewer.Function.PrintDesign.Model
             {
                 foreach (var f in op.FileNames)
                 {
-                    if (what.Equals("back"))
+                    if (side.Equals("back"))
                     {
                         BackImage = ImageSourceHelper.GetImageSourceFromPath(f);
                         ImageUpdatded?.Invoke("back", new EventArgs());
                     }
-                    else if (what.Equals("front"))
+                    else if (side.Equals("front"))
                     {
                         FrontImage = ImageSourceHelper.GetImageSourceFromPath(f);
                         ImageUpdatded?.Invoke("front", new EventArgs());
