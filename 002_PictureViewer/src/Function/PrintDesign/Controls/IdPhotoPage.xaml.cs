@@ -52,8 +52,7 @@ namespace PictureViewer.Function.PrintDesign.Controls
             foreach (var item in recs)
             {
                 // Every tile shows the same first image.
-                var img = pdMdo.FirstImage;
-                Image image = new Image() { Source = img, Stretch = System.Windows.Media.Stretch.Fill, Width=iw, Height=ih };
+                Image image = new Image() { Source = pdMdo.FirstImage, Stretch = System.Windows.Media.Stretch.Fill, Width=iw, Height=ih };
 
                 System.Windows.Controls.Canvas.SetLeft(image, item.X);
                 System.Windows.Controls.Canvas.SetTop(image, item.Y);
