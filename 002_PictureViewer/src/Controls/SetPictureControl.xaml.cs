@@ -32,11 +32,7 @@ public partial class SetPictureControl : UserControl, INotifyPropertyChanged
         DependencyProperty.Register("ContentGridHeight", typeof(double), typeof(SetPictureControl),
             new PropertyMetadata(double.NaN, OnMyPropertyChanged));
 
-    /// <summary>
-    /// This field backs PictureCanvasLeft; the registered name "PictureCanvasLeft" is what bindings
-    /// use.
-    /// </summary>
-    public static readonly DependencyProperty MyPropertyProperty =
+    public static readonly DependencyProperty PictureCanvasLeftProperty =
         DependencyProperty.Register("PictureCanvasLeft", typeof(double), typeof(SetPictureControl),
             new PropertyMetadata(0.0));
 
@@ -103,8 +99,8 @@ public partial class SetPictureControl : UserControl, INotifyPropertyChanged
 
     public double PictureCanvasLeft
     {
-        get => (double)GetValue(MyPropertyProperty);
-        set => SetValue(MyPropertyProperty, value);
+        get => (double)GetValue(PictureCanvasLeftProperty);
+        set => SetValue(PictureCanvasLeftProperty, value);
     }
 
     public double PictureCanvasTop
@@ -185,14 +181,14 @@ public ImageSource GrayscalePictureImageSource
     {
         var control = (SetPictureControl)d;
         var newValue = (double)e.NewValue;
-        var propertyName = e.Property;
-        if (propertyName.Name == "PictureLeft") control.UpdateOtherProperties("PictureLeft");
-        if (propertyName.Name == "PictureTop") control.UpdateOtherProperties("PictureTop");
-        if (propertyName.Name == "PictureHigth") control.UpdateOtherProperties("PictureHigth");
-        if (propertyName.Name == "PictureWidth") control.UpdateOtherProperties("PictureWidth");
-        if (propertyName.Name == "WhiteBackgroundWidth") control.UpdateOtherProperties("WhiteBackgroundWidth");
-        if (propertyName.Name == "WhiteBackgroundHeight") control.UpdateOtherProperties("WhiteBackgroundHeight");
-        if (propertyName.Name == "ContentGridWidth" || propertyName.Name == "ContentGridHeight")
+        var property = e.Property;
+        if (property.Name == "PictureLeft") control.UpdateOtherProperties("PictureLeft");
+        if (property.Name == "PictureTop") control.UpdateOtherProperties("PictureTop");
+        if (property.Name == "PictureHigth") control.UpdateOtherProperties("PictureHigth");
+        if (property.Name == "PictureWidth") control.UpdateOtherProperties("PictureWidth");
+        if (property.Name == "WhiteBackgroundWidth") control.UpdateOtherProperties("WhiteBackgroundWidth");
+        if (property.Name == "WhiteBackgroundHeight") control.UpdateOtherProperties("WhiteBackgroundHeight");
+        if (property.Name == "ContentGridWidth" || property.Name == "ContentGridHeight")
             control.UpdateOtherProperties("ContentGridChanged");
     }
 
