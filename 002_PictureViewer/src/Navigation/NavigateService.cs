@@ -38,11 +38,11 @@ namespace PictureViewer.Navigation
             }
             // Only a string parameter on the image page is checked. A rejected file shows a
             // warning and leaves page and history unchanged.
-            if (parameter is string para && pageKey == "PictureViewer.View.DisplayImageView")
+            if (parameter is string filePath && pageKey == NavigatablePageNames.DisplayImageView)
             {
 
                 // 检查文件是否有效
-                if (!PictureViewer.Tool.SetAssoicateService.extension.Contains(Path.GetExtension(para).ToUpper()))
+                if (!PictureViewer.Tool.SetAssoicateService.extension.Contains(Path.GetExtension(filePath).ToUpper()))
                 {
                     HandyControl.Controls.Growl.Warning(new HandyControl.Data.GrowlInfo
                     {
@@ -77,7 +77,7 @@ namespace PictureViewer.Navigation
         }
 
         public string PreviewPageKey { get; private set; }
-        public string CurrentPageKey { get; private set; } = "PictureViewer.View.DefaultView";
+        public string CurrentPageKey { get; private set; } = NavigatablePageNames.DefaultView;
         public ContentControl NavigationHostingView { get; set; }
 
         public void SetNavigateHost(ContentControl control)
