@@ -165,9 +165,9 @@ namespace PictureViewer.Function.AiDrawing.Controls
                 var results = await Task.WhenAll(imageUrls);
 
                 // WhenAll keeps the order of the choices, so results are added in response order.
-                foreach (var item1 in results.Where(i => i != null))
+                foreach (var cacheResult in results.Where(i => i != null))
                 {
-                    ImageCacheResults.Add(item1);
+                    ImageCacheResults.Add(cacheResult);
                 }
             }
             catch (OperationCanceledException ex)

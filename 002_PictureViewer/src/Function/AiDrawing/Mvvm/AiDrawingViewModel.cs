@@ -97,8 +97,7 @@ namespace PictureViewer.Function.AiDrawing.Mvvm
             {
                 // The item removes itself by message. The forced collection right after releases
                 // its images sooner.
-                var param = m.Value;
-                DrawingResultItemVMs.Remove(param);
+                DrawingResultItemVMs.Remove(m.Value);
                 GC.Collect();
             });
 
@@ -377,13 +376,13 @@ namespace PictureViewer.Function.AiDrawing.Mvvm
             }
 
             // 使用Process.Start直接打开文件夹
-            ProcessStartInfo ProcessStartInfo = new ProcessStartInfo
+            ProcessStartInfo startInfo = new ProcessStartInfo
             {
                 FileName = "explorer.exe",
                 Arguments = folderPath,
                 UseShellExecute = true
             };
-            Process.Start(ProcessStartInfo);
+            Process.Start(startInfo);
         }
         catch (Exception ex)
         {
