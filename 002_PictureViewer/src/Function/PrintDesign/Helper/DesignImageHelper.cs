@@ -14,9 +14,6 @@ namespace PictureViewer.Function.PrintDesign.Helper
     {
         public static void AdaptBorderSmart(TransformLayout TFLayout, double canvasWidth, double canvasHeight, bool isSmartRotate)
         {
-            double canvasWidth1 = canvasWidth;
-            double canvasHeight1 = canvasHeight;
-
             // An explicit Width or Height wins. ActualWidth and ActualHeight are used only while
             // the size is unset.
             double imgWidth = double.IsNaN(TFLayout.Width) ? TFLayout.ActualWidth : TFLayout.Width; ;
@@ -31,28 +28,28 @@ namespace PictureViewer.Function.PrintDesign.Helper
             }
 
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = canvasWidth / canvasHeight;
 
             // if image is narrower than canvas，fit to canvas height
             if (imgRatio < canvasRatio)
             {
                 // Example: image 400x300 (ratio 1.33) on a 600x800 canvas (ratio 0.75) takes the
                 // width branch: 600 wide, 450 high, top (800-450)/2 = 175.
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = canvasHeight;
+                TFLayout.Width = canvasHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 0;
             }
             else
             {
                 // if image is wider than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = canvasWidth;
+                TFLayout.Height = canvasWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
                 TFLayout.Angle = 0;
             }
 
@@ -71,18 +68,18 @@ namespace PictureViewer.Function.PrintDesign.Helper
                 // is expected.
                 if ((1 / imgRatio) > canvasRatio)
                 {
-                    TFLayout.Height = canvasWidth1;
-                    TFLayout.Width = canvasWidth1 * imgRatio;
+                    TFLayout.Height = canvasWidth;
+                    TFLayout.Width = canvasWidth * imgRatio;
                     //宽度填充了
                 }
                 else
                 {
-                    TFLayout.Width = canvasHeight1;
-                    TFLayout.Height = canvasHeight1 / imgRatio;
+                    TFLayout.Width = canvasHeight;
+                    TFLayout.Height = canvasHeight / imgRatio;
                     //高度填充了
                 }
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 90;
             }
         }
@@ -244,32 +241,29 @@ namespace PictureViewer.Function.PrintDesign.Helper
         /// </summary>
         public static void FillPaperSmart(TransformLayout TFLayout, double canvasWidth, double canvasHeight, bool isSmartRotate)
         {
-            double canvasWidth1 = canvasWidth;
-            double canvasHeight1 = canvasHeight;
-
             double imgWidth = TFLayout.Width;
             double imgHeight = TFLayout.Height;
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = canvasWidth / canvasHeight;
 
             // if image is wider than canvas，fit to canvas height
             if (imgRatio >= canvasRatio)
             {
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = canvasHeight;
+                TFLayout.Width = canvasHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 0;
             }
             else
             {
                 // if image is narrower than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = canvasWidth;
+                TFLayout.Height = canvasWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
                 TFLayout.Angle = 0;
             }
 
@@ -286,18 +280,18 @@ namespace PictureViewer.Function.PrintDesign.Helper
                     // on a 600x800 canvas takes the else branch: Height 600, Width 1200. The
                     // rotated footprint is 600 wide by 1200 tall, covering the canvas with 400 to
                     // spare vertically.
-                    TFLayout.Width = canvasHeight1;
-                    TFLayout.Height = canvasHeight1 / imgRatio;
+                    TFLayout.Width = canvasHeight;
+                    TFLayout.Height = canvasHeight / imgRatio;
                     //宽度填充了
                 }
                 else
                 {
-                    TFLayout.Height = canvasWidth1;
-                    TFLayout.Width = canvasWidth1 * imgRatio;
+                    TFLayout.Height = canvasWidth;
+                    TFLayout.Width = canvasWidth * imgRatio;
                     //高度填充了
                 }
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 90;
             }
         }
