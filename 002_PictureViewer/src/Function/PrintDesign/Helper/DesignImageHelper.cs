@@ -117,39 +117,39 @@ namespace PictureViewer.Function.PrintDesign.Helper
                 return;
             }
 
-            double canvasWidth1;
-            double canvasHeight1;
+            double areaWidth;
+            double areaHeight;
             if (isLandScape)//横向
             {
-                canvasWidth1 = Math.Max(canvasWidth, canvasHeight);
-                canvasHeight1 = Math.Min(canvasWidth, canvasHeight);
+                areaWidth = Math.Max(canvasWidth, canvasHeight);
+                areaHeight = Math.Min(canvasWidth, canvasHeight);
             }
             else // 纵向
             {
-                canvasHeight1 = Math.Max(canvasWidth, canvasHeight);
-                canvasWidth1 = Math.Min(canvasWidth, canvasHeight);
+                areaHeight = Math.Max(canvasWidth, canvasHeight);
+                areaWidth = Math.Min(canvasWidth, canvasHeight);
             }
 
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = areaWidth / areaHeight;
 
             // if image is narrower than canvas，fit to canvas height
             if (imgRatio < canvasRatio)
             {
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = areaHeight;
+                TFLayout.Width = areaHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (areaWidth - TFLayout.Width) / 2);
             }
             else
             {
                 // if image is wider than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = areaWidth;
+                TFLayout.Height = areaWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (areaHeight - TFLayout.Height) / 2);
             }
         }
 
@@ -196,21 +196,21 @@ namespace PictureViewer.Function.PrintDesign.Helper
         {
             double imgWidth = TFLayout.Width;
             double imgHeight = TFLayout.Height;
-            double canvasWidth1;
-            double canvasHeight1;
+            double areaWidth;
+            double areaHeight;
             if (isLandScape)
             {
-                canvasWidth1 = Math.Max(canvasWidth, canvasHeight);
-                canvasHeight1 = Math.Min(canvasWidth, canvasHeight);
+                areaWidth = Math.Max(canvasWidth, canvasHeight);
+                areaHeight = Math.Min(canvasWidth, canvasHeight);
             }
             else
             {
-                canvasHeight1 = Math.Max(canvasWidth, canvasHeight);
-                canvasWidth1 = Math.Min(canvasWidth, canvasHeight);
+                areaHeight = Math.Max(canvasWidth, canvasHeight);
+                areaWidth = Math.Min(canvasWidth, canvasHeight);
             }
 
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = areaWidth / areaHeight;
 
             // if canvas is narrower than image，fit to canvas height then adapt width
             if (imgRatio >= canvasRatio)
@@ -218,20 +218,20 @@ namespace PictureViewer.Function.PrintDesign.Helper
                 // Cover rather than fit. Example: image 400x300 on a portrait 600x800 area becomes
                 // 800 high and 1067 wide, with Left = (600-1067)/2 ≈ -233, so the sides run past
                 // the paper.
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = areaHeight;
+                TFLayout.Width = areaHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (areaWidth - TFLayout.Width) / 2);
             }
             else
             {
                 // if image is narrower than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = areaWidth;
+                TFLayout.Height = areaWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (areaHeight - TFLayout.Height) / 2);
             }
         }
 
