@@ -25,12 +25,12 @@ namespace PictureViewer.Function.PrintDesign.Controls
             // are added only once.
             if (!IsFirstLoad) return;
             IsFirstLoad = false;
-            PrintDesignModel pdMdo = (PrintDesignModel)this.DataContext;
+            PrintDesignModel model = (PrintDesignModel)this.DataContext;
 
             // Orientation comes from the preview canvas, not the paper, so the same paper is laid
             // out either way round to match the canvas.
-            bool isLandscape = pdMdo.CanvasSize.Width >= pdMdo.CanvasSize.Height;
-            PaperSize paperSize = pdMdo.PaperSize;
+            bool isLandscape = model.CanvasSize.Width >= model.CanvasSize.Height;
+            PaperSize paperSize = model.PaperSize;
             // PaperSize is in hundredths of an inch; this gives millimetres, e.g. 827 -> 25.4 *
             // 827 / 100 = 210.06.
             double paperWidth = 25.4 * paperSize.Width / 100.0;
@@ -42,7 +42,7 @@ namespace PictureViewer.Function.PrintDesign.Controls
             double valuableWidth = isLandscape ? maxVal : minVal;
             double valuableHeight = isLandscape ? minVal : maxVal;
 
-            var idphotoStyle = pdMdo.IdPhotoStyle;
+            var idphotoStyle = model.IdPhotoStyle;
             // Photo size is divided by the same ratio so photo and paper share one coordinate
             // space; the fraction is dropped.
             int iw = (int)(idphotoStyle.Width / ratio);
@@ -52,7 +52,7 @@ namespace PictureViewer.Function.PrintDesign.Controls
             foreach (var item in recs)
             {
                 // Every tile shows the same first image.
-                Image image = new Image() { Source = pdMdo.FirstImage, Stretch = System.Windows.Media.Stretch.Fill, Width=iw, Height=ih };
+                Image image = new Image() { Source = model.FirstImage, Stretch = System.Windows.Media.Stretch.Fill, Width=iw, Height=ih };
 
                 System.Windows.Controls.Canvas.SetLeft(image, item.X);
                 System.Windows.Controls.Canvas.SetTop(image, item.Y);

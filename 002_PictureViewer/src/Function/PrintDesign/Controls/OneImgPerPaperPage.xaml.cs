@@ -24,13 +24,13 @@ namespace PictureViewer.Function.PrintDesign.Controls
             // fitting to the first time, so later layout changes are kept.
             if (IsFirstLoad)
             {
-                PrintDesignModel pdMdo = (PrintDesignModel)this.DataContext;
+                PrintDesignModel model = (PrintDesignModel)this.DataContext;
                 // The page opens with no layout selected.
                 TFLayout.IsShowAdorner = false;
-                double imgW = pdMdo.FirstImage.Width;
-                double imgH = pdMdo.FirstImage.Height;
-                double canvasW = pdMdo.CanvasSize.Width;
-                double canvasH = pdMdo.CanvasSize.Height;
+                double imgW = model.FirstImage.Width;
+                double imgH = model.FirstImage.Height;
+                double canvasW = model.CanvasSize.Width;
+                double canvasH = model.CanvasSize.Height;
                 // Fits the layout to the first image within the canvas bounds.
                 DesignImageHelper.AdaptBorder(this.TFLayout, imgW, imgH, canvasW, canvasH);
                 IsFirstLoad=false;
