@@ -331,33 +331,33 @@ namespace PictureViewer.Function.PrintDesign.ViewModel
             }
         }
         //填满纸张
-        private void ImageFillPaper(string str)
+        private void ImageFillPaper(string parameter)
         {
-            bool msboxShow = false;
+            bool isSmartRotate = false;
             // Any non-empty command parameter turns the flag on; its text is not read.
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(parameter))
             {
-                msboxShow = true;
+                isSmartRotate = true;
             }
             if (CurrentSelectedImage != null)
             {
-                DesignImageHelper.FillPaperSmart(CurrentSelectedImage, msboxShow);
+                DesignImageHelper.FillPaperSmart(CurrentSelectedImage, isSmartRotate);
             }
         }
 
         //适合边框
-        private void ImageAdaptBorder(string str)
+        private void ImageAdaptBorder(string parameter)
         {
             // Same rule as ImageFillPaper: any non-empty parameter sets the flag.
-            bool msboxShow = false;
-            if (!string.IsNullOrEmpty(str))
+            bool isSmartRotate = false;
+            if (!string.IsNullOrEmpty(parameter))
             {
-                msboxShow = true;
+                isSmartRotate = true;
             }
 
             if (CurrentSelectedImage != null)
             {
-                DesignImageHelper.AdaptBorderSmart(CurrentSelectedImage, msboxShow);
+                DesignImageHelper.AdaptBorderSmart(CurrentSelectedImage, isSmartRotate);
             }
         }
 
