@@ -14,9 +14,6 @@ namespace PictureViewer.Function.PrintDesign.Helper
     {
         public static void AdaptBorderSmart(TransformLayout TFLayout, double canvasWidth, double canvasHeight, bool isSmartRotate)
         {
-            double canvasWidth1 = (double)canvasWidth;
-            double canvasHeight1 = (double)canvasHeight;
-
             // An explicit Width or Height wins. ActualWidth and ActualHeight are used only while
             // the size is unset.
             double imgWidth = double.IsNaN(TFLayout.Width) ? TFLayout.ActualWidth : TFLayout.Width; ;
@@ -31,28 +28,28 @@ namespace PictureViewer.Function.PrintDesign.Helper
             }
 
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = canvasWidth / canvasHeight;
 
             // if image is narrower than canvas，fit to canvas height
             if (imgRatio < canvasRatio)
             {
                 // Example: image 400x300 (ratio 1.33) on a 600x800 canvas (ratio 0.75) takes the
                 // width branch: 600 wide, 450 high, top (800-450)/2 = 175.
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = canvasHeight;
+                TFLayout.Width = canvasHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 0;
             }
             else
             {
                 // if image is wider than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = canvasWidth;
+                TFLayout.Height = canvasWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
                 TFLayout.Angle = 0;
             }
 
@@ -71,18 +68,18 @@ namespace PictureViewer.Function.PrintDesign.Helper
                 // is expected.
                 if ((1 / imgRatio) > canvasRatio)
                 {
-                    TFLayout.Height = canvasWidth1;
-                    TFLayout.Width = canvasWidth1 * imgRatio;
+                    TFLayout.Height = canvasWidth;
+                    TFLayout.Width = canvasWidth * imgRatio;
                     //宽度填充了
                 }
                 else
                 {
-                    TFLayout.Width = canvasHeight1;
-                    TFLayout.Height = canvasHeight1 / imgRatio;
+                    TFLayout.Width = canvasHeight;
+                    TFLayout.Height = canvasHeight / imgRatio;
                     //高度填充了
                 }
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 90;
             }
         }
@@ -120,39 +117,39 @@ namespace PictureViewer.Function.PrintDesign.Helper
                 return;
             }
 
-            double canvasWidth1;
-            double canvasHeight1;
+            double areaWidth;
+            double areaHeight;
             if (isLandScape)//横向
             {
-                canvasWidth1 = Math.Max(canvasWidth, canvasHeight);
-                canvasHeight1 = Math.Min(canvasWidth, canvasHeight);
+                areaWidth = Math.Max(canvasWidth, canvasHeight);
+                areaHeight = Math.Min(canvasWidth, canvasHeight);
             }
             else // 纵向
             {
-                canvasHeight1 = Math.Max(canvasWidth, canvasHeight);
-                canvasWidth1 = Math.Min(canvasWidth, canvasHeight);
+                areaHeight = Math.Max(canvasWidth, canvasHeight);
+                areaWidth = Math.Min(canvasWidth, canvasHeight);
             }
 
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = areaWidth / areaHeight;
 
             // if image is narrower than canvas，fit to canvas height
             if (imgRatio < canvasRatio)
             {
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = areaHeight;
+                TFLayout.Width = areaHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (areaWidth - TFLayout.Width) / 2);
             }
             else
             {
                 // if image is wider than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = areaWidth;
+                TFLayout.Height = areaWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (areaHeight - TFLayout.Height) / 2);
             }
         }
 
@@ -199,21 +196,21 @@ namespace PictureViewer.Function.PrintDesign.Helper
         {
             double imgWidth = TFLayout.Width;
             double imgHeight = TFLayout.Height;
-            double canvasWidth1;
-            double canvasHeight1;
+            double areaWidth;
+            double areaHeight;
             if (isLandScape)
             {
-                canvasWidth1 = Math.Max(canvasWidth, canvasHeight);
-                canvasHeight1 = Math.Min(canvasWidth, canvasHeight);
+                areaWidth = Math.Max(canvasWidth, canvasHeight);
+                areaHeight = Math.Min(canvasWidth, canvasHeight);
             }
             else
             {
-                canvasHeight1 = Math.Max(canvasWidth, canvasHeight);
-                canvasWidth1 = Math.Min(canvasWidth, canvasHeight);
+                areaHeight = Math.Max(canvasWidth, canvasHeight);
+                areaWidth = Math.Min(canvasWidth, canvasHeight);
             }
 
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = areaWidth / areaHeight;
 
             // if canvas is narrower than image，fit to canvas height then adapt width
             if (imgRatio >= canvasRatio)
@@ -221,20 +218,20 @@ namespace PictureViewer.Function.PrintDesign.Helper
                 // Cover rather than fit. Example: image 400x300 on a portrait 600x800 area becomes
                 // 800 high and 1067 wide, with Left = (600-1067)/2 ≈ -233, so the sides run past
                 // the paper.
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = areaHeight;
+                TFLayout.Width = areaHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (areaWidth - TFLayout.Width) / 2);
             }
             else
             {
                 // if image is narrower than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = areaWidth;
+                TFLayout.Height = areaWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (areaHeight - TFLayout.Height) / 2);
             }
         }
 
@@ -244,32 +241,29 @@ namespace PictureViewer.Function.PrintDesign.Helper
         /// </summary>
         public static void FillPaperSmart(TransformLayout TFLayout, double canvasWidth, double canvasHeight, bool isSmartRotate)
         {
-            double canvasWidth1 = canvasWidth;
-            double canvasHeight1 = canvasHeight;
-
             double imgWidth = TFLayout.Width;
             double imgHeight = TFLayout.Height;
             double imgRatio = imgWidth / imgHeight;
-            double canvasRatio = canvasWidth1 / canvasHeight1;
+            double canvasRatio = canvasWidth / canvasHeight;
 
             // if image is wider than canvas，fit to canvas height
             if (imgRatio >= canvasRatio)
             {
-                TFLayout.Height = canvasHeight1;
-                TFLayout.Width = canvasHeight1 * imgRatio;
+                TFLayout.Height = canvasHeight;
+                TFLayout.Width = canvasHeight * imgRatio;
 
                 Canvas.SetTop(TFLayout, 0);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 0;
             }
             else
             {
                 // if image is narrower than canvas，fit to canvas width
-                TFLayout.Width = canvasWidth1;
-                TFLayout.Height = canvasWidth1 / imgRatio;
+                TFLayout.Width = canvasWidth;
+                TFLayout.Height = canvasWidth / imgRatio;
 
                 Canvas.SetLeft(TFLayout, 0);
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
                 TFLayout.Angle = 0;
             }
 
@@ -286,18 +280,18 @@ namespace PictureViewer.Function.PrintDesign.Helper
                     // on a 600x800 canvas takes the else branch: Height 600, Width 1200. The
                     // rotated footprint is 600 wide by 1200 tall, covering the canvas with 400 to
                     // spare vertically.
-                    TFLayout.Width = canvasHeight1;
-                    TFLayout.Height = canvasHeight1 / imgRatio;
+                    TFLayout.Width = canvasHeight;
+                    TFLayout.Height = canvasHeight / imgRatio;
                     //宽度填充了
                 }
                 else
                 {
-                    TFLayout.Height = canvasWidth1;
-                    TFLayout.Width = canvasWidth1 * imgRatio;
+                    TFLayout.Height = canvasWidth;
+                    TFLayout.Width = canvasWidth * imgRatio;
                     //高度填充了
                 }
-                Canvas.SetTop(TFLayout, (canvasHeight1 - TFLayout.Height) / 2);
-                Canvas.SetLeft(TFLayout, (canvasWidth1 - TFLayout.Width) / 2);
+                Canvas.SetTop(TFLayout, (canvasHeight - TFLayout.Height) / 2);
+                Canvas.SetLeft(TFLayout, (canvasWidth - TFLayout.Width) / 2);
                 TFLayout.Angle = 90;
             }
         }
